@@ -1,0 +1,18 @@
+using Newtonsoft.Json;
+using System.Runtime.Serialization;
+
+namespace welnoTia.AlertApi.Models
+{
+    [DataContract]
+    public class ManagerCallResult : ErrorModel
+    {
+        public ManagerCallResult()
+        { }
+
+        public string ToJson()
+        {
+            var JsonSerializerSettings = new JsonSerializerSettings() { Formatting = Formatting.Indented };
+            return JsonConvert.SerializeObject(this, JsonSerializerSettings);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace welnoTia.AlertApi.Models
+{
+    public class PingCallResult : ErrorModel
+    {
+        public PingCallResult()
+        { }
+
+        public string ResultMsg { get; set; }
+    }
+}

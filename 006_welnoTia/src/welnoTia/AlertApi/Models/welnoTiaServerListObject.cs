@@ -1,0 +1,11 @@
+namespace welnoTia.AlertApi.Models
+{
+    public class welnoTiaServerListObject
+    {
+        public welnoTiaServerListObject()
+        {
+        }
+
+        public string welnoTiaSettingsListObject { get; set; }
+    }
+}

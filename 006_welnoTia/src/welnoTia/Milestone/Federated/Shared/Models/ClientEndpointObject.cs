@@ -1,0 +1,13 @@
+namespace welnoTia.Milestone.Federated.Shared.Models
+{
+
+    public class ClientEndpointObject
+    {
+        public ClientEndpointObject()
+        {
+            ServerAddress = Defaults.ClientHubUrl;
+        }
+        public string ServerAddress { get; set; }
+    }
+
+}

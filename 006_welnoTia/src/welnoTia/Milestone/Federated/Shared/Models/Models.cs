@@ -1,0 +1,2 @@
+namespace welnoTia.Milestone.Federated.Shared.Models
+{ }

@@ -1,0 +1,9 @@
+namespace SolvaVex.Core.welnoTia
+{
+    /// <summary>
+    /// Empty class.
+    /// </summary>
+    public class Class1
+    {
+    }
+}
