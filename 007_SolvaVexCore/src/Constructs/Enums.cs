@@ -29,7 +29,19 @@ namespace SolvaVex.Core.Constructs
         Normal = 1,
         Intermediate = 2,
         Full = 3,
-        Trace = 4
+        Trace = 4,
+        Low = Normal,
+        LOW_LEVEL = Normal,
+        Core = Normal,
+        Standard = Normal,
+        Information = Normal,
+        Info = Normal,
+        INFO = Normal,
+        HIGH_LEVEL = Intermediate,
+        Heavy = Full,
+        Debug = Trace,
+        DEV = Trace,
+        vDev = 5
     }
 
     #endregion

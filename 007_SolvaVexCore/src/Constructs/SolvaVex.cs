@@ -1,4 +1,3 @@
-using Sandwych.GeographicLib;
 using SolvaVex.Core.Logger;
 using System;
 using System.Collections.Generic;

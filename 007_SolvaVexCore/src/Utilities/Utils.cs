@@ -38,9 +38,9 @@ namespace SolvaVex.Core.Utilities
                         {
                             _gifTeller.AddFrame(img, 0, 0, new TimeSpan(0, 0, 0, 0, _frameDelayMiliSecond));
                         }
-
-                        return _memoryStream.ToArray();
                     }
+
+                    return _memoryStream.ToArray();
                 }
 
             }
