@@ -560,6 +560,8 @@ namespace SolvaVex.Core.ServiceTray
                     }
                 }
 
+                // Mono's Application.Exit does not end the context, so ThreadExit would not run there.
+                ExitThread();
                 Application.Exit();
             }
             catch (Exception ex)

@@ -74,11 +74,15 @@ namespace SolvaVex.Core.ServiceTray.WCF
                 BEs.ReaderQuotas.MaxStringContentLength = int.MaxValue;
                 BEs.ReaderQuotas.MaxDepth = int.MaxValue;
 
-                BEs.ReliableSession.Enabled = true;
-                BEs.ReliableSession.InactivityTimeout = timeout;
-                // Unordered delivery means messages may reach the host in a different order than
-                // sent; the tray side sorts by StatusTime instead of relying on arrival order.
-                BEs.ReliableSession.Ordered = false;
+                // Mono has no reliable session on net.tcp (ReliableSession is null there).
+                if (BEs.ReliableSession != null)
+                {
+                    BEs.ReliableSession.Enabled = true;
+                    BEs.ReliableSession.InactivityTimeout = timeout;
+                    // Unordered delivery means messages may reach the host in a different order than
+                    // sent; the tray side sorts by StatusTime instead of relying on arrival order.
+                    BEs.ReliableSession.Ordered = false;
+                }
 
                 channelFactory = new ChannelFactory<IServiceTrayIcon>(BEs);
                 client = channelFactory.CreateChannel(epa);

@@ -93,15 +93,23 @@ namespace SolvaVex.Core.ServiceTray.WCF
                 BEs.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
                 BEs.ReaderQuotas.MaxStringContentLength = int.MaxValue;
                 BEs.ReaderQuotas.MaxDepth = int.MaxValue;
-                BEs.ReliableSession.Enabled = true;
-                BEs.ReliableSession.InactivityTimeout = timeout;
-                BEs.ReliableSession.Ordered = false;
+                // Mono has no reliable session on net.tcp (ReliableSession is null there).
+                if (BEs.ReliableSession != null)
+                {
+                    BEs.ReliableSession.Enabled = true;
+                    BEs.ReliableSession.InactivityTimeout = timeout;
+                    BEs.ReliableSession.Ordered = false;
+                }
 
                 var mex = new ServiceMetadataBehavior();
 
                 SRVHost.Description.Behaviors.Add(mex);
                 // Metadata exchange endpoint at the relative address "mex" under the base address.
-                SRVHost.AddServiceEndpoint(typeof(IMetadataExchange), MetadataExchangeBindings.CreateMexTcpBinding(), "mex");
+                // Mono cannot share the service's port with the mex endpoint.
+                if (Type.GetType("Mono.Runtime") == null)
+                {
+                    SRVHost.AddServiceEndpoint(typeof(IMetadataExchange), MetadataExchangeBindings.CreateMexTcpBinding(), "mex");
+                }
                 SRVHost.AddServiceEndpoint(typeof(IServiceTrayIcon), BEs, ServiceURI);
 
                 // StatusEvent is static on ServiceTrayIcon, so the handler is attached before Open
