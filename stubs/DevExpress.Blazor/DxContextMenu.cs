@@ -79,6 +79,7 @@ namespace DevExpress.Blazor
             if (!shown || Data == null) return;
             b.OpenElement(4, "div");
             b.AddAttribute(5, "class", "dx-context-menu-backdrop");
+            b.AddAttribute(20, "style", "position:fixed;inset:0;z-index:1065");
             b.AddAttribute(6, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, HideAsync));
             b.AddAttribute(7, "oncontextmenu", EventCallback.Factory.Create<MouseEventArgs>(this, HideAsync));
             b.AddEventPreventDefaultAttribute(8, "oncontextmenu", true);

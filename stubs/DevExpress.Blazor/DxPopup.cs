@@ -43,6 +43,7 @@ namespace DevExpress.Blazor
             if (!Visible) return;
             b.OpenElement(0, "div");
             b.AddAttribute(1, "class", "dx-popup-backdrop");
+            b.AddAttribute(21, "style", "position:fixed;inset:0;background:rgba(0,0,0,.3);z-index:1050;display:flex;align-items:center;justify-content:center");
             b.OpenElement(2, "div");
             b.AddAttribute(3, "class", "dx-popup card shadow");
             b.AddAttribute(4, "tabindex", "0");

@@ -41,7 +41,7 @@ namespace welnoTia.Alerts.ServerHub.Hubs
 
         public async Task PublishNewAlertMessage(string _invokeMethodNameOnClient, Guid _messageId, byte[] _alertMessage)
         {
-            string MethodName = "Login";
+            string MethodName = "PublishNewAlertMessage";
             SuccessErrorModel successErrorModel = new SuccessErrorModel()
             {
                 MessageId = _messageId
@@ -51,12 +51,13 @@ namespace welnoTia.Alerts.ServerHub.Hubs
                 string id = Context.ConnectionId;
                 await WriteToLog("New AlertMessage Received. Deserializing.... Length = " + _alertMessage.Length);
                 await UpdateLastAlertTime();
-                await Clients.Group(HubClientGroup.AIClient.ToString()).SendAsync(_invokeMethodNameOnClient, _alertMessage);
+                await Clients.Groups(HubClientGroup.AIClient.ToString(), HubClientGroup.WindowsService.ToString(), HubClientGroup.Web.ToString()).SendAsync(_invokeMethodNameOnClient, _alertMessage);
                 SolvaVex.Core.Constructs.welnoTiaAlert_Lite welnotiaAlert;
                 if (master.ConfigManager.DecompressAndDeserializeAlert(_alertMessage, out welnotiaAlert))
                 {
                     if (welnotiaAlert != null) master.ConfigManager.AddWelnotiaAlert(welnotiaAlert);
                 }
+                else throw new InvalidDataException("Alert payload could not be read");
             }
             catch (Exception ex)
             {

@@ -358,7 +358,7 @@ namespace welnoTia.Alerts.ServerHub.Pages
                 // in the Web group the hub broadcasts to.
                 if (hubConnection.State == HubConnectionState.Connected)
                 {
-                    await hubConnection.SendAsync("Login", welnoTia.Milestone.Federated.Shared.Models.HubClientGroup.Web);
+                    await hubConnection.SendAsync("Login", new HubLoginObject() { HubClientGroup = HubClientGroup.Web });
                     master.ClientLogger.LogEvent(SolvaVex.Core.Constructs.LogPriority.Low, "Web Client Logged in and added to Group", "", MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
                 }
                 else
@@ -405,6 +405,12 @@ namespace welnoTia.Alerts.ServerHub.Pages
                     if (!string.IsNullOrEmpty(jstr))
                     {
                         var alert = Newtonsoft.Json.JsonConvert.DeserializeObject<welnoTiaAlert>(jstr);
+                        var images = alert.AlertFrames?.Where(f => !string.IsNullOrEmpty(f.AlertFrame?.JPGImageData_B64)).Select(f => "data:image/jpeg;base64," + f.AlertFrame.JPGImageData_B64).ToList();
+                        InvokeAsync(() =>
+                        {
+                            alertViewModels.Add(new AlertViewModel() { FinalEventId = alert.FinalEventID, ServerName = alert.ProcessingServerName, DeviceName = alert.CameraName, AlertTimeUTC = alert.AlertTimeUTC.ToString("G"), EventType = alert.TypeOfEvent?.EventTypeName, AppliedRule = alert.AppliedRule, AlertImages = images ?? new List<string>() });
+                            StateHasChanged();
+                        });
                     }
                 }
             }

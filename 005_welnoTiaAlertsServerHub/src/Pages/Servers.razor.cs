@@ -72,7 +72,7 @@ namespace welnoTia.Alerts.ServerHub.Pages
                     {
                         PsObjects.Add(obj);
                     }
-                    else if (obj.HubClientGroup == HubClientGroup.MilestoneServer)
+                    else if (obj.HubClientGroup == HubClientGroup.WindowsService)
                     {
                         MsObjects.Add(obj);
                     }
@@ -155,12 +155,12 @@ namespace welnoTia.Alerts.ServerHub.Pages
                 {
                     lock (hubLoginObjectsLock)
                     {
-                        if (itm.HubClientGroup == HubClientGroup.MilestoneServer)
+                        if (itm.HubClientGroup == HubClientGroup.WindowsService)
                         {
                             // Matches on group only, so every milestone event updates the first
                             // milestone row; a second milestone server never gets a row of its own
                             // while one is already listed.
-                            var msClientOnList = MsObjects.Where(x => x.HubClientGroup == HubClientGroup.MilestoneServer).FirstOrDefault();
+                            var msClientOnList = MsObjects.Where(x => x.HubClientGroup == HubClientGroup.WindowsService).FirstOrDefault();
                             if (msClientOnList != null)
                             {
                                 // Any other status leaves the stored status unchanged, but the

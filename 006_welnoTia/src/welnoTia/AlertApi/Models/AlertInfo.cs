@@ -1,4 +1,3 @@
-using MediaProcessing.Constructs;
 using Newtonsoft.Json;
 using System;
 using System.Runtime.Serialization;

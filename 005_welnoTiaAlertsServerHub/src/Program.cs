@@ -1,0 +1,46 @@
+using welnoTia.Alerts.ServerHub.Hubs;
+using welnoTia.Alerts.Shared.Managers;
+using welnoTia.Milestone.Federated.Shared.Models;
+
+namespace welnoTia.Alerts.ServerHub
+{
+    /// <summary>
+    /// Starts the alerts web hub: the Blazor pages, the alert hub at /alerthub and the static files,
+    /// listening on the address in Defaults.
+    /// </summary>
+    public class Program
+    {
+        public static void Main(string[] args)
+        {
+            CreateApp(args).Run();
+        }
+
+        public static WebApplication CreateApp(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(args);
+            builder.WebHost.UseUrls(Defaults.ServerHubAddress);
+            // Serves the framework's blazor.server.js from the build output in any environment.
+            builder.WebHost.UseStaticWebAssets();
+
+            builder.Services.AddRazorPages();
+            builder.Services.AddServerSideBlazor();
+            // Alerts carry their images: allow messages beyond SignalR's 32 KB default.
+            builder.Services.AddSignalR(o => o.MaximumReceiveMessageSize = 16 * 1024 * 1024);
+            // One MasterManager for the hub and every page.
+            builder.Services.AddSingleton<MasterManager>();
+
+            var app = builder.Build();
+            if (!app.Environment.IsDevelopment())
+            {
+                app.UseExceptionHandler("/Error");
+            }
+            app.UseStaticFiles();
+            app.UseRouting();
+
+            app.MapHub<LiveAlertHub>("/alerthub");
+            app.MapBlazorHub();
+            app.MapFallbackToPage("/_Host");
+            return app;
+        }
+    }
+}

@@ -1,0 +1,2 @@
+// Module the Alerts page imports after it renders; the page calls none of its functions.
+export {};
