@@ -12,6 +12,9 @@ namespace welnoTia.Alerts.ServerHub
     {
         public static void Main(string[] args)
         {
+            // Run from the build output, where wwwroot is copied: the loggers' Windows path (Defaults.LogFolder)
+            // becomes a folder named with backslashes in the working folder, which must not be the project's.
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             CreateApp(args).Run();
         }
 

@@ -463,6 +463,7 @@ namespace welnoTia.Alerts.ServerHub.Pages
                     {
                         alertViewModels.Add(IA);
                         CaptionName = "Alerts (" + alertViewModels.Count.ToString() + ")";
+                        StateHasChanged();
                     }));
                 }
             }
@@ -503,6 +504,7 @@ namespace welnoTia.Alerts.ServerHub.Pages
                          // count left over. For example, 12 alerts less 3 removed gives "Alerts
                          // (9)".
                          CaptionName = "Alerts (" + alertViewModels.Count.ToString() + ")";
+                         StateHasChanged();
                     }));
                 }
             }
