@@ -115,7 +115,8 @@ namespace System_Installer_Bootstrapper
                     chkitms.SelectedIndex = 0;
                     chkitms.SetSelected(0, true);
 
-                    lblItmDesc.Text = this.InstallerObjects[0].Description;
+                    lblItmDesc.Text = this.InstallerObjects.First(x => !x.Hide).Description;
+                    pageComponents.AllowNext = chkitms.CheckedItems.Count > 0;
                     wizardControl1.NextText = "Next";
                 }
                 else if(e.Page == this.wizPageInstall)
