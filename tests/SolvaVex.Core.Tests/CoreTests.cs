@@ -38,33 +38,24 @@ namespace SolvaVex.Core.Tests
         }
 
         [Fact]
-        public void StaticLogWritesEntriesUpToItsLevel()
+        public void LoggersWriteEntriesUpToTheirLevel()
         {
-            string folder = Path.Combine(Root, "static");
+            string folder = Path.Combine(Root, "logs");
             Log.StartLog(LogPriority.Normal, folder, "StaticLog");
             Log.LogEvent(LogPriority.Normal, "kept-event", "", "CoreTests", "Log");
             Log.LogEvent(LogPriority.Trace, "dropped-event", "", "CoreTests", "Log");
             Log.LogError("logged-error", "CoreTests", "Log");
-
-            string text = ReadLog(folder, "StaticLog");
-            Assert.Contains("kept-event", text);
-            Assert.Contains("logged-error", text);
-            Assert.DoesNotContain("dropped-event", text);
-        }
-
-        [Fact]
-        public void LogInstanceWritesEntriesUpToItsLevel()
-        {
-            string folder = Path.Combine(Root, "instance");
             LogInstance logger = new LogInstance(LogPriority.Intermediate, folder, "InstanceLog");
             logger.LogEvent(LogPriority.Intermediate, "kept-event", "", "CoreTests", "Log");
             logger.LogEvent(LogPriority.Full, "dropped-event", "", "CoreTests", "Log");
             logger.LogError(new InvalidOperationException("logged-error"), "CoreTests", "Log");
 
-            string text = ReadLog(folder, "InstanceLog");
-            Assert.Contains("kept-event", text);
-            Assert.Contains("logged-error", text);
-            Assert.DoesNotContain("dropped-event", text);
+            foreach (string text in new[] { ReadLog(folder, "StaticLog"), ReadLog(folder, "InstanceLog") })
+            {
+                Assert.Contains("kept-event", text);
+                Assert.Contains("logged-error", text);
+                Assert.DoesNotContain("dropped-event", text);
+            }
         }
 
         [Fact]
