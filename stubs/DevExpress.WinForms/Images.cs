@@ -124,6 +124,8 @@ namespace DevExpress.Images
 
         static Image Draw(string name)
         {
+            if (!name.StartsWith("apply") && !name.StartsWith("cancel") && !name.StartsWith("refresh"))
+                return null;
             var bmp = new Bitmap(16, 16);
             using (var g = Graphics.FromImage(bmp))
             {
@@ -141,17 +143,13 @@ namespace DevExpress.Images
                         g.DrawLine(pen, 13, 3, 3, 13);
                     }
                 }
-                else if (name.StartsWith("refresh"))
+                else
                 {
                     using (var pen = new Pen(Color.SteelBlue, 2f))
                     {
                         g.DrawArc(pen, 2, 2, 12, 12, 30, 300);
                         g.FillPolygon(Brushes.SteelBlue, new[] { new Point(10, 1), new Point(15, 5), new Point(10, 8) });
                     }
-                }
-                else
-                {
-                    return null;
                 }
             }
             return bmp;
