@@ -20,7 +20,8 @@ namespace welnoTia.Alerts.ServerHub
 
         public static WebApplication CreateApp(string[] args)
         {
-            var builder = WebApplication.CreateBuilder(args);
+            // The pages and the static web assets are found under this program's name, whoever hosts it.
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ApplicationName = typeof(Program).Assembly.GetName().Name });
             builder.WebHost.UseUrls(Defaults.ServerHubAddress);
             // Serves the framework's blazor.server.js from the build output in any environment.
             builder.WebHost.UseStaticWebAssets();
