@@ -284,6 +284,7 @@ namespace DevExpress.Blazor
             b.OpenElement(10, "div");
             b.AddMultipleAttributes(11, AdditionalAttributes);
             b.AddAttribute(12, "class", ("dxbs-grid " + CssClass).Trim());
+            b.AddAttribute(14, "style", "overflow-x:auto");
             if (PagerPosition != GridPagerPosition.Bottom) RenderPager(b, 13, pageCount, size);
 
             b.OpenElement(20, "table");
