@@ -1,4 +1,3 @@
-using Sandwych.GeographicLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;

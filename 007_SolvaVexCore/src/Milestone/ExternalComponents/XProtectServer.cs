@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using VideoOS.Platform;
-using VideoOS.Platform.Configuration;
 using VideoOS.Platform.Messaging;
 using VideoOS.Platform.SDK.Platform;
 using VideoOS.Platform.SDK.RemoteRetrievalTasks;

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Threading;
 using VideoOS.Platform;
 using VideoOS.Platform.Login;
-using VideoOS.Platform.SDK.Environment;
 
 
 namespace SolvaVex.Core.Milestone.ExternalComponents

@@ -265,7 +265,7 @@ namespace SolvaVex.Core.Milestone.ExternalLicensing
                 }
 
                 // Convert Custom Data to Useable this.Custom Info object
-                SPCore.Milestone.ExternalLicensing.LicenseHelpers.CustomData( ref CurrentLicense, ref Cusinfo );
+                SPCore.Milestone.LicenseHelpers.CustomData( ref CurrentLicense, ref Cusinfo );
                 
                 // release the license manager
                 MilestoneLicenseManager = null; 

@@ -226,7 +226,7 @@ namespace SolvaVex.Core.Milestone.Licensing.Admin
         /// Has the signature of a message communication handler. It reloads the activated licence
         /// and makes it current, and returns null because no reply is sent.
         /// </summary>
-        private static object NewLicense(Message message, FQID s, FQID r)
+        private static object NewLicense(VideoOS.Platform.Messaging.Message message, FQID s, FQID r)
         {
             LicenseInformation newLicense = EnvironmentManager.Instance.LicenseManager.GetLicense(SPLicensePluginID, SPLicenseTypeName);
             if (newLicense != null)
