@@ -3,6 +3,13 @@ using System;
 
 namespace VideoOS.Platform
 {
+    public enum FolderType
+    {
+        No,
+        SystemDefined,
+        UserDefined
+    }
+
     public class FQID
     {
         public FQID()
@@ -15,12 +22,62 @@ namespace VideoOS.Platform
             Kind = kind;
         }
 
+        public FQID(ServerId serverId, Guid parentId, Guid objectId, FolderType folderType, Guid kind)
+        {
+            ServerId = serverId;
+            ParentId = parentId;
+            ObjectId = objectId;
+            FolderType = folderType;
+            Kind = kind;
+        }
+
+        public ServerId ServerId { get; set; }
+        public Guid ParentId { get; set; }
         public Guid ObjectId { get; set; }
+        public FolderType FolderType { get; set; }
         public Guid Kind { get; set; }
 
         public override string ToString()
         {
-            return "FQID: Kind=" + Kind + ", ObjectId=" + ObjectId;
+            return "FQID: Kind=" + Kind + ", ObjectId=" + ObjectId + (ServerId == null ? "" : ", Server=" + ServerId.Uri);
         }
+    }
+
+    /// <summary>The server an item lives on: its id, address and type.</summary>
+    public class ServerId
+    {
+        public Guid Id { get; set; }
+        public string ServerType { get; set; }
+        public Uri Uri { get; set; }
+        public object UserContext { get; set; }
+
+        public string ServerHostname
+        {
+            get { return Uri == null ? null : Uri.Host; }
+        }
+
+        public int Serverport
+        {
+            get { return Uri == null ? 0 : Uri.Port; }
+        }
+
+        public override string ToString()
+        {
+            return "ServerId: " + Id + " " + Uri;
+        }
+    }
+
+    /// <summary>Kinds of items, as the host's configuration names them.</summary>
+    public static class Kind
+    {
+        public static readonly Guid Server = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1001");
+        public static readonly Guid Camera = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1002");
+        public static readonly Guid Microphone = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1003");
+        public static readonly Guid Speaker = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1004");
+        public static readonly Guid Folder = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1005");
+        public static readonly Guid Screen = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1006");
+        public static readonly Guid Window = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1007");
+        public static readonly Guid View = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1008");
+        public static readonly Guid TriggerEvent = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1009");
     }
 }
