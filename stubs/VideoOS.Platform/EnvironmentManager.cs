@@ -12,6 +12,7 @@ namespace VideoOS.Platform
     public class EnvironmentManager
     {
         private static readonly EnvironmentManager _instance = new EnvironmentManager();
+        private readonly License.LicenseManager licenseManager = new License.LicenseManager();
         private readonly List<KeyValuePair<object, MessageReceiver>> receivers = new List<KeyValuePair<object, MessageReceiver>>();
 
         public static EnvironmentManager Instance
@@ -30,14 +31,26 @@ namespace VideoOS.Platform
         }
 
         /// <summary>The first site logged in, or null.</summary>
-        public Item MasterSite
+        public FQID MasterSite
         {
-            get { return SDK.Environment.LoggedInSites().FirstOrDefault(); }
+            get
+            {
+                Item site = SDK.Environment.LoggedInSites().FirstOrDefault();
+                return site == null ? null : site.FQID;
+            }
         }
 
-        public Item CurrentSite
+        public FQID CurrentSite
         {
             get { return MasterSite; }
+        }
+
+        /// <summary>The kind of host process; the host program sets it (a stand-alone SDK program by default).</summary>
+        public EnvironmentType EnvironmentType { get; set; }
+
+        public License.LicenseManager LicenseManager
+        {
+            get { return licenseManager; }
         }
 
         /// <summary>Registers a receiver for the messages the filter accepts; the returned object unregisters it.</summary>
@@ -72,7 +85,7 @@ namespace VideoOS.Platform
         /// </summary>
         public Collection<object> SendMessage(Message message, FQID destination, FQID sender)
         {
-            Item site = MasterSite;
+            Item site = SDK.Environment.LoggedInSites().FirstOrDefault();
             SiteHost.Record(message.MessageId + "\tsite=" + (site == null ? "(not logged in)" : site.Name)
                 + "\tdestination=" + (destination == null ? "" : destination.ObjectId.ToString()) + "\t" + Describe(message.Data));
             List<MessageReceiver> targets;

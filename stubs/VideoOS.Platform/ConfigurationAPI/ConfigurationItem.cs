@@ -5,6 +5,8 @@ namespace VideoOS.ConfigurationAPI
     {
         public string DisplayName { get; set; }
         public string Path { get; set; }
+        public string ItemType { get; set; }
+        public Property[] Properties { get; set; }
     }
 }
 

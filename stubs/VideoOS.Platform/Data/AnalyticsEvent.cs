@@ -8,6 +8,7 @@ namespace VideoOS.Platform.Data
     {
         public EventHeader EventHeader { get; set; }
         public SnapshotList SnapshotList { get; set; }
+        public AnalyticsObjectList ObjectList { get; set; }
     }
 
     public class EventHeader
@@ -21,6 +22,9 @@ namespace VideoOS.Platform.Data
         public DateTime Timestamp { get; set; }
         public DateTime ExpireTimestamp { get; set; }
         public EventSource Source { get; set; }
+        public Guid MessageId { get; set; }
+        public ushort Priority { get; set; }
+        public string PriorityName { get; set; }
     }
 
     public class EventSource

@@ -73,6 +73,9 @@ namespace SolvaVex.Core.Milestone.Licensing
         /// </summary>
         public override void Init()
         {
+            // The licence manager needs the plug-in id and licence type name before the host reads the licence request.
+            Admin.LicenseManager.Start_LicenseManager(SPLicensingPluginId, SPLicensingLicenseName, 30, "SolvaVex Trial");
+
             //Initialize TreeNode structure
             _itemNodes.Add(new ItemNode(SPLicensingKind, Guid.Empty, "SPLicensing", _treeNodeImage, "SPLicensings", _treeNodeImage, Category.Properties, true, ItemsAllowed.One, new SPLicensingItemManager(SPLicensingKind)));
 
@@ -86,6 +89,7 @@ namespace SolvaVex.Core.Milestone.Licensing
             // background plugin.
             _itemNodes.Clear();
             _backgroundPlugins.Clear();
+            Admin.LicenseManager.Close();
         }
 
         #region Properties

@@ -1,0 +1,13 @@
+// Stand-in for the video-management host's SDK: the start of its export and video-retrieval support.
+namespace VideoOS.Platform.SDK.Export
+{
+    public static class Environment
+    {
+        public static bool IsInitialized { get; private set; }
+
+        public static void Initialize()
+        {
+            IsInitialized = true;
+        }
+    }
+}
