@@ -1,9 +1,8 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using SPProtect;
+using DB_Return_Constructs;
 using System;
 using System.Runtime.Serialization;
-using static SPProtect.DB_Return_Constructs;
  
 namespace welnoTia.AlertApi.Models
 {

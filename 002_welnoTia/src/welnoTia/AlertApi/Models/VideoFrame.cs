@@ -1,9 +1,8 @@
 using Newtonsoft.Json;
-using SPSettingsLibLite;
+using DB_Return_Constructs;
 using System;
 using System.Drawing;
 using System.Runtime.Serialization;
-using static SPSettingsLibLite.DB_Return_Constructs;
 
 namespace welnoTia.AlertApi.Models
 {

@@ -68,7 +68,7 @@ namespace welnoTia.Milestone.Federated.Shared.Managers {
 				// InitSettingsDb reports failure through _msg instead of throwing, so Success is
 				// tested explicitly.
 				LocalSqliteDb = new Sqlite (Defaults.SettingsDbPath, Defaults.LocalSCSqliteDbPassword);
-				LocalSqliteDb.InitSettingsDb(ref _msg);
+				LocalSqliteDb.InitSettingsDb(out _msg);
 				if(_msg.Success == false) {
 					return false;
 				}
@@ -88,7 +88,7 @@ namespace welnoTia.Milestone.Federated.Shared.Managers {
 		private bool CheckSettings(out SqliteMessage _msg) {
 			_msg = new SqliteMessage ();
 			try {
-				List<SettingsDbObject> savedSettings = LocalSqliteDb.GetSettings(ref _msg);
+				List<SettingsDbObject> savedSettings = LocalSqliteDb.GetSettings(out _msg);
 				// When the read itself fails, both branches are skipped and the method returns
 				// false with the read's message.
 				if(_msg.Success) {
@@ -131,7 +131,7 @@ namespace welnoTia.Milestone.Federated.Shared.Managers {
 						settings.Add(ServerEndpointObject);
 						settings.Add(ClientEndpointSettingObject);
 
-						LocalSqliteDb.SetSettings (settings, ref _msg);
+						LocalSqliteDb.SetSettings (settings, out _msg);
 						// When this write fails, control falls through to the final return false,
 						// keeping the message SetSettings set.
 						if(_msg.Success){
@@ -245,7 +245,7 @@ namespace welnoTia.Milestone.Federated.Shared.Managers {
 			List<SettingsDbObject> savedSettings = new List<SettingsDbObject>();
 			_msg = new SqliteMessage();
 			try {
-				savedSettings = LocalSqliteDb.GetSettings(ref _msg);
+				savedSettings = LocalSqliteDb.GetSettings(out _msg);
 			} catch ( Exception ex ) {
 				_msg.Success = false;
 				_msg.ExMsg = ex.Message;
@@ -257,7 +257,7 @@ namespace welnoTia.Milestone.Federated.Shared.Managers {
 		public bool UpdateSetting(List<SettingsDbObject> settings, out SqliteMessage _msg){
 			_msg = new SqliteMessage();
 			try {
-				LocalSqliteDb.SetSettings(settings, ref _msg);
+				LocalSqliteDb.SetSettings(settings, out _msg);
 				if(_msg.Success){
 					return true;
 				}

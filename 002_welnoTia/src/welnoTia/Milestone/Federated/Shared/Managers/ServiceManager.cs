@@ -153,9 +153,9 @@ namespace welnoTia.Milestone.Federated.Shared.Managers
                 foreach (ServiceController s in serviceControllers)
                 {
                     //is this our service
-                    if (s.ServiceName == "welnoTiaFederationService")
+                    if (s.ServiceName == "welnoTiaMilestoneFederationService")
                     {
-                        sc = new ServiceController("welnoTiaFederationService");
+                        sc = new ServiceController("welnoTiaMilestoneFederationService");
                         foundService = true;
                         break;
                     }
@@ -163,7 +163,7 @@ namespace welnoTia.Milestone.Federated.Shared.Managers
 
                 if (!foundService)
                 {
-                    master.Logger.LogError("Service 'welnoTiaFederationService' not found in service list", MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
+                    master.Logger.LogError("Service 'welnoTiaMilestoneFederationService' not found in service list", MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
                 }
             }
             catch (Exception ex)
