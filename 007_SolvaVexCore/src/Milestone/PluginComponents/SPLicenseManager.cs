@@ -193,6 +193,7 @@ namespace SolvaVex.Core.Milestone.PluginComponents
                     };
                     // Need to initialize this
                     CurrentServerLicense.ItemIdentifications = new Collection<LicenseItem>();
+                    LicenseHelpers.CustomData(ref CurrentServerLicense, ref Cusinfo);
                 }
                 if (VideoOS.Platform.EnvironmentManager.Instance.EnvironmentType == EnvironmentType.Service)
                     MilestoneLicenseManager.ReservedLicenseManager.SaveLicenseInformation(CurrentServerLicense);
