@@ -27,6 +27,7 @@ namespace welnoTia.Milestone.Federated.Shared.Models
         Offline = 4,
         Auth = 5,
         Busy = 6,
-        Activity = 7
+        /// <summary>The hub reports activity (a ping, an alert, a send to the video host) as Busy.</summary>
+        Activity = Busy
     }
 }
