@@ -21,6 +21,7 @@ namespace Milestone.Tests
             {
                 Assert.Single(plugin.BackgroundPlugins.Where(b => b.TargetEnvironments.Contains(EnvironmentType.Recorder)));
                 var licence = plugin.PluginLicenseRequest.Single();
+                Assert.Equal(plugin.Id, licence.PluginId);
                 Assert.Equal("SolvaVex Trial", licence.Name);
                 Assert.True(licence.TrialMode);
                 Assert.Equal(1, licence.Counter);
