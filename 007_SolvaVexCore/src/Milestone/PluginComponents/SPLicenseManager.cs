@@ -18,9 +18,6 @@ using System.Runtime.Remoting.Channels.Ipc;
 using SolvaVex.Core.Constructs;
 using SolvaVex.Core.Logger;
 using SolvaVex.Core.Utilities;
-using SolvaVex.Core.Milestone.PluginDefinition;
-using SolvaVex.Core.Milestone.PluginPanels;
-using SolvaVex.Core.Milestone.PluginHelpers;
 using SolvaVex.Core.Milestone.PluginComponents;
 using VideoOS.Platform;
 using VideoOS.Platform.Client;
@@ -196,6 +193,7 @@ namespace SolvaVex.Core.Milestone.PluginComponents
                     };
                     // Need to initialize this
                     CurrentServerLicense.ItemIdentifications = new Collection<LicenseItem>();
+                    LicenseHelpers.CustomData(ref CurrentServerLicense, ref Cusinfo);
                 }
                 if (VideoOS.Platform.EnvironmentManager.Instance.EnvironmentType == EnvironmentType.Service)
                     MilestoneLicenseManager.ReservedLicenseManager.SaveLicenseInformation(CurrentServerLicense);
