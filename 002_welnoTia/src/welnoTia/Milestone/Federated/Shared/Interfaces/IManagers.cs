@@ -1,5 +1,6 @@
 using SolvaVex.Core.Constructs;
 using System;
+using System.Collections.Generic;
 using System.ServiceProcess;
 using System.Threading.Tasks;
 using welnoTia.Milestone.Federated.Shared.Models;
@@ -13,6 +14,8 @@ namespace welnoTia.Milestone.Federated.Shared.Interfaces
     {
         MilestoneLoginObject GetMilestoneLoginObject(out SqliteMessage _msg);
         ServiceEndpointObject GetHubUrl(out SqliteMessage _msg);
+        List<SettingsDbObject> GetSettings(out SqliteMessage _msg);
+        bool UpdateSetting(List<SettingsDbObject> settings, out SqliteMessage _msg);
     }
 
     /// <summary>
@@ -21,6 +24,7 @@ namespace welnoTia.Milestone.Federated.Shared.Interfaces
     public interface IMilestoneManager : IInitClose
     {
         Task PostMilestoneEventAsync(byte[] newAlert_Compressed);
+        bool LoginMilestone(out SqliteMessage _msg, MilestoneLoginObject _milestoneLoginObject = null);
     }
 
     /// <summary>
@@ -42,6 +46,7 @@ namespace welnoTia.Milestone.Federated.Shared.Interfaces
         void StartService();
         void StopService();
         void RestartService();
+        void ExecuteOnService(ServiceCustomCommands _command);
     }
 
     /// <summary>
