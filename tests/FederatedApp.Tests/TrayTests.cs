@@ -30,7 +30,7 @@ namespace FederatedApp.Tests
             File.WriteAllText(Path.Combine(work, "site.txt"), "server=" + SiteUri + "\nname=Tray site\nuser=admin\npassword=secret\ngroup=Lobby\ncamera=7d2f6a3e-1c44-4b7e-9a50-3c1f2e4d5a61;Entrance\n");
             Environment.SetEnvironmentVariable("VIDEOHOST_SITE_FILE", Path.Combine(work, "site.txt"));
             Environment.CurrentDirectory = work;
-            // Absolute paths of the tests' own, the same under .ci/run's MONO_IOMAP as without it.
+            // The tests' own folders, so that a run leaves nothing in the working folder.
             Defaults.LogFolder = Path.Combine(work, "Logs");
             Defaults.SettingsFolder = Path.Combine(work, "Settings");
             Defaults.SettingsDbPath = Path.Combine(work, "Settings\\SpSettingsDb.db");
