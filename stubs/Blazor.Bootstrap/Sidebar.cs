@@ -1,9 +1,7 @@
-// Stand-in for Blazor.Bootstrap's Sidebar and its nav-item types: a nav list of links that collapses and expands.
+// Stand-in for Blazor.Bootstrap's Sidebar and its nav-item types, which the layout names but does not render.
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Rendering;
-using Microsoft.AspNetCore.Components.Routing;
 
 namespace BlazorBootstrap
 {
@@ -33,31 +31,14 @@ namespace BlazorBootstrap
         public IEnumerable<NavItem> Data { get; set; }
     }
 
+    /// <summary>The layout keeps a field of this type and toggles it; no page renders it.</summary>
     public class Sidebar : ComponentBase
     {
-        [Parameter] public IEnumerable<NavItem> Items { get; set; }
-        private bool collapsed;
+        public bool Collapsed { get; private set; }
 
         public void ToggleSidebar()
         {
-            collapsed = !collapsed;
-            StateHasChanged();
-        }
-
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
-        {
-            builder.OpenElement(0, "nav");
-            builder.AddAttribute(1, "class", collapsed ? "sidebar collapsed" : "sidebar");
-            foreach (var item in Items ?? Enumerable.Empty<NavItem>())
-            {
-                builder.OpenComponent<NavLink>(2);
-                builder.SetKey(item.Id);
-                builder.AddAttribute(3, "class", "nav-link");
-                builder.AddAttribute(4, "href", item.Href);
-                builder.AddAttribute(5, "ChildContent", (RenderFragment)(b => b.AddContent(0, collapsed ? "" : item.Text)));
-                builder.CloseComponent();
-            }
-            builder.CloseElement();
+            Collapsed = !Collapsed;
         }
     }
 }

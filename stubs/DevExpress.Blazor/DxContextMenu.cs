@@ -10,7 +10,6 @@ namespace DevExpress.Blazor
     public class ContextMenuItemInfo
     {
         public object DataItem { get; set; }
-        public string Text { get; set; }
     }
 
     public class ContextMenuItemClickEventArgs
@@ -66,7 +65,7 @@ namespace DevExpress.Blazor
         private async Task OnItemClick(object item)
         {
             shown = false;
-            await ItemClick.InvokeAsync(new ContextMenuItemClickEventArgs { ItemInfo = new ContextMenuItemInfo { DataItem = item, Text = Read(item, Mapping?.Text, item)?.ToString() } });
+            await ItemClick.InvokeAsync(new ContextMenuItemClickEventArgs { ItemInfo = new ContextMenuItemInfo { DataItem = item } });
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder b)

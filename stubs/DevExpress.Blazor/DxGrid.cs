@@ -22,7 +22,6 @@ namespace DevExpress.Blazor
     public interface IGrid
     {
         object GetRowValue(int visibleIndex, string fieldName);
-        int GetVisibleRowCount();
         void SortBy(string fieldName, GridColumnSortOrder sortOrder);
         void ClearSort();
         void ShowColumnChooser(DialogDisplayOptions options);
@@ -33,7 +32,6 @@ namespace DevExpress.Blazor
         public IGrid Grid { get; set; }
         public int VisibleIndex { get; set; }
         public IGridColumn Column { get; set; }
-        public MouseEventArgs MouseEventArgs { get; set; }
     }
 
     public class GridCustomizeElementEventArgs
@@ -48,8 +46,6 @@ namespace DevExpress.Blazor
     public class GridDataColumnCellDisplayTemplateContext
     {
         public object Value { get; set; }
-        public object DataItem { get; set; }
-        public int VisibleIndex { get; set; }
     }
 
     public class DxGridDataColumn : ComponentBase, IGridColumn, IDisposable
@@ -101,11 +97,7 @@ namespace DevExpress.Blazor
 
         internal string Compute(IList<object> rows)
         {
-            if (SummaryType == GridSummaryItemType.Count) return "Count: " + rows.Count(r => DxGrid.ReadValue(r, FieldName) != null);
-            var nums = rows.Select(r => DxGrid.ReadValue(r, FieldName)).Where(v => v != null).Select(v => Convert.ToDouble(v)).ToList();
-            if (nums.Count == 0) return "";
-            double result = SummaryType == GridSummaryItemType.Sum ? nums.Sum() : SummaryType == GridSummaryItemType.Min ? nums.Min() : SummaryType == GridSummaryItemType.Max ? nums.Max() : nums.Average();
-            return SummaryType + ": " + result;
+            return "Count: " + rows.Count(r => DxGrid.ReadValue(r, FieldName) != null);
         }
     }
 
@@ -228,8 +220,6 @@ namespace DevExpress.Blazor
             return visibleIndex >= 0 && visibleIndex < visibleRows.Count ? ReadValue(visibleRows[visibleIndex], fieldName) : null;
         }
 
-        public int GetVisibleRowCount() => visibleRows.Count;
-
         public void SortBy(string fieldName, GridColumnSortOrder sortOrder)
         {
             foreach (var c in columns)
@@ -334,9 +324,9 @@ namespace DevExpress.Blazor
                     var value = ReadValue(row, c.FieldName);
                     b.OpenElement(43, "td");
                     if (c.TextAlignment != GridTextAlignment.Auto) b.AddAttribute(44, "style", "text-align:" + c.TextAlignment.ToString().ToLowerInvariant());
-                    b.AddAttribute(45, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => RowClick.InvokeAsync(new GridRowClickEventArgs { Grid = this, VisibleIndex = index, Column = c, MouseEventArgs = e })));
+                    b.AddAttribute(45, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RowClick.InvokeAsync(new GridRowClickEventArgs { Grid = this, VisibleIndex = index, Column = c })));
                     if (c.CellDisplayTemplate != null)
-                        b.AddContent(46, c.CellDisplayTemplate(new GridDataColumnCellDisplayTemplateContext { Value = value, DataItem = row, VisibleIndex = index }));
+                        b.AddContent(46, c.CellDisplayTemplate(new GridDataColumnCellDisplayTemplateContext { Value = value }));
                     else
                         b.AddContent(47, FormatValue(value, c.DisplayFormat));
                     b.CloseElement();

@@ -3,14 +3,14 @@ using System.Drawing;
 
 namespace DevExpress.Blazor
 {
-    public enum SizeMode { Small, Medium, Large }
+    public enum SizeMode { Small }
     public enum GridPagerPosition { Top, Bottom, TopAndBottom }
-    public enum GridFilterMenuButtonDisplayMode { Default, Always, Never }
-    public enum GridSummaryItemType { Count, Sum, Min, Max, Avg }
+    public enum GridFilterMenuButtonDisplayMode { Default, Always }
+    public enum GridSummaryItemType { Count }
     public enum GridColumnSortOrder { None, Ascending, Descending }
-    public enum GridTextAlignment { Auto, Left, Center, Right }
-    public enum GridElementType { HeaderCell, DataRow, DataCell, FooterCell }
-    public enum ButtonRenderStyle { Primary, Secondary, Success, Info, Warning, Danger, Light, Dark, Link }
+    public enum GridTextAlignment { Auto, Center }
+    public enum GridElementType { HeaderCell, DataRow }
+    public enum ButtonRenderStyle { Primary, Secondary }
     public enum ToolbarItemAlignment { Left, Right }
 
     /// <summary>Where a dialog of a control (such as the grid's column chooser) opens.</summary>

@@ -32,28 +32,24 @@ namespace DevExpress.XtraEditors.Controls
 
     public class ItemCheckingEventArgs : CancelEventArgs
     {
-        public ItemCheckingEventArgs(int index, CheckState newValue, CheckState oldValue)
+        public ItemCheckingEventArgs(int index, CheckState newValue)
         {
             Index = index;
             NewValue = newValue;
-            OldValue = oldValue;
         }
 
         public int Index { get; }
         public CheckState NewValue { get; set; }
-        public CheckState OldValue { get; }
     }
 
     public class ItemCheckEventArgs : EventArgs
     {
-        public ItemCheckEventArgs(int index, CheckState state)
+        public ItemCheckEventArgs(int index)
         {
             Index = index;
-            State = state;
         }
 
         public int Index { get; }
-        public CheckState State { get; }
     }
 }
 
@@ -98,14 +94,13 @@ namespace DevExpress.XtraEditors
         {
             if (!(GetItem(index) is CheckedListBoxItem itm))
                 return;
-            var old = itm.CheckState;
-            var args = new ItemCheckingEventArgs(index, old == CheckState.Checked ? CheckState.Unchecked : CheckState.Checked, old);
+            var args = new ItemCheckingEventArgs(index, itm.CheckState == CheckState.Checked ? CheckState.Unchecked : CheckState.Checked);
             ItemChecking?.Invoke(this, args);
             if (args.Cancel)
                 return;
             itm.CheckState = args.NewValue;
             Invalidate(GetItemRectangle(index));
-            ItemCheck?.Invoke(this, new ItemCheckEventArgs(index, itm.CheckState));
+            ItemCheck?.Invoke(this, new ItemCheckEventArgs(index));
         }
 
         protected override void OnMouseDown(MouseEventArgs e)

@@ -44,22 +44,9 @@ namespace DevExpress.Utils
 
     public class ImageCollectionImages : List<Image>
     {
-        readonly Dictionary<int, string> keys = new Dictionary<int, string>();
-
+        /// <summary>Names an image for look-ups by key, which the launcher never makes.</summary>
         public void SetKeyName(int index, string name)
         {
-            keys[index] = name;
-        }
-
-        public Image this[string key]
-        {
-            get
-            {
-                foreach (var kv in keys)
-                    if (kv.Value == key && kv.Key < Count)
-                        return this[kv.Key];
-                return null;
-            }
         }
     }
 

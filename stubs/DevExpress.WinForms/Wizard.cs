@@ -18,13 +18,11 @@ namespace DevExpress.XtraWizard
 
     public class WizardPageChangedEventArgs : EventArgs
     {
-        public WizardPageChangedEventArgs(BaseWizardPage prevPage, BaseWizardPage page)
+        public WizardPageChangedEventArgs(BaseWizardPage page)
         {
-            PrevPage = prevPage;
             Page = page;
         }
 
-        public BaseWizardPage PrevPage { get; }
         public BaseWizardPage Page { get; }
     }
 
@@ -184,12 +182,6 @@ namespace DevExpress.XtraWizard
             set { base.Text = value; lblWizardText.Text = value; }
         }
 
-        public BaseWizardPage SelectedPage
-        {
-            get { return selectedPage; }
-            set { SelectPage(value); }
-        }
-
         public void BeginInit()
         {
         }
@@ -221,13 +213,12 @@ namespace DevExpress.XtraWizard
         {
             if (page == null || page == selectedPage)
                 return;
-            var prev = selectedPage;
             selectedPage = page;
             foreach (var p in Pages)
                 p.Visible = p == page;
             UpdateHeader();
             UpdateButtons();
-            SelectedPageChanged?.Invoke(this, new WizardPageChangedEventArgs(prev, page));
+            SelectedPageChanged?.Invoke(this, new WizardPageChangedEventArgs(page));
             UpdateButtons();
         }
 

@@ -8,27 +8,18 @@ namespace Microsoft.Data.ConnectionUI
 {
     public class DataProvider
     {
-        public static readonly DataProvider SqlDataProvider = new DataProvider("System.Data.SqlClient");
-
-        public DataProvider(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
+        public static readonly DataProvider SqlDataProvider = new DataProvider();
     }
 
     public class DataSource
     {
-        public static readonly DataSource SqlDataSource = new DataSource("MicrosoftSqlServer", "Microsoft SQL Server");
+        public static readonly DataSource SqlDataSource = new DataSource("Microsoft SQL Server");
 
-        public DataSource(string name, string displayName)
+        public DataSource(string displayName)
         {
-            Name = name;
             DisplayName = displayName;
         }
 
-        public string Name { get; private set; }
         public string DisplayName { get; private set; }
 
         public static void AddStandardDataSources(DataConnectionDialog dialog)

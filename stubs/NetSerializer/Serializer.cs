@@ -1,6 +1,5 @@
 // Stand-in for the NetSerializer library: a binary serializer for a fixed set of root types and the types they reach.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

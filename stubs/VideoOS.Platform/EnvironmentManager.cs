@@ -66,11 +66,6 @@ namespace VideoOS.Platform
             return handle;
         }
 
-        public object RegisterReceiver(MessageReceiver receiver, CommunicationIdFilter filter)
-        {
-            return RegisterReceiver(receiver, new MessageIdFilter(filter == null ? null : filter.MessageId));
-        }
-
         public void UnRegisterReceiver(object handle)
         {
             lock (receivers)

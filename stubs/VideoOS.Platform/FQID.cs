@@ -47,19 +47,8 @@ namespace VideoOS.Platform
     public class ServerId
     {
         public Guid Id { get; set; }
-        public string ServerType { get; set; }
         public Uri Uri { get; set; }
         public object UserContext { get; set; }
-
-        public string ServerHostname
-        {
-            get { return Uri == null ? null : Uri.Host; }
-        }
-
-        public int Serverport
-        {
-            get { return Uri == null ? 0 : Uri.Port; }
-        }
 
         public override string ToString()
         {
@@ -73,11 +62,8 @@ namespace VideoOS.Platform
         public static readonly Guid Server = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1001");
         public static readonly Guid Camera = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1002");
         public static readonly Guid Microphone = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1003");
-        public static readonly Guid Speaker = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1004");
-        public static readonly Guid Folder = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1005");
         public static readonly Guid Screen = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1006");
         public static readonly Guid Window = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1007");
         public static readonly Guid View = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1008");
-        public static readonly Guid TriggerEvent = new Guid("2e1f3b61-4c1a-4a83-9d1c-0f4b9e7a1009");
     }
 }

@@ -6,18 +6,11 @@ namespace VideoOS.Platform
     public enum HasRelated
     {
         Unknown,
-        Yes,
         No
     }
 
     public class Item
     {
-        public Item()
-        {
-            FQID = new FQID();
-            Properties = new Dictionary<string, string>();
-        }
-
         public Item(FQID fqid, string name)
         {
             FQID = fqid;

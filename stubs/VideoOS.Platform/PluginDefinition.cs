@@ -14,8 +14,6 @@ namespace VideoOS.Platform
     public enum EnvironmentType
     {
         Standalone,
-        SmartClient,
-        Administration,
         Service,
         Recorder
     }
@@ -88,17 +86,12 @@ namespace VideoOS.Platform
     /// <summary>Where the host places a plug-in's item node in its administration tree.</summary>
     public enum Category
     {
-        Text,
-        Properties,
-        Server,
-        Camera
+        Properties
     }
 
     public enum ItemsAllowed
     {
-        None,
-        One,
-        Many
+        One
     }
 
     /// <summary>A kind of item a plug-in adds to the host's tree, with the manager that creates and lists them.</summary>
@@ -108,26 +101,10 @@ namespace VideoOS.Platform
             Category category, bool placeInSystemTree, ItemsAllowed itemsAllowed, ItemManager itemManager)
         {
             Kind = kind;
-            ParentKind = parentKind;
-            Name = name;
-            Image = image;
-            NamePlural = namePlural;
-            ImagePlural = imagePlural;
-            Category = category;
-            PlaceInSystemTree = placeInSystemTree;
-            ItemsAllowed = itemsAllowed;
             ItemManager = itemManager;
         }
 
         public Guid Kind { get; private set; }
-        public Guid ParentKind { get; private set; }
-        public string Name { get; private set; }
-        public Image Image { get; private set; }
-        public string NamePlural { get; private set; }
-        public Image ImagePlural { get; private set; }
-        public Category Category { get; private set; }
-        public bool PlaceInSystemTree { get; private set; }
-        public ItemsAllowed ItemsAllowed { get; private set; }
         public ItemManager ItemManager { get; private set; }
     }
 }

@@ -202,7 +202,7 @@ namespace VideoOS.Platform
     {
         internal static ServerId ServerIdOf(SiteDefinition site)
         {
-            return new ServerId { Id = site.Id, Uri = site.ServerUri, ServerType = "ManagementServer" };
+            return new ServerId { Id = site.Id, Uri = site.ServerUri };
         }
 
         internal static Item ServerItem(SiteDefinition site)

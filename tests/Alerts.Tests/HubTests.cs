@@ -5,7 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using SolvaVex.Core.Constructs;
 using welnoTia.Alerts.ServerHub;
-using welnoTia.Alerts.Shared.Helpers;
+using welnoTia.Milestone.Federated.Shared.Helpers;
 using welnoTia.Alerts.Shared.Managers;
 using welnoTia.Milestone.Federated.Shared.Models;
 using Xunit;

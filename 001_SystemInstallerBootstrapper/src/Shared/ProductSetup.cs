@@ -24,13 +24,8 @@ namespace Shared
             this.quiet = quiet;
             try
             {
-                var props = ReadProperties(packagePath);
-                props.TryGetValue("ProductCode", out string code);
-                props.TryGetValue("ProductName", out string name);
-                props.TryGetValue("ProductVersion", out string version);
+                ReadProperties(packagePath).TryGetValue("ProductCode", out string code);
                 ProductCode = code;
-                ProductName = name;
-                ProductVersion = version;
             }
             catch (Exception ex)
             {
@@ -40,8 +35,6 @@ namespace Shared
 
         public string PackagePath { get; }
         public string ProductCode { get; }
-        public string ProductName { get; }
-        public string ProductVersion { get; }
 
         /// <summary>True when Windows Installer has the package's product registered as installed.</summary>
         public bool IsCurrentlyInstalled

@@ -3,7 +3,6 @@ using SolvaVex.Core.Constructs;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using welnoTia.Milestone.Federated.App.Managers;
@@ -30,15 +29,13 @@ namespace welnoTia.Milestone.Federated.App.Forms
         {
             try
             {
-                List<SettingsDbObject> settings = master.DataManager.GetSettings(out SqliteMessage _msg);
+                MilestoneLoginObject login = master.DataManager.GetMilestoneLoginObject(out SqliteMessage _msg);
                 if (!_msg.Success)
                 {
                     ShowResult(lblSaveResult, false, "Could not read the settings: " + _msg.ExMsg);
                     return;
                 }
-
-                MilestoneLoginObject login = ReadSetting<MilestoneLoginObject>(settings, Defaults.MilestoneLoginSetting_Id) ?? new MilestoneLoginObject();
-                ServiceEndpointObject hub = ReadSetting<ServiceEndpointObject>(settings, Defaults.ServerEndpointSetting_Id) ?? new ServiceEndpointObject();
+                ServiceEndpointObject hub = master.DataManager.GetHubUrl(out _msg);
 
                 txtServerAddress.Text = login.ServerAddress;
                 rbADAuth.Checked = login.ADUserAuth;
@@ -52,16 +49,6 @@ namespace welnoTia.Milestone.Federated.App.Forms
                 master.Logger.LogError(ex, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
                 ShowResult(lblSaveResult, false, ex.Message);
             }
-        }
-
-        private T ReadSetting<T>(List<SettingsDbObject> settings, string settingId) where T : class
-        {
-            SettingsDbObject setting = settings.Where(x => x.SettingId == settingId).FirstOrDefault();
-            if (setting == null || string.IsNullOrEmpty(setting.SettingValue))
-            {
-                return null;
-            }
-            return JsonConvert.DeserializeObject<T>(setting.SettingValue);
         }
 
         private MilestoneLoginObject GetLoginFromForm()

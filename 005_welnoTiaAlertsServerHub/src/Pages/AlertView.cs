@@ -9,7 +9,7 @@ using welnoTia.Milestone.Federated.Shared.Models;
 using welnoTia.AlertApi.Models;
 using System.Reflection;
 using System.Text;
-using welnoTia.Alerts.Shared.Helpers;
+using welnoTia.Milestone.Federated.Shared.Helpers;
 
 
 

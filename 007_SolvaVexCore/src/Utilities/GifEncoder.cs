@@ -13,17 +13,14 @@ namespace SolvaVex.Core.Utilities
     public class GifEncoder : IDisposable
     {
         private readonly Stream OutStream;
-        private readonly int RepeatCount;
         private bool HeaderWritten = false;
 
-        /// <param name="RepeatCount">0 repeats for ever.</param>
-        public GifEncoder(Stream Stream, int RepeatCount = 0)
+        public GifEncoder(Stream Stream)
         {
             OutStream = Stream;
-            this.RepeatCount = RepeatCount;
         }
 
-        public void AddFrame(Image Img, int X = 0, int Y = 0, TimeSpan? FrameDelay = null)
+        public void AddFrame(Image Img, int X, int Y, TimeSpan FrameDelay)
         {
             byte[] gif;
             using (MemoryStream frameStream = new MemoryStream())
@@ -48,7 +45,7 @@ namespace SolvaVex.Core.Utilities
                 throw new InvalidDataException("No image block in the encoded frame");
             }
 
-            int delay = (int)Math.Round((FrameDelay ?? TimeSpan.FromMilliseconds(500)).TotalMilliseconds / 10);
+            int delay = (int)Math.Round(FrameDelay.TotalMilliseconds / 10);
             OutStream.Write(new byte[] { 0x21, 0xF9, 0x04, 0x08, (byte)(delay & 0xFF), (byte)(delay >> 8), 0x00, 0x00 }, 0, 8);
 
             byte flags = gif[position + 9];
@@ -84,11 +81,11 @@ namespace SolvaVex.Core.Utilities
             OutStream.Write(signature, 0, signature.Length);
             WriteShort(-1, Width, Height);
             OutStream.Write(new byte[] { 0x00, 0x00, 0x00 }, 0, 3);
-            // Application extension that makes viewers loop the animation.
+            // Application extension that makes viewers loop the animation for ever.
             OutStream.Write(new byte[] { 0x21, 0xFF, 0x0B }, 0, 3);
             byte[] application = Encoding.ASCII.GetBytes("NETSCAPE2.0");
             OutStream.Write(application, 0, application.Length);
-            OutStream.Write(new byte[] { 0x03, 0x01, (byte)(RepeatCount & 0xFF), (byte)(RepeatCount >> 8), 0x00 }, 0, 5);
+            OutStream.Write(new byte[] { 0x03, 0x01, 0x00, 0x00, 0x00 }, 0, 5);
         }
 
         private void WriteShort(int Lead, params int[] Values)

@@ -119,34 +119,18 @@ namespace VideoOS.Platform.Admin
 
     public enum OperationalState
     {
-        Ok,
-        Warning,
-        Error,
-        Disabled
+        Ok
     }
 
     public class EventGroup
     {
-        public Guid ID { get; set; }
-        public string Name { get; set; }
     }
 
     public class EventType
     {
-        public Guid ID { get; set; }
-        public string Message { get; set; }
-        public Guid GroupID { get; set; }
     }
 
     public class SecurityAction
     {
-        public SecurityAction(string id, string name)
-        {
-            Id = id;
-            Name = name;
-        }
-
-        public string Id { get; private set; }
-        public string Name { get; private set; }
     }
 }

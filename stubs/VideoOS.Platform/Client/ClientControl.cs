@@ -7,16 +7,13 @@ namespace VideoOS.Platform.Client
 {
     public enum Mode
     {
-        Live,
-        Playback,
-        Setup
+        Playback
     }
 
     /// <summary>A plug-in's view item, which the client places in a view.</summary>
     public abstract class ViewItemPlugin
     {
         public abstract Guid Id { get; }
-        public abstract string Name { get; }
     }
 
     /// <summary>An item of the client's own configuration (view groups and views), with its children.</summary>
@@ -27,8 +24,6 @@ namespace VideoOS.Platform.Client
         public ConfigItem(FQID fqid, string name) : base(fqid, name)
         {
         }
-
-        public int ModifiedCount { get; private set; }
 
         public override List<Item> GetChildren()
         {
@@ -53,7 +48,6 @@ namespace VideoOS.Platform.Client
 
         public void PropertiesModified()
         {
-            ModifiedCount++;
         }
     }
 
@@ -67,7 +61,6 @@ namespace VideoOS.Platform.Client
 
         public Rectangle[] Layout { get; set; }
         public Dictionary<int, KeyValuePair<string, Dictionary<string, string>>> ViewItems { get; private set; }
-        public bool Saved { get; private set; }
 
         public void InsertViewItemPlugin(int index, ViewItemPlugin viewItemPlugin, Dictionary<string, string> properties)
         {
@@ -83,7 +76,6 @@ namespace VideoOS.Platform.Client
 
         public void Save()
         {
-            Saved = true;
         }
 
         private void CheckIndex(int index)

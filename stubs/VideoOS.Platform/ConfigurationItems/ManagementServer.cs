@@ -43,12 +43,11 @@ namespace VideoOS.Platform.ConfigurationItems
                 throw new NotAuthorizedMIPException("Not logged in to " + (fqid == null || fqid.ServerId == null ? "" : fqid.ServerId.Uri.ToString()));
             }
             ServerId = SiteItems.ServerIdOf(site);
-            Id = site.Id.ToString();
             Name = site.Name;
-            Properties["Id"] = Id;
+            Properties["Id"] = site.Id.ToString();
             Properties["Name"] = Name;
             CameraGroupFolder = new CameraGroupFolder();
-            RecordingServer recorder = new RecordingServer { Name = site.Name + " Recording Server", ServerId = ServerId };
+            RecordingServer recorder = new RecordingServer { Name = site.Name + " Recording Server" };
             foreach (SiteGroup siteGroup in site.Groups)
             {
                 CameraGroup group = new CameraGroup { Id = siteGroup.Id.ToString(), Name = siteGroup.Name, ServerId = ServerId };
@@ -71,7 +70,6 @@ namespace VideoOS.Platform.ConfigurationItems
             AnalyticsEventFolder = new AnalyticsEventFolder(site.AnalyticsEvents);
         }
 
-        public string Id { get; private set; }
         public ServerId ServerId { get; private set; }
         public CameraGroupFolder CameraGroupFolder { get; private set; }
         public RecordingServerFolder RecordingServerFolder { get; private set; }
@@ -147,7 +145,6 @@ namespace VideoOS.Platform.ConfigurationItems
 
     public class RecordingServer : ConfigurationItemNode
     {
-        public ServerId ServerId { get; set; }
         public HardwareFolder HardwareFolder { get; } = new HardwareFolder();
         public HardwareDriverFolder HardwareDriverFolder { get; } = new HardwareDriverFolder();
     }

@@ -10,9 +10,6 @@ namespace VideoOS.Platform.Data
     public class JPEGData
     {
         public byte[] Bytes { get; set; }
-        public DateTime DateTime { get; set; }
-        public int Width { get; set; }
-        public int Height { get; set; }
     }
 
     public class JPEGVideoSource
@@ -87,7 +84,7 @@ namespace VideoOS.Platform.Data
                 graphics.Clear(Color.DimGray);
                 graphics.DrawString(_camera.Name + " " + time.ToString("u"), font, Brushes.White, 4, 4);
                 bitmap.Save(stream, ImageFormat.Jpeg);
-                return new JPEGData { Bytes = stream.ToArray(), DateTime = time, Width = size.Width, Height = size.Height };
+                return new JPEGData { Bytes = stream.ToArray() };
             }
         }
     }

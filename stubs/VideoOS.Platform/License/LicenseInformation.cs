@@ -9,8 +9,6 @@ namespace VideoOS.Platform.License
     {
         public enum CounterMethodEnum
         {
-            NoCounter,
-            Counter,
             NumberOfCameras
         }
 

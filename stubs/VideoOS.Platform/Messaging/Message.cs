@@ -18,7 +18,6 @@ namespace VideoOS.Platform.Messaging
 
         public string MessageId { get; set; }
         public object Data { get; set; }
-        public FQID RelatedFQID { get; set; }
     }
 
     /// <summary>Handles a message; the answer (or null) goes back to the sender.</summary>

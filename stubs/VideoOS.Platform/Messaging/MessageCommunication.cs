@@ -31,9 +31,9 @@ namespace VideoOS.Platform.Messaging
                 {
                     return;
                 }
-                _started[serverId.Id] = new MessageCommunication(serverId);
+                _started[serverId.Id] = new MessageCommunication();
             }
-            Raise(serverId, true);
+            Raise();
         }
 
         public static void Stop(ServerId serverId)
@@ -48,7 +48,7 @@ namespace VideoOS.Platform.Messaging
                 _started.Remove(serverId.Id);
             }
             communication.Close();
-            Raise(serverId, false);
+            Raise();
         }
 
         /// <summary>The started communication of the server, or null.</summary>
@@ -61,12 +61,12 @@ namespace VideoOS.Platform.Messaging
             }
         }
 
-        private static void Raise(ServerId serverId, bool connected)
+        private static void Raise()
         {
             EventHandler<ConnectionStateChangedEventArgs> handler = ConnectionStateChangedEvent;
             if (handler != null)
             {
-                handler(null, new ConnectionStateChangedEventArgs(serverId, connected));
+                handler(null, new ConnectionStateChangedEventArgs());
             }
         }
     }
@@ -75,18 +75,16 @@ namespace VideoOS.Platform.Messaging
     {
         private readonly List<object> _filters = new List<object>();
 
-        internal MessageCommunication(ServerId serverId)
+        internal MessageCommunication()
         {
-            ServerId = serverId;
             IsConnected = true;
         }
 
-        public ServerId ServerId { get; private set; }
         public bool IsConnected { get; private set; }
 
         public object RegisterCommunicationFilter(MessageReceiver receiver, CommunicationIdFilter filter)
         {
-            object handle = EnvironmentManager.Instance.RegisterReceiver(receiver, filter);
+            object handle = EnvironmentManager.Instance.RegisterReceiver(receiver, new MessageIdFilter(filter == null ? null : filter.MessageId));
             lock (_filters)
             {
                 _filters.Add(handle);
@@ -110,7 +108,6 @@ namespace VideoOS.Platform.Messaging
             {
                 throw new InvalidOperationException("Message communication is stopped");
             }
-            message.RelatedFQID = message.RelatedFQID ?? relatedFQID;
             EnvironmentManager.Instance.SendMessage(message, destination, sender);
         }
 
@@ -130,13 +127,5 @@ namespace VideoOS.Platform.Messaging
 
     public class ConnectionStateChangedEventArgs : EventArgs
     {
-        public ConnectionStateChangedEventArgs(ServerId serverId, bool connected)
-        {
-            ServerId = serverId;
-            Connected = connected;
-        }
-
-        public ServerId ServerId { get; private set; }
-        public bool Connected { get; private set; }
     }
 }

@@ -21,23 +21,15 @@ namespace VideoOS.Platform.SDK
         }
 
         private static readonly List<ServerEntry> servers = new List<ServerEntry>();
-        private static bool initialized;
-
-        internal static bool IsInitialized
-        {
-            get { return initialized; }
-        }
 
         public static void Initialize()
         {
             SiteHost.Load();
-            initialized = true;
         }
 
         public static void UnInitialize()
         {
             RemoveAllServers();
-            initialized = false;
         }
 
         /// <summary>Returns the site item of the server at this address, or null when no server answers there.</summary>
@@ -72,7 +64,7 @@ namespace VideoOS.Platform.SDK
 
         public static void AddServer(Uri uri, CredentialCache credentialCache)
         {
-            Item item = new Item(new FQID(new ServerId { Id = Guid.NewGuid(), Uri = uri, ServerType = "ManagementServer" }, Guid.Empty, Guid.Empty, FolderType.No, Kind.Server), uri.Host);
+            Item item = new Item(new FQID(new ServerId { Id = Guid.NewGuid(), Uri = uri }, Guid.Empty, Guid.Empty, FolderType.No, Kind.Server), uri.Host);
             item.FQID.ObjectId = item.FQID.ServerId.Id;
             AddServer(false, item, credentialCache, false);
         }

@@ -3,11 +3,8 @@ namespace VideoOS.Platform.UI
 {
     public static class Util
     {
-        public static readonly int ServerIconIx = 0;
         public static readonly int FolderIconIx = 1;
         public static readonly int CameraIconIx = 2;
         public static readonly int HardwareIx = 3;
-        public static readonly int MicrophoneIconIx = 4;
-        public static readonly int SpeakerIconIx = 5;
     }
 }

@@ -12,7 +12,6 @@ namespace SolvaVex.Core.ServiceControl
     /// </summary>
     public class ControlService
     {
-        [STAThread]
         public static int Main(string[] args)
         {
             try

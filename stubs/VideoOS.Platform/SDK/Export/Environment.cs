@@ -3,11 +3,8 @@ namespace VideoOS.Platform.SDK.Export
 {
     public static class Environment
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Initialize()
         {
-            IsInitialized = true;
         }
     }
 }

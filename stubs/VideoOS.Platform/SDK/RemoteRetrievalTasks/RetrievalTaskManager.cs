@@ -1,4 +1,4 @@
-// Stand-in for the video-management host's SDK: the tasks that fetch recordings from remote sites. No recorder runs here, so a server has no tasks unless added.
+// Stand-in for the video-management host's SDK: the tasks that fetch recordings from remote sites. No recorder runs here, so a server has no tasks.
 using System;
 using System.Collections.Generic;
 using VideoOS.Platform.SDK.Platform;
@@ -8,7 +8,6 @@ namespace VideoOS.Platform.SDK.RemoteRetrievalTasks
     public class RetrievalTaskManager : IDisposable
     {
         private readonly FQID _server;
-        private readonly List<RetrievalTask> _tasks = new List<RetrievalTask>();
         private bool _connected;
 
         public RetrievalTaskManager(FQID serverFQID)
@@ -37,10 +36,7 @@ namespace VideoOS.Platform.SDK.RemoteRetrievalTasks
             {
                 throw new MIPException("Not connected");
             }
-            lock (_tasks)
-            {
-                return _tasks.FindAll(t => !t.Stopped);
-            }
+            return new List<RetrievalTask>();
         }
 
         public void Dispose()
@@ -55,11 +51,9 @@ namespace VideoOS.Platform.SDK.RemoteRetrievalTasks
         public DateTime StartTime { get; set; }
         public DateTime EndTime { get; set; }
         public DateTime CreationTime { get; set; }
-        public bool Stopped { get; private set; }
 
         public void Stop()
         {
-            Stopped = true;
         }
     }
 }

@@ -12,7 +12,7 @@ namespace welnoTia.Alerts.Shared.Managers
     using System.Diagnostics;
     using System.IO;
     using System.Text;
-    using welnoTia.Alerts.Shared.Helpers;
+    using welnoTia.Milestone.Federated.Shared.Helpers;
     using welnoTia.Alerts.Shared.Properties;
 
     public class ConfigManager

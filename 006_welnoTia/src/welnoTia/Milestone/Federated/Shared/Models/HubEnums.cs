@@ -11,7 +11,6 @@ namespace welnoTia.Milestone.Federated.Shared.Models
         AIClient = 2,
         ProcessingServer = 3,
         WindowsService = 4,
-        MilestoneServer = 5,
         MilestoneClient = 6
     }
 
