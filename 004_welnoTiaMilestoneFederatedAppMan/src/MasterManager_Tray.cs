@@ -295,6 +295,7 @@ namespace welnoTia.Milestone.Federated.App.Managers
       }
       // Hide the icon before exiting so it does not linger in the notification area.
       trayIcon.Visible = false;
+      ExitThread();
       Application.Exit();
     }
 

@@ -153,11 +153,20 @@ namespace FederatedApp.Tests
         }
 
         [Fact]
-        public void Exit_ClosesTheManagersAndHidesTheIcon()
+        public void Exit_ClosesTheManagersHidesTheIconAndEndsTheRun()
         {
             MasterManager_Tray tray = Start();
             NotifyIcon icon = Field<NotifyIcon>(tray, "trayIcon");
-            icon.ContextMenuStrip.Items["Exit"].PerformClick();
+            SynchronizationContext ui = SynchronizationContext.Current;
+            bool forced = false;
+            // Exit is clicked from inside the tray's own Application.Run, as Program.Main runs it; if the run
+            // does not end, the watchdog ends it so that the test fails instead of hanging.
+            ui.Post(_ => icon.ContextMenuStrip.Items["Exit"].PerformClick(), null);
+            using (new System.Threading.Timer(_ => ui.Post(__ => { forced = true; tray.ExitThread(); }, null), null, 20000, Timeout.Infinite))
+            {
+                Application.Run(tray);
+            }
+            Assert.False(forced, "Application.Run did not return after Exit");
             Assert.Null(tray.DataManager);
             Assert.Null(tray.MilestoneManager);
             Assert.Null(tray.ServiceManager);
