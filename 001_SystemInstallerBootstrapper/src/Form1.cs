@@ -25,6 +25,7 @@ namespace System_Installer_Bootstrapper
     {
         JoinableTaskFactory joinableTaskFactory = null;
         BindingList<InstallerObject> InstallerObjects = new BindingList<InstallerObject>();
+        BindingList<InstallerObject> SelectedInstallerObjects = new BindingList<InstallerObject>();
 
         bool IsLoading = false;
         int indx = -1;
@@ -247,26 +248,20 @@ namespace System_Installer_Bootstrapper
         {
             try
             {
+                this.SelectedInstallerObjects = new BindingList<InstallerObject>();
                 foreach(CheckedListBoxItem itm in this.chkitms.Items)
                 {
-                    if(itm.CheckState==CheckState.Unchecked)
+                    if(itm.CheckState==CheckState.Checked)
                     {
                         InstallerObject obj = itm.Tag as InstallerObject;
                         if(obj!=null)
                         {
-                            this.InstallerObjects.Remove(obj);
+                            this.SelectedInstallerObjects.Add(obj);
                         }
                     }
                 }
 
-                for (int i = this.InstallerObjects.Count - 1; i >= 0; --i)
-                {
-                    if (InstallerObjects[i].Hide)
-                        this.InstallerObjects.Remove(InstallerObjects[i]);
-                }
-
-
-                var server = InstallerObjects.Where(x => x.InstallerType == InstallerType.MilestoneHubServer).FirstOrDefault();
+                var server = SelectedInstallerObjects.Where(x => x.InstallerType == InstallerType.MilestoneHubServer).FirstOrDefault();
                 if (server != null)
                 {
                     InstallerObject pre = new InstallerObject();
@@ -275,10 +270,10 @@ namespace System_Installer_Bootstrapper
                     pre.Status = "";
                     pre.Progress = 0;
                     pre.Result = ImageResourceCache.Default.GetImage("images/actions/refresh2_16x16.png");
-                    InstallerObjects.Insert(0, pre);
+                    SelectedInstallerObjects.Insert(0, pre);
                 }
 
-                this.dgInstall.DataSource = this.InstallerObjects;
+                this.dgInstall.DataSource = this.SelectedInstallerObjects;
                 dgInstall.ForceInitialize();
             }
             catch
@@ -290,7 +285,7 @@ namespace System_Installer_Bootstrapper
         async Task<bool> RunInstallers()
         {
             indx = -1;
-            foreach(var obj in InstallerObjects)
+            foreach(var obj in SelectedInstallerObjects)
             {
                 indx++;
                 try
@@ -398,7 +393,7 @@ namespace System_Installer_Bootstrapper
                 }
             }
 
-            foreach (var itmvision in InstallerObjects)
+            foreach (var itmvision in SelectedInstallerObjects)
             {
                 if (itmvision.InstallerType == InstallerType.MIP)
                     if (itmvision.DidInstall)
@@ -418,7 +413,7 @@ namespace System_Installer_Bootstrapper
             {
                 if (sender is InstallerObject obj)
                 {
-                    var indx = this.InstallerObjects.FindIndex(x => x.InstallerType == obj.InstallerType);
+                    var indx = this.SelectedInstallerObjects.FindIndex(x => x.InstallerType == obj.InstallerType);
                     int rinx = this.gvInstall.GetRowHandle(indx);
                     this.gvInstall.SetRowCellValue(rinx, this.colProgress, e);
                 }
@@ -436,7 +431,7 @@ namespace System_Installer_Bootstrapper
             {
                 if (sender is InstallerObject obj)
                 {
-                    var indx = this.InstallerObjects.FindIndex(x => x.InstallerType == obj.InstallerType);
+                    var indx = this.SelectedInstallerObjects.FindIndex(x => x.InstallerType == obj.InstallerType);
                     int rinx = this.gvInstall.GetRowHandle(indx);
                     this.gvInstall.SetRowCellValue(rinx, this.colStatus, e);
                 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using DevExpress.Images;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
@@ -19,6 +20,7 @@ namespace Installer.Tests
     {
         const string UninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
         static readonly string Work = Path.Combine(Path.GetTempPath(), "installer-tests-" + Guid.NewGuid().ToString("N"));
+        static readonly string Repo;
 
         static LauncherTests()
         {
@@ -26,10 +28,10 @@ namespace Installer.Tests
             Directory.CreateDirectory(Work);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Work, "registry"));
             Environment.SetEnvironmentVariable("MSIEXEC_ROOT", Path.Combine(Work, "root"));
-            string dir = Path.GetDirectoryName(typeof(LauncherTests).Assembly.Location);
-            while (!File.Exists(Path.Combine(dir, "welnoTia.slnx")))
-                dir = Path.GetDirectoryName(dir);
-            Environment.SetEnvironmentVariable("PATH", Path.Combine(dir, "stubs", "msiexec") + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Repo = Path.GetDirectoryName(typeof(LauncherTests).Assembly.Location);
+            while (!File.Exists(Path.Combine(Repo, "welnoTia.slnx")))
+                Repo = Path.GetDirectoryName(Repo);
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(Repo, "stubs", "msiexec") + ":" + Environment.GetEnvironmentVariable("PATH"));
             Environment.CurrentDirectory = Work;
         }
 
@@ -157,6 +159,13 @@ namespace Installer.Tests
             using (var form = ShowForm())
             {
                 var chk = OpenComponentsPage(form);
+                var listed = Listed(chk);
+                // Back from the install page lists the same components again.
+                ClickItem(chk, 0);
+                Next(form);
+                ((Button)form.Controls.Find("btnBack", true)[0]).PerformClick();
+                Application.DoEvents();
+                Assert.Equal(listed, Listed(chk));
                 ClickItem(chk, 0);
                 ClickItem(chk, 1);
                 Next(form);
@@ -166,7 +175,7 @@ namespace Installer.Tests
                 while (!installPage.AllowNext && DateTime.Now < deadline)
                     Application.DoEvents();
 
-                var rows = Field<System.ComponentModel.BindingList<InstallerObject>>(form, "InstallerObjects");
+                var rows = Field<System.ComponentModel.BindingList<InstallerObject>>(form, "SelectedInstallerObjects");
                 Assert.Equal(new[] { InstallerType.PreRequisites, InstallerType.MilestoneHubServer, InstallerType.MilestoneHubService }, rows.Select(r => r.InstallerType).ToArray());
                 Assert.StartsWith("IIS failed to install", rows[0].Status);
                 Assert.Same(ImageResourceCache.Default.GetImage("images/actions/cancel_16x16.png"), rows[0].Result);
@@ -177,6 +186,13 @@ namespace Installer.Tests
                     Assert.Same(ImageResourceCache.Default.GetImage("images/actions/apply_16x16.png"), row.Result);
                     Assert.True(row.session.IsCurrentlyInstalled);
                 }
+
+                // The hub row installed the hub's own package: its product code and its file.
+                string resources = Path.Combine(Repo, "001_SystemInstallerBootstrapper", "src", "Resources");
+                var product = XDocument.Load(Path.Combine(resources, "welnoTiaMS_Hub_Server.wxs")).Root.Elements().First(e => e.Name.LocalName == "Product");
+                Assert.NotNull(Registry.LocalMachine.OpenSubKey(UninstallKey + "\\{" + product.Attribute("Id").Value + "}"));
+                Assert.Equal(File.ReadAllText(Path.Combine(resources, "welnoTiaMS_Hub_Server.txt")),
+                    File.ReadAllText(Path.Combine(Work, "root", "Program Files", "SolvaVex", "Milestone Hub Server", "readme.txt")));
 
                 // The Log link of the hub row writes its log.
                 File.Delete(rows[1].LogFilePath);
