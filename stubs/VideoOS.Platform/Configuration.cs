@@ -7,8 +7,8 @@ using System.Xml;
 namespace VideoOS.Platform
 {
     /// <summary>
-    /// Items of the sites logged in through SDK.Environment, plus plug-in item configurations and
-    /// options kept in memory for the life of the process.
+    /// Items of the sites logged in through SDK.Environment (with, in the client program, its screen
+    /// and main window), plus plug-in item configurations and options kept in memory for the life of the process.
     /// </summary>
     public class Configuration
     {
@@ -28,6 +28,13 @@ namespace VideoOS.Platform
             if (SDK.Environment.LoggedInSites().Any(s => site.Serves(s.FQID.ServerId.Uri)))
             {
                 items.AddRange(SiteItems.All(site));
+                if (EnvironmentManager.Instance.EnvironmentType == EnvironmentType.SmartClient)
+                {
+                    // A client program has its screen and, on it, its main window.
+                    Item screen = new Item(new FQID(SiteItems.ServerIdOf(site), Guid.Empty, SiteHost.IdFor("screen"), FolderType.No, Kind.Screen), "Screen");
+                    items.Add(screen);
+                    items.Add(new Item(new FQID(screen.FQID.ServerId, screen.FQID.ObjectId, SiteHost.IdFor("window"), FolderType.No, Kind.Window), "Main window"));
+                }
             }
             lock (pluginItems)
             {

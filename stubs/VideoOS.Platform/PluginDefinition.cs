@@ -15,7 +15,8 @@ namespace VideoOS.Platform
     {
         Standalone,
         Service,
-        Recorder
+        Recorder,
+        SmartClient
     }
 
     /// <summary>The host creates a plug-in's definition, calls Init, reads what it offers and calls Close.</summary>

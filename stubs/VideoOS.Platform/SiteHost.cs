@@ -11,9 +11,10 @@ namespace VideoOS.Platform
     /// <summary>
     /// The site file (path in VIDEOHOST_SITE_FILE, else the appSetting VideoHostSiteFile of the program's
     /// .config, else videohost-site.txt in the working folder) holds lines of key=value:
-    /// server, name, user, password, group (starts a camera group), camera (id;name[;interconnect device id])
-    /// and event (an analytics event definition). Lines starting with # are comments.
-    /// Every message sent is appended to videohost-sent.txt beside the site file.
+    /// server, name, user, password, group (starts a camera group), camera (id;name[;interconnect device id[;x y]],
+    /// x y being the camera's position), event (an analytics event definition), role (name;type, starts a role)
+    /// and member (name;SID, a user of the role above). Lines starting with # are comments.
+    /// Every message sent is appended to videohost-sent.txt beside the site file, one line each.
     /// </summary>
     internal static class SiteHost
     {
@@ -92,6 +93,7 @@ namespace VideoOS.Platform
         {
             lock (Sync)
             {
+                line = line.Replace("\r", "\\r").Replace("\n", "\\n");
                 File.AppendAllText(SentFilePath, DateTime.UtcNow.ToString("o") + "\t" + line + System.Environment.NewLine);
             }
         }
@@ -111,6 +113,15 @@ namespace VideoOS.Platform
         public Guid Id;
         public string Name;
         public string DeviceId;
+        public string Position;
+    }
+
+    internal class SiteRole
+    {
+        public Guid Id;
+        public string Name;
+        public string Type;
+        public List<KeyValuePair<string, string>> Members = new List<KeyValuePair<string, string>>();
     }
 
     internal class SiteGroup
@@ -129,6 +140,7 @@ namespace VideoOS.Platform
         public Guid Id;
         public List<SiteGroup> Groups = new List<SiteGroup>();
         public List<string> AnalyticsEvents = new List<string>();
+        public List<SiteRole> Roles = new List<SiteRole>();
 
         public IEnumerable<SiteCamera> Cameras
         {
@@ -147,6 +159,7 @@ namespace VideoOS.Platform
             if (File.Exists(path))
             {
                 SiteGroup group = null;
+                SiteRole role = null;
                 foreach (string raw in File.ReadAllLines(path))
                 {
                     string line = raw.Trim();
@@ -179,8 +192,21 @@ namespace VideoOS.Platform
                             {
                                 Id = new Guid(parts[0].Trim()),
                                 Name = parts.Length > 1 ? parts[1].Trim() : parts[0].Trim(),
-                                DeviceId = parts.Length > 2 ? parts[2].Trim() : null
+                                DeviceId = parts.Length > 2 ? parts[2].Trim() : null,
+                                Position = parts.Length > 3 && parts[3].Trim().Length > 0 ? parts[3].Trim() : null
                             });
+                            break;
+                        case "role":
+                            string[] roleParts = value.Split(';');
+                            role = new SiteRole { Name = roleParts[0].Trim(), Type = roleParts.Length > 1 ? roleParts[1].Trim() : "", Id = SiteHost.IdFor("role:" + roleParts[0].Trim()) };
+                            site.Roles.Add(role);
+                            break;
+                        case "member":
+                            string[] memberParts = value.Split(';');
+                            if (role != null && memberParts.Length > 1)
+                            {
+                                role.Members.Add(new KeyValuePair<string, string>(memberParts[0].Trim(), memberParts[1].Trim()));
+                            }
                             break;
                     }
                 }
@@ -202,7 +228,8 @@ namespace VideoOS.Platform
     {
         internal static ServerId ServerIdOf(SiteDefinition site)
         {
-            return new ServerId { Id = site.Id, Uri = site.ServerUri };
+            // A logged-in site's items carry the context of the user who logged in.
+            return new ServerId { Id = site.Id, Uri = site.ServerUri, UserContext = SDK.Environment.IsLoggedIn(site.ServerUri) ? site.User : null };
         }
 
         internal static Item ServerItem(SiteDefinition site)

@@ -68,8 +68,17 @@ namespace Milestone.Tests
                 Assert.True(Site.WaitFor(() => external.SuccessfullCheck && external.ValidLicense));
                 Assert.Empty(none.GetLicensedItems(devices));
                 Assert.False(none.SuccessfullCheck);
+
+                // A trial reserved for another plug-in that expired yesterday reads invalid.
+                Guid expiredId = Guid.NewGuid();
+                SPLICCustomData old = CustomData(DateTime.UtcNow.AddDays(-1));
+                EnvironmentManager.Instance.LicenseManager.ReservedLicenseManager.SaveLicenseInformation(new LicenseInformation { PluginId = expiredId, LicenseType = "SP_Test", Name = "Test system", Counter = 2, TrialMode = true, Expire = old.Expiry, CustomData = LicenseHelpers.GetStringFromCustomData(old, old.CustInfo) });
+                MilestoneExternalLicenseManager expired = new MilestoneExternalLicenseManager(expiredId, "SP_Test", master);
+                Assert.True(Site.WaitFor(() => expired.SuccessfullCheck));
+                Assert.False(expired.ValidLicense);
                 external.Close();
                 none.Close();
+                expired.Close();
             }
             finally
             {

@@ -39,11 +39,14 @@ namespace Milestone.Tests
         {
             FQID site = Site.Login();
             MessageCommunicationManager.Start(site.ServerId);
-            var plugin = new ExternalMIPMessenger<Reading>(site, "Readings", "2", MIPMessagingDirection.Bi_Directional, true);
-            var server = new ExternalMIPMessenger<Reading>(site, "Readings", "2", MIPMessagingDirection.Bi_Directional, true);
-            AssertOnlyOtherReceives(m => plugin.SendMessage(m), h => plugin.MessageReceived += h, h => server.MessageReceived += h);
-            plugin.Close();
-            server.Close();
+            foreach (bool netSerializer in new[] { true, false })
+            {
+                var plugin = new ExternalMIPMessenger<Reading>(site, "Readings", "2", MIPMessagingDirection.Bi_Directional, netSerializer);
+                var server = new ExternalMIPMessenger<Reading>(site, "Readings", "2", MIPMessagingDirection.Bi_Directional, netSerializer);
+                AssertOnlyOtherReceives(m => plugin.SendMessage(m), h => plugin.MessageReceived += h, h => server.MessageReceived += h);
+                plugin.Close();
+                server.Close();
+            }
         }
 
         [Fact]
@@ -67,9 +70,8 @@ namespace Milestone.Tests
             receiver.MessageReceived += (s, e) => received.Enqueue(e.Milestone_Message.Data);
             sender.SendMessage("ready");
             Assert.True(Site.WaitFor(() => received.Count == 1));
-            MIPMessengerManager.Remove_MIPMessenger(receiver);
             MIPMessengerManager.Close();
-            sender.SendMessage("after close");
+            EnvironmentManager.Instance.SendMessage(new Message("Status", "after close"));
             System.Threading.Thread.Sleep(300);
             Assert.Equal(new object[] { "ready" }, received.ToArray());
         }

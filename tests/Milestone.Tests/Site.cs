@@ -13,13 +13,15 @@ namespace Milestone.Tests
     {
         public const string Uri = "http://localhost:8081/";
         public static readonly Guid CameraId = new Guid("7d2f6a3e-1c44-4b7e-9a50-3c1f2e4d5a61");
+        public static readonly string Folder = Path.Combine(Path.GetTempPath(), "milestone-tests-" + Guid.NewGuid().ToString("N"));
 
         static Site()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "milestone-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string file = Path.Combine(dir, "site.txt");
-            File.WriteAllText(file, "server=" + Uri + "\nname=Test site\nuser=admin\npassword=secret\ngroup=Lobby\ncamera=" + CameraId + ";Entrance\n");
+            Directory.CreateDirectory(Folder);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(Folder, true);
+            string file = Path.Combine(Folder, "site.txt");
+            File.WriteAllText(file, "server=" + Uri + "\nname=Test site\nuser=admin\npassword=secret\ngroup=Lobby\ncamera=" + CameraId + ";Entrance;;12.5 55.7\n"
+                + "role=Operators;UserDefined\nmember=bob;S-1-5-21-1002\nmember=carol;S-1-5-21-1003\nrole=Administrators;Adminstrative\nmember=alice;S-1-5-21-1001\n");
             System.Environment.SetEnvironmentVariable("VIDEOHOST_SITE_FILE", file);
         }
 

@@ -63,6 +63,21 @@ namespace Milestone.Tests
             Assert.Equal(Site.CameraId, camera.FQID.ObjectId);
             Assert.Equal(camera.FQID.ObjectId, MilestoneUtils.FindItemByName("ENTRANCE", server.GetChildren()).FQID.ObjectId);
             Assert.Null(MilestoneUtils.GetFirstOfKind(server.GetChildren(), Kind.Microphone));
+
+            // The site file's camera position, roles with their users, and the client's window for a floating view.
+            Assert.Equal("55.7,12.5", MilestoneUtils.Get_CamGps("/CameraGroupFolder")[Site.CameraId]);
+            Assert.Equal(new[] { "Operators: bob S-1-5-21-1002, carol S-1-5-21-1003", "Administrators: alice S-1-5-21-1001" },
+                MilestoneUtils.GetMilestoneRoleList().Select(r => r.RoleName + ": " + string.Join(", ", r.MilestoneUsers.Select(u => u.UserName + " " + u.UserSID))));
+            EnvironmentManager.Instance.EnvironmentType = EnvironmentType.SmartClient;
+            try
+            {
+                MilestoneUtils.Showpopup(null, "Lobby", "Entrance", null, Guid.NewGuid());
+            }
+            finally
+            {
+                EnvironmentManager.Instance.EnvironmentType = EnvironmentType.Standalone;
+            }
+            Assert.Contains(System.IO.File.ReadAllLines(System.IO.Path.Combine(Site.Folder, "videohost-sent.txt")), l => l.Contains("\tSmartClient.MultiWindowCommand\t"));
         }
 
         [Fact]

@@ -35,7 +35,9 @@ namespace VideoOS.ConfigurationAPI
 
         /// <summary>
         /// Paths: /CameraGroupFolder holds CameraGroup[id] items, each holding Camera[id] items
-        /// (properties Id, Name, GisPoint); /RoleFolder holds no roles (the site file names none).
+        /// (properties Id, Name, GisPoint: POINT (x y), or POINT EMPTY for a camera with no position);
+        /// /RoleFolder holds Role[id] items (property RoleType), each holding a folder of its users
+        /// (property Sid).
         /// </summary>
         private class SiteConfigurationService : IConfigurationService
         {
@@ -54,7 +56,17 @@ namespace VideoOS.ConfigurationAPI
                     foreach (SiteCamera camera in group.Cameras)
                     {
                         Add(groupPath, "Camera[" + camera.Id + "]", camera.Name, "Camera",
-                            Prop("Id", camera.Id.ToString()), Prop("Name", camera.Name), Prop("GisPoint", "POINT EMPTY"));
+                            Prop("Id", camera.Id.ToString()), Prop("Name", camera.Name), Prop("GisPoint", camera.Position == null ? "POINT EMPTY" : "POINT (" + camera.Position + ")"));
+                    }
+                }
+                foreach (SiteRole role in site.Roles)
+                {
+                    string rolePath = "Role[" + role.Id + "]";
+                    Add("/RoleFolder", rolePath, role.Name, "Role", Prop("RoleType", role.Type));
+                    Add(rolePath, rolePath + "/UserFolder", "Members", "UserFolder");
+                    foreach (KeyValuePair<string, string> member in role.Members)
+                    {
+                        Add(rolePath + "/UserFolder", "User[" + member.Value + "]", member.Key, "User", Prop("Sid", member.Value));
                     }
                 }
             }

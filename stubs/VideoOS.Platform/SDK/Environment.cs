@@ -86,8 +86,8 @@ namespace VideoOS.Platform.SDK
             {
                 throw new InvalidCredentialsMIPException(uri.ToString());
             }
-            entry.SiteItem = SiteItems.ServerItem(site);
             entry.LoggedIn = true;
+            entry.SiteItem = SiteItems.ServerItem(site);
         }
 
         public static void Login(Uri uri)
