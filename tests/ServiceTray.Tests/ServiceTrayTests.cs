@@ -67,10 +67,37 @@ namespace ServiceTray.Tests
             return "net.tcp://localhost:" + port + "/ServiceTray";
         }
 
+        static T Field<T>(AppContext tray, string name)
+        {
+            return (T)typeof(AppContext).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tray);
+        }
+
+        /// <summary>Runs on the tray's UI thread, as a click on its menu does.</summary>
+        static T OnTrayThread<T>(AppContext tray, Func<T> f)
+        {
+            return (T)Field<ContextMenuStrip>(tray, "MainMenu").Invoke(f);
+        }
+
+        static bool WaitFor(Func<bool> condition)
+        {
+            for (int waited = 0; !condition() && waited < 30000; waited += 100)
+                Thread.Sleep(100);
+            return condition();
+        }
+
+        /// <summary>Errors that SolvaVex.Core.ServiceControl.exe wrote to the logger's default file (beside CommonApplicationData, its
+        /// folder and name joined with '\' on Linux).</summary>
+        static int ControlServiceErrors()
+        {
+            string common = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            return Directory.GetFiles(Path.GetDirectoryName(common), Path.GetFileName(common) + "\\SolvaVex\\SolvaVexLog_*.log")
+                .Sum(f => File.ReadAllLines(f).Count(l => l.Contains("Error: ControlService (Main)")));
+        }
+
         /// <summary>Collects every tooltip text the tray shows until the returned function is called.</summary>
         static Func<HashSet<string>> WatchTooltip(AppContext tray)
         {
-            NotifyIcon icon = (NotifyIcon)typeof(AppContext).GetField("Tray", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tray);
+            NotifyIcon icon = Field<NotifyIcon>(tray, "Tray");
             HashSet<string> seen = new HashSet<string>();
             bool stop = false;
             Thread t = new Thread(() => { while (!stop) { lock (seen) seen.Add(icon.Text); Thread.Sleep(2); } }) { IsBackground = true };
@@ -99,24 +126,41 @@ namespace ServiceTray.Tests
             Assert.Equal("Status 3", list[0].Status);
             Assert.Equal(20, list.Select(m => m.Status).Distinct().Count());
             Assert.DoesNotContain(list, m => m.Status == "Status 1" || m.Status == "Status 2");
+
+            // The Status Messages window lists the same, newest first.
+            OnTrayThread(Fixture.Tray, () => { Fixture.Tray.mnuDisplayStatus.PerformClick(); return 0; });
+            Form window = null;
+            string[] lines = null;
+            Assert.True(WaitFor(() =>
+            {
+                window = OnTrayThread(Fixture.Tray, () => Application.OpenForms.OfType<FStatus>().FirstOrDefault());
+                lines = window == null ? null : OnTrayThread(Fixture.Tray, () => window.Controls.Find("txtstatus", true)[0].Text).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                return lines?.Length == 20;
+            }));
+            OnTrayThread(Fixture.Tray, () => { window.Close(); return 0; });
+            Assert.EndsWith(" - srv - Status 3", lines[0]);
+            Assert.EndsWith(" - srv - Status 22", lines[1]);
+            Assert.Equal(20, lines.Distinct().Count());
+            Assert.DoesNotContain(lines, l => l.EndsWith(" - Status 1") || l.EndsWith(" - Status 2"));
         }
 
         [Fact]
-        public void RestartRunsControlServiceAndShowsItsFailure()
+        public void StoppedServiceShowsStoppedIcon_AndStartFromTheMenuRunsControlService()
         {
-            Func<HashSet<string>> seen = WatchTooltip(Fixture.Tray);
-            Fixture.Tray.RestartService(null);
-            Thread.Sleep(200);
-            Assert.Contains("Error: Could not Start  Demo", seen());
-        }
+            // Without a service manager the service reads as stopped: stopped icon, only Start enabled.
+            AppContext tray = Fixture.Tray;
+            ContextMenuStrip menu = Field<ContextMenuStrip>(tray, "MainMenu");
+            Assert.True(WaitFor(() => OnTrayThread(tray, () => Field<NotifyIcon>(tray, "Tray").Icon) == tray.StoppedIcon));
+            Assert.Equal(new[] { true, false, false }, OnTrayThread(tray, () => menu.Items.Cast<ToolStripItem>().Take(3).Select(i => i.Enabled).ToArray()));
 
-        [Fact]
-        public void ControlServiceExitsZeroWithoutServiceManager()
-        {
-            string exe = typeof(SolvaVex.Core.ServiceControl.ControlService).Assembly.Location;
-            Process p = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" svc 1000 False") { UseShellExecute = false });
-            Assert.True(p.WaitForExit(30000));
-            Assert.Equal(0, p.ExitCode);
+            int errors = ControlServiceErrors();
+            Func<HashSet<string>> seen = WatchTooltip(tray);
+            OnTrayThread(tray, () => { menu.Items[0].PerformClick(); return 0; });
+            // ControlService fails and writes its error to the log; the wait loop's status read shows "Not Found".
+            Assert.True(WaitFor(() => ControlServiceErrors() > errors));
+            Thread.Sleep(1500);
+            Assert.Contains("Demo: Starting . . .", seen());
+            Assert.Equal("Demo: Not Found", OnTrayThread(tray, () => Field<NotifyIcon>(tray, "Tray").Text));
         }
 
         [Fact]
@@ -130,23 +174,23 @@ namespace ServiceTray.Tests
                   AppContext c = new AppContext(""svc"", ""Demo"", a[0], false, SystemIcons.Warning, SystemIcons.Information, SystemIcons.Error);
                   Timer t = new Timer { Interval = 2000 };
                   t.Tick += (s, e) => { t.Stop(); ((ToolStripMenuItem)typeof(AppContext).GetField(""mnuExit"", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c)).PerformClick(); };
-                  t.Start(); Application.Run(c); } }";
+                  t.Start(); Application.Run(c);
+                  // Run has returned: the tray's context ended and closed its status channel, so its port is free.
+                  System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, new System.Uri(a[0]).Port);
+                  l.Start(); l.Stop(); System.Console.WriteLine(""Run returned""); } }";
             CompilerParameters options = new CompilerParameters(new[] { "System.dll", "System.Drawing.dll", "System.Windows.Forms.dll", typeof(AppContext).Assembly.Location }, exe) { GenerateExecutable = true };
             CompilerResults built = CodeDomProvider.CreateProvider("CSharp").CompileAssemblyFromSource(options, source);
             Assert.Empty(built.Errors);
 
             string address = FreeAddress();
-            Process p = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + address) { UseShellExecute = false, WorkingDirectory = dir });
+            Process p = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + address) { UseShellExecute = false, WorkingDirectory = dir, RedirectStandardOutput = true });
             bool exited = p.WaitForExit(30000);
             if (!exited)
             {
                 p.Kill();
             }
             Assert.True(exited, "tray still running after Exit");
-            // The status channel is closed too: its port is free again.
-            TcpListener l = new TcpListener(IPAddress.Any, new Uri(address).Port);
-            l.Start();
-            l.Stop();
+            Assert.Equal("Run returned", p.StandardOutput.ReadToEnd().Trim());
         }
     }
 }
