@@ -270,6 +270,11 @@ namespace welnoTia.Milestone.Federated.App.Managers
       f.Shown += F_settings_Shown;
       // Modal, so the tray menu cannot open another settings window until this one closes.
       f.ShowDialog();
+      // Under Mono, Exit clicked while this window is open ends only the window's own loop: end the tray's loop too.
+      if (!trayIcon.Visible)
+      {
+        ExitThread();
+      }
     }
 
     private void F_settings_Shown(object sender, EventArgs e)

@@ -153,15 +153,18 @@ namespace FederatedApp.Tests
         }
 
         [Fact]
-        public void Exit_ClosesTheManagersHidesTheIconAndEndsTheRun()
+        public void ExitWhileSettingsAreOpen_ClosesTheManagersHidesTheIconAndEndsTheRun()
         {
             MasterManager_Tray tray = Start();
             NotifyIcon icon = Field<NotifyIcon>(tray, "trayIcon");
             SynchronizationContext ui = SynchronizationContext.Current;
             bool forced = false;
-            // Exit is clicked from inside the tray's own Application.Run, as Program.Main runs it; if the run
-            // does not end, the watchdog ends it so that the test fails instead of hanging.
-            ui.Post(_ => icon.ContextMenuStrip.Items["Exit"].PerformClick(), null);
+            // Exit is clicked from the icon's menu while the modal Settings window is open, inside the tray's own
+            // Application.Run as Program.Main runs it; if the run does not end, the watchdog ends it so that the
+            // test fails instead of hanging.
+            System.Windows.Forms.Timer exit = new System.Windows.Forms.Timer { Interval = 1000 };
+            exit.Tick += (s, e) => { exit.Stop(); icon.ContextMenuStrip.Items["Exit"].PerformClick(); };
+            ui.Post(_ => { exit.Start(); icon.ContextMenuStrip.Items["Settings"].PerformClick(); }, null);
             using (new System.Threading.Timer(_ => ui.Post(__ => { forced = true; tray.ExitThread(); }, null), null, 20000, Timeout.Infinite))
             {
                 Application.Run(tray);
