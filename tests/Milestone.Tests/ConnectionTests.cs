@@ -28,6 +28,10 @@ namespace Milestone.Tests
                 server.LogoutServer();
                 Assert.True(server.LoginServer());
                 Assert.True(server.CheckLoggedInStatus);
+
+                // Logged in by the SDK but without the server's message communication counts as logged out.
+                VideoOS.Platform.Messaging.MessageCommunicationManager.Stop(server.ServerItem.FQID.ServerId);
+                Assert.False(server.CheckLoggedInStatus);
             }
             finally
             {

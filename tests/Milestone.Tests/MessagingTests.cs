@@ -47,6 +47,13 @@ namespace Milestone.Tests
                 plugin.Close();
                 server.Close();
             }
+
+            // A messenger left without its endpoint (the lookup throws while the SDK is not ready) still receives.
+            var sender = new ExternalMIPMessenger<Reading>(site, "Readings", "3", MIPMessagingDirection.Bi_Directional);
+            var late = new ExternalMIPMessenger<Reading>(site, "Readings", "3", MIPMessagingDirection.Bi_Directional) { SourceID = null };
+            AssertOnlyOtherReceives(m => sender.SendMessage(m), h => sender.MessageReceived += h, h => late.MessageReceived += h);
+            sender.Close();
+            late.Close();
         }
 
         [Fact]
@@ -58,6 +65,12 @@ namespace Milestone.Tests
             AssertOnlyOtherReceives(m => plugin.SendMessage(m), h => plugin.MessageReceived += h, h => server.MessageReceived += h);
             plugin.Close();
             server.Close();
+
+            var late = new InternalMIPMessenger<Reading>(site.ServerId, "Readings", "1", MIPMessagingType.MIP_Message_Communication_External, MIPMessagingDirection.Bi_Directional) { SourceID = null };
+            var sender = new InternalMIPMessenger<Reading>(site, "Readings", "1", MIPMessagingType.MIP_Messaging_Internal, MIPMessagingDirection.Bi_Directional);
+            AssertOnlyOtherReceives(m => sender.SendMessage(m), h => sender.MessageReceived += h, h => late.MessageReceived += h);
+            sender.Close();
+            late.Close();
         }
 
         [Fact]
@@ -70,10 +83,14 @@ namespace Milestone.Tests
             receiver.MessageReceived += (s, e) => received.Enqueue(e.Milestone_Message.Data);
             sender.SendMessage("ready");
             Assert.True(Site.WaitFor(() => received.Count == 1));
+            // Internal messages stay in this process, so they arrive without the server's message communication.
+            MessageCommunicationManager.Stop(site.ServerId);
+            new MIPPluginMessenger("Status", MIPMessagingType.MIP_Messaging_Internal, MIPMessagingDirection.Outgoing).SendMessage("local");
+            Assert.True(Site.WaitFor(() => received.Count == 2));
             MIPMessengerManager.Close();
             EnvironmentManager.Instance.SendMessage(new Message("Status", "after close"));
             System.Threading.Thread.Sleep(300);
-            Assert.Equal(new object[] { "ready" }, received.ToArray());
+            Assert.Equal(new object[] { "ready", "local" }, received.ToArray());
         }
     }
 }

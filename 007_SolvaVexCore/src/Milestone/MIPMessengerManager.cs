@@ -21,7 +21,7 @@ namespace SolvaVex.Core.Milestone
 
         static MIPMessengerManager()
         {
-            // Hooked once per AppDomain by the static constructor; after Close unhooks it, nothing
+            // Hooked by the static constructor; after Close unhooks it, the next registration
             // hooks it again.
             MessageCommunicationManager.ConnectionStateChangedEvent += MessageCommunicationManager_ConnectionStateChangedEvent;
         }
@@ -40,6 +40,9 @@ namespace SolvaVex.Core.Milestone
         {
             try
             {
+                // Removed first so that the handler is hooked once, also after Close unhooked it.
+                MessageCommunicationManager.ConnectionStateChangedEvent -= MessageCommunicationManager_ConnectionStateChangedEvent;
+                MessageCommunicationManager.ConnectionStateChangedEvent += MessageCommunicationManager_ConnectionStateChangedEvent;
                 MIPMessengerList.Add(_ThisMessenger);
                 // The messenger stays in the list even when starting communication for its server
                 // fails, because that failure is logged inside and not rethrown.
@@ -156,10 +159,10 @@ namespace SolvaVex.Core.Milestone
                 // restart removes the ID.
                 if (!ServerIdList.Contains(ServerID))
                 {
-                    // The ID is added before Start, so a Start that throws still leaves it listed
-                    // and later registrations skip it.
-                    ServerIdList.Add(ServerID);
+                    // The ID is added after Start, so a Start that throws leaves it unlisted and
+                    // the next registration tries again.
                     MessageCommunicationManager.Start(ServerID);
+                    ServerIdList.Add(ServerID);
                 }
             }
             catch (Exception exp)

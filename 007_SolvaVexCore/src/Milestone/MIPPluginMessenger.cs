@@ -142,9 +142,9 @@ namespace SolvaVex.Core.Milestone
             try
             {
                 Message _message = message as Message;
-                // With no subscriber this throws, and the message is dropped after the error is
-                // logged.
-                MessageReceived.Invoke(this, new MessageEventArgs(_message));
+                // With no subscriber the message is dropped.
+                if (MessageReceived != null)
+                    MessageReceived.Invoke(this, new MessageEventArgs(_message));
             }
             catch (Exception exp)
             {
@@ -152,8 +152,8 @@ namespace SolvaVex.Core.Milestone
             }
         }
         /// <summary>
-        /// A null destination is passed straight to TransmitMessage, which leaves the routing
-        /// choice to the SDK.
+        /// A null destination is passed straight to the SDK, which leaves the routing choice to
+        /// it.
         /// </summary>
         public void SendMessage(string message, FQID Destination_Endpoint = null)
         {
@@ -185,9 +185,12 @@ namespace SolvaVex.Core.Milestone
         {
             try
             {
-                // Sending always uses the server's communication manager, even for an instance
-                // created as internal.
-                MessageCommunicationManager.Get(ThisServerID).TransmitMessage(messageRequest, Destination_Endpoint, null, null);
+                // External messages go through the server's communication manager, internal ones
+                // through the local environment, as the receivers register.
+                if (MessageType == MIPMessagingType.MIP_Message_Communication_External)
+                    MessageCommunicationManager.Get(ThisServerID).TransmitMessage(messageRequest, Destination_Endpoint, null, null);
+                else
+                    EnvironmentManager.Instance.SendMessage(messageRequest, Destination_Endpoint);
             }
             catch (Exception exp)
             {

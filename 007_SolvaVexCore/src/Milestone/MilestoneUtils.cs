@@ -608,8 +608,7 @@ namespace SolvaVex.Core.Milestone
             ShowCamerasInFloatingWindowData data = new ShowCamerasInFloatingWindowData();
             data.BrowseTime = CameraPlaybackTime;
             data.Cameras = Cameras;
-            // The view always opens in playback mode, whatever WindowMode holds.
-            data.Mode = Mode.Playback;
+            data.Mode = WindowMode;
             VideoOS.Platform.EnvironmentManager.Instance.SendMessage(new Message("SmartClient.ShowCamerasInFloatingWindowCommand", data), null, null);
         }
 
@@ -809,10 +808,9 @@ namespace SolvaVex.Core.Milestone
                         ExportStatusEvent?.Invoke(null, "Export is running . . .");
                     }
                     catch { };
-                    // Waits until progress becomes non-zero. If the exporter never moves past 0,
-                    // for example because it fails at once, this loop never ends, and cancellation
-                    // is not checked here.
-                    while (exporter.Progress == 0)
+                    // Waits until progress becomes non-zero or the exporter reports an error, for
+                    // example because it fails at once. Cancellation is not checked here.
+                    while (exporter.Progress == 0 && exporter.LastError == VideoOS.Platform.Error.NoError)
                     {
                         var mres1 = new ManualResetEvent(false);
 

@@ -69,8 +69,9 @@ namespace SolvaVex.Core.Milestone.ExternalComponents
                 {
                     RegisterEventHandlers();
                 }
-                // EndPointFQID may throw before the SDK is ready; SourceID then stays null and the
-                // log line below throws on SourceID.ToString(), which the outer catch logs.
+                // EndPointFQID may throw before the SDK is ready; SourceID then stays null until the
+                // first message arrives, and the log line below throws on SourceID.ToString(), which
+                // the outer catch logs.
                 try
                 {
                     SourceID = MessageCommunicationManager.EndPointFQID;
@@ -203,8 +204,12 @@ namespace SolvaVex.Core.Milestone.ExternalComponents
                     }
                 // A message is dropped when it came from this endpoint and is not addressed to it,
                 // which stops an instance hearing its own broadcasts; a MessageId containing
-                // "LOOPBACK" is delivered anyway. SourceID must be non-null here or this throws
-                // into the catch.
+                // "LOOPBACK" is delivered anyway. SourceID is read here if the constructor could
+                // not read it.
+                if (SourceID == null)
+                {
+                    SourceID = MessageCommunicationManager.EndPointFQID;
+                }
                 if ((message != null) && ((Source_FQID.ObjectId != SourceID.ObjectId) || (Destination_FQID.ObjectId == SourceID.ObjectId) || message.MessageId.ToString().Contains("LOOPBACK")))
                 {
                     object[] _Parammeters = new object[] { message, Source_FQID };

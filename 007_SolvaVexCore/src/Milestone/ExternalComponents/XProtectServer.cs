@@ -148,11 +148,12 @@ namespace SolvaVex.Core.Milestone.ExternalComponents
                         // catch swallows it, and the result is "not logged in".
                         MessageCommunication loopBackMessageCommunication = MessageCommunicationManager.Get(ServerItem.FQID.ServerId);
 
-                        // A non-null communication object ends the check here as logged in, so the
-                        // loopback round trip further down runs only if this condition changes.
-                        if (loopBackMessageCommunication != null)
+                        // A missing communication object counts as logged out; with one, the loopback
+                        // round trip below decides.
+                        if (loopBackMessageCommunication == null)
                         {
-                            return true;
+                            IsLoggedIn = false;
+                            return false;
                         }
                         else if (loopBackMessageCommunication != null && LoopBackMessenger != null)
                         {
@@ -436,6 +437,9 @@ namespace SolvaVex.Core.Milestone.ExternalComponents
                 }
                 else
                 {
+                    // Undoes the SDK login above, as LogoutServer would, since IsLoggedIn stays false.
+                    VideoOS.Platform.SDK.Environment.Logout(ServerURI);
+                    VideoOS.Platform.SDK.Environment.RemoveServer(_ServerItem.FQID.ServerId.Id);
                     return false;
                 }
             }

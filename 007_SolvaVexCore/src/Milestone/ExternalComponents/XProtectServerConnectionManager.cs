@@ -138,7 +138,7 @@ namespace SolvaVex.Core.Milestone.ExternalComponents
                                 Log.LogEvent(LogPriority.Intermediate, "XProtect Connection", "Login Attempt for " + UsedServers[i].ServerURI.ToString() + " Succeeded", MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
                             }
                         }
-                        else
+                        else if (UsedServers[i] != null)
                         {
                             //  == Still Logged In
                             Log.LogEvent(LogPriority.Full, "XProtect Connection", "Login Checked for " + UsedServers[i].ServerURI.ToString() + " = Still Logged In: Success", MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);

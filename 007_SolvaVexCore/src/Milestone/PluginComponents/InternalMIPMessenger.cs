@@ -267,8 +267,8 @@ namespace SolvaVex.Core.Milestone.PluginComponents
                 {
                     RegisterEventHandlers();
                 }
-                // If EndPointFQID cannot be read, SourceID stays null. The ObjectId comparison on
-                // receive then throws, and that exception is caught and logged there.
+                // If EndPointFQID cannot be read, SourceID stays null until the first message
+                // arrives, which reads it again.
                 try
                 { 
                     SourceID = MessageCommunicationManager.EndPointFQID;
@@ -377,6 +377,7 @@ namespace SolvaVex.Core.Milestone.PluginComponents
                 // be made without null checks.
                 if (Source_FQID == null) Source_FQID = new FQID();        
                 if (Destination_FQID == null) Destination_FQID = new FQID();
+                if (SourceID == null) SourceID = MessageCommunicationManager.EndPointFQID;
                 // A message is passed on when it came from another endpoint, or when it is
                 // addressed to this endpoint. Messages this instance sent to others are dropped,
                 // so a bi-directional messenger does not react to its own broadcasts.

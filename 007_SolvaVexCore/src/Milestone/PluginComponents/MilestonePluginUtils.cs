@@ -53,6 +53,7 @@ namespace SolvaVex.Core.Milestone.PluginComponents
             // frame is found.
             Byte[] ImageBytes = new Byte[0];
             JPEGData VideoJPEG = null;
+            JPEGVideoSource Vid = null;
             int Retried = 0;
 
             // Only one snapshot is taken at a time across the process, so a slow camera holds up
@@ -66,9 +67,9 @@ namespace SolvaVex.Core.Milestone.PluginComponents
                     try
                     {
                         Retried++;
-                        // A new video source is opened on every attempt, so a failed first attempt
-                        // leaves nothing half set up for the retry.
-                        var Vid = new JPEGVideoSource(_SourceCamera);
+                        // A new video source is opened on every attempt; a failed attempt closes its
+                        // own in the catch below, so the retry starts from nothing half set up.
+                        Vid = new JPEGVideoSource(_SourceCamera);
                         // if the dimensions are non-zero then update them and set width/ height
                         if (_Width > 0 && _Height > 0)
                         {
@@ -94,14 +95,18 @@ namespace SolvaVex.Core.Milestone.PluginComponents
                             VideoJPEG = Vid.GetAtOrBefore(_EventTime) as JPEGData;
                         }
 
-                        // Close is reached only on success. If Init or a fetch throws, the source
-                        // is left for the retry or the caller.
+                        // If Init or a fetch throws, the catch below closes the source instead.
                         Vid.Close();
 
                         break;
                     }
                     catch (Exception e1)
                     {
+                        if (Vid != null)
+                        {
+                            Vid.Close();
+                            Vid = null;
+                        }
                         try
                         {
                             // Retried is 1 only on the first pass, so the environment is
