@@ -145,6 +145,26 @@ namespace ServiceTray.Tests
         }
 
         [Fact]
+        public void StatusWindowOpenedOnAnEmptyList_ShowsEveryMessageOfABurst()
+        {
+            AppContext tray = Fixture.Tray;
+            Thread.Sleep(3000); // the tray's host starts on a background thread
+            lock (tray.CommsManager.StatusListLock)
+                tray.CommsManager.StatusMessageList?.Clear();
+            Form window = OnTrayThread(tray, () => { Form f = new FStatus(tray.CommsManager); f.Show(); return f; });
+            string[] lines = null;
+            for (int burst = 1; burst <= 5; burst++)
+            {
+                // 20 distinct messages at once, as the channel delivers them: each is processed on a pool thread of its own.
+                for (int i = 1; i <= 20; i++)
+                    new ServiceTrayIcon().SubmitStatusMessage(new StatusMessage { ServerName = "srv", Status = "Burst " + burst + "." + i, StatusTime = DateTime.Now.AddMilliseconds(i), StatusIcon = new byte[0] });
+                bool all = WaitFor(() => (lines = OnTrayThread(tray, () => window.Controls.Find("txtstatus", true)[0].Text).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)).Count(l => l.Contains(" - srv - Burst " + burst + ".")) == 20);
+                Assert.True(all, "burst " + burst + ": " + string.Join(" | ", lines));
+            }
+            OnTrayThread(tray, () => { window.Close(); return 0; });
+        }
+
+        [Fact]
         public void StoppedServiceShowsStoppedIcon_AndStartFromTheMenuRunsControlService()
         {
             // Without a service manager the service reads as stopped: stopped icon, only Start enabled.

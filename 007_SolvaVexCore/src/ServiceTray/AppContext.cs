@@ -152,6 +152,11 @@ namespace SolvaVex.Core.ServiceTray
 
 				Tray.Visible = true;
 
+                // Screen position of the menu's origin; computed after the menu is built, since
+                // PointToScreen needs a handle. The handle is created here, before the threads
+                // below, so their InvokeRequired calls marshal to this thread.
+                this.Location = MainMenu.PointToScreen(new Point(0, 0));
+
                 // Created after Tray is visible because the first poll immediately writes the tray
                 // icon and text.
                 StatusThread = new Thread(new ParameterizedThreadStart(iconTimer_Elapsed));
@@ -159,10 +164,6 @@ namespace SolvaVex.Core.ServiceTray
                 StatusThread.Start();
 
                 CommsManager = new CommunicationManager(this, WCFServiceURI);
-
-                // Screen position of the menu's origin; computed after the menu is built, since
-                // PointToScreen needs a handle.
-                this.Location = MainMenu.PointToScreen(new Point(0, 0));
                  
                 
             }
@@ -452,8 +453,11 @@ namespace SolvaVex.Core.ServiceTray
             {
                 Stopping = true;
 
-                CommsManager.Close();
-                CommsManager = null;
+                if (CommsManager != null)
+                {
+                    CommsManager.Close();
+                    CommsManager = null;
+                }
 
                 if (StatusThread != null)
                 {

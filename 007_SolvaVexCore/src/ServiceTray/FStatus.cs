@@ -13,8 +13,8 @@ namespace SolvaVex.Core.ServiceTray
         private CommunicationManager Comms;
 
         /// <summary>
-        /// Coalesces bursts of status events into a single pending redraw; cleared only once the
-        /// text box has been rewritten or an error occurs.
+        /// Coalesces bursts of status events into a single pending redraw; cleared when the redraw
+        /// starts reading the list or an error occurs.
         /// </summary>
         private bool Refreshing = false;
 
@@ -70,8 +70,8 @@ namespace SolvaVex.Core.ServiceTray
         }
 
         /// <summary>
-        /// Rebuilds the whole text box from the shared list while holding StatusListLock. With an
-        /// empty or null list Refreshing stays true, so later events trigger no further redraws.
+        /// Rebuilds the whole text box from the shared list while holding StatusListLock; an empty or
+        /// null list leaves the text box as it is.
         /// </summary>
         private void UpdateTextbox()
         {
@@ -83,6 +83,9 @@ namespace SolvaVex.Core.ServiceTray
                 }
                 else
                 {
+                    // Cleared before the list is read, so an event arriving during the redraw
+                    // starts another one.
+                    Refreshing = false;
                     lock(Comms.StatusListLock)
                     {
                         if (Comms.StatusMessageList != null)
@@ -99,7 +102,6 @@ namespace SolvaVex.Core.ServiceTray
                                     txtstatus.Text += OutputMessage + Environment.NewLine;
                                 }
                                 txtstatus.Refresh();
-                                Refreshing = false;
                             }
                         }
                     }        

@@ -70,13 +70,15 @@ namespace SolvaVex.Core.ServiceTray.Communication
         #region Private Implementation
 
         /// <summary>
-        /// Throws and logs if the host was never created, since ThisHost is still null.
+        /// Waits for the background thread to finish creating the host; throws and logs if the
+        /// host could not be created, since ThisHost is still null.
         /// </summary>
         public void Close()
         {
             Closing = true;
             try
             {
+                WCFThread.Join();
                 ThisHost.Close();
                 ThisHost = null;
             }
@@ -114,8 +116,9 @@ namespace SolvaVex.Core.ServiceTray.Communication
         }
 
         /// <summary>
-        /// Runs on a pool thread per message. The list is rebuilt outside the lock and swapped in,
-        /// so readers holding StatusListLock always see a complete list.
+        /// Runs on a pool thread per message. The list is rebuilt and swapped in while holding
+        /// StatusListLock, so messages processed in parallel each see the other's result and
+        /// readers always see a complete list.
         /// </summary>
         private void ProcessStatusMessage(Object Message)
         {
@@ -125,15 +128,14 @@ namespace SolvaVex.Core.ServiceTray.Communication
 
                 List<StatusMessage> newstatuslist = new List<StatusMessage>();
 
-                // Lazy creation outside the lock; two first messages at once may each create a
-                // list.
-                if (StatusMessageList == null)
-                {
-                    StatusMessageList = new List<StatusMessage>();
-                }
-
                 lock (StatusListLock)
                 {
+                    // Lazy creation on the first message.
+                    if (StatusMessageList == null)
+                    {
+                        StatusMessageList = new List<StatusMessage>();
+                    }
+
                     if (StatusMessageList.Count > 0)
                     {
                         // Any entry with the same Status text is removed, so a repeated status
@@ -146,29 +148,25 @@ namespace SolvaVex.Core.ServiceTray.Communication
                     }
 
                     newstatuslist = StatusMessageList.OrderByDescending(o => o.StatusTime).ToList();
-                }
 
-                // Trims the oldest entries until there is room for the new one. Example: with 20
-                // entries and a limit of 20, one is removed, leaving 19, then the new one makes
-                // 20.
-                while (true)
-                {
-                    if (((newstatuslist.Count) + 1) <= StatusListLenght)
+                    // Trims the oldest entries until there is room for the new one. Example: with
+                    // 20 entries and a limit of 20, one is removed, leaving 19, then the new one
+                    // makes 20.
+                    while (true)
                     {
-                        break;
+                        if (((newstatuslist.Count) + 1) <= StatusListLenght)
+                        {
+                            break;
+                        }
+                        else
+                        {
+                            newstatuslist.Remove(newstatuslist[newstatuslist.Count - 1]);
+                        }
                     }
-                    else
-                    {
-                        newstatuslist.Remove(newstatuslist[newstatuslist.Count - 1]);
-                    }
-                }
 
-                newstatuslist.Add(STM);
+                    newstatuslist.Add(STM);
 
-                // The list is replaced wholesale. Messages processed in parallel can overwrite
-                // each other's result, since each worked from its own copy.
-                lock (StatusListLock)
-                {
+                    // The list is replaced wholesale.
                     StatusMessageList.Clear();
 
                     StatusMessageList = newstatuslist.OrderByDescending(o => o.StatusTime).ToList();

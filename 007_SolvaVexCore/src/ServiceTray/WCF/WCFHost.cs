@@ -37,6 +37,7 @@ namespace SolvaVex.Core.ServiceTray.WCF
         public void Close()
         {
             Log.LogEvent(LogPriority.Intermediate, "Service Tray WCF Host", "Disconnecting. Please wait ...", MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
+            ServiceTrayIcon.StatusEvent -= ServiceTrayIcon_StatusEvent;
             try
             {
                 // Close is tried first so calls in progress can finish; Abort then releases
@@ -113,8 +114,7 @@ namespace SolvaVex.Core.ServiceTray.WCF
                 SRVHost.AddServiceEndpoint(typeof(IServiceTrayIcon), BEs, ServiceURI);
 
                 // StatusEvent is static on ServiceTrayIcon, so the handler is attached before Open
-                // to catch the first call. Each new host adds another subscription that is never
-                // removed.
+                // to catch the first call, and removed again when the host closes or fails to open.
                 ServiceTrayIcon.StatusEvent += ServiceTrayIcon_StatusEvent;
 
                 SRVHost.Open();
@@ -123,6 +123,7 @@ namespace SolvaVex.Core.ServiceTray.WCF
             }
             catch (Exception e)
             {
+                ServiceTrayIcon.StatusEvent -= ServiceTrayIcon_StatusEvent;
                 SRVHost = null;
                 Log.LogError("Service can not be started as >> [" + ServiceURI + "] " + Environment.NewLine + "Error Message [" + e.Message + "]", MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
             }
