@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using SolvaVex.Core.Constructs;
 using SolvaVex.Core.Logger;
+using SolvaVex.Core.Settings;
 using SolvaVex.Core.SQL;
 using SolvaVex.Core.UI;
 using SolvaVex.Core.Utilities;
@@ -68,6 +69,8 @@ namespace SolvaVex.Core.Tests
             string recent = folder + "\\Cleaned_1_" + DateTime.Now.AddDays(-3).ToString("yyyyMMdd") + ".log";
             File.WriteAllText(old, "old");
             File.WriteAllText(recent, "recent");
+            string[] oldExceptions = new[] { "Log_Exceptions1", "Log_Exceptions2" }.Select(n => folder + "\\" + n + "_" + DateTime.Now.AddDays(-15).ToString("yyyyMMdd") + ".log").ToArray();
+            Array.ForEach(oldExceptions, f => File.WriteAllText(f, "old"));
 
             Individual_Log_Item item = new Individual_Log_Item(14, "Cleaned", folder);
             typeof(Individual_Log_Item).GetField("LastCleanupTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(item, DateTime.Now.AddHours(-2));
@@ -76,6 +79,46 @@ namespace SolvaVex.Core.Tests
 
             Assert.False(File.Exists(old));
             Assert.True(File.Exists(recent));
+            Assert.DoesNotContain(oldExceptions, File.Exists);
+        }
+
+        [Fact]
+        public void ErrorDialogIsShownAgainAfterTheFirstIsClosed()
+        {
+            int shown = 0;
+            bool done = false;
+            Thread closer = new Thread(() =>
+            {
+                while (!done)
+                {
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Text == "An Error has Occurred" && f.Visible && f.Tag == null).ToArray())
+                    {
+                        dialog.Tag = "closing";
+                        shown++;
+                        dialog.BeginInvoke(new Action(dialog.Close));
+                    }
+                    Thread.Sleep(100);
+                }
+            });
+            closer.IsBackground = true;
+            closer.Start();
+
+            LogInstance logger = new LogInstance(LogPriority.Normal, Path.Combine(Root, "logs"), "DialogLog");
+            logger.LogError("first failure", "CoreTests", "Dialog", true);
+            logger.LogError("second failure", "CoreTests", "Dialog", true);
+            Log.LogError("first failure", "CoreTests", "Dialog", true);
+            Log.LogError("second failure", "CoreTests", "Dialog", true);
+            done = true;
+            Assert.Equal(4, shown);
+        }
+
+        [Fact]
+        public void OldStaticLoggerWritesBeforeAnyInstanceIsMade()
+        {
+            string message = "info-" + Guid.NewGuid().ToString("N");
+            Log_1.LogInfo(LogPriority.Normal, "CoreTests", "Log_1", message);
+            string file = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\SolvaVex.Core\\" + DateTime.Now.ToString("yyyy MM dd") + ".txt";
+            Assert.Contains(message, File.ReadAllText(file));
         }
 
         [Fact]
@@ -220,6 +263,21 @@ namespace SolvaVex.Core.Tests
             string masked = Utils.GetPasswordLessConstring("Data Source=db1;User ID=sa;Password=pw");
             Assert.DoesNotContain("pw", masked);
             Assert.Contains("****", masked);
+        }
+
+        [Fact]
+        public void SettingsKeepTheirValuesWhenAReloadCannotReachTheDatabase()
+        {
+            string constring = "Data Source=localhost,1;Initial Catalog=x;User ID=sa;Password=pw;Connect Timeout=2";
+            DBSimpleSettings.InitialiseSettings(constring, "SVRSettings", "SettingsXML");
+            DBSimpleSettings.MySettings.SettingsList.Add(new InternalNameValuePair("Server", "db1"));
+            DBSimpleSettings.ReloadSettings();
+            Assert.Equal("db1", DBSimpleSettings.GetSettingValue<string>("Server"));
+
+            SettingsObject group = new SettingsObject("Group", constring, "SVRSettings", "SettingsXML");
+            group.ListOfSettings.SettingsList.Add(new InternalNameValuePair("Server", "db1"));
+            group.ReloadSettingsObjectData();
+            Assert.Equal("db1", group.ListOfSettings.SettingsList.Single().Value);
         }
 
         [Fact]

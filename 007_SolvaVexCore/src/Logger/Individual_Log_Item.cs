@@ -332,6 +332,7 @@ namespace SolvaVex.Core.Logger
                             try
                             {
                                 System.IO.File.Delete(fileToDelete);
+                                System.IO.File.Delete(string.Format(@"{0}\{1}_{2}.log", LogFilePath, LogName, dt2.ToString("yyyyMMdd") + "_c"));
 
                                 if ((int)(Log.LogLevel) >= 4)
                                 {
@@ -357,16 +358,19 @@ namespace SolvaVex.Core.Logger
 
                     string fileToDelete2 = string.Format(@"{0}\{1}_{2}.log", LogFilePath, "Log_Messages", dt2.ToString("yyyyMMdd"));
                     string fileToDelete3 = string.Format(@"{0}\{1}_{2}.log", LogFilePath, "Log_Messages_b", dt2.ToString("yyyyMMdd"));
-                    string fileToDelete4 = string.Format(@"{0}\{1}_{2}.log", LogFilePath, "Log_Exceptions", dt2.ToString("yyyyMMdd"));
-                    string fileToDelete5 = string.Format(@"{0}\{1}_{2}.log", LogFilePath, "Log_Exceptions_b", dt2.ToString("yyyyMMdd"));
+                    string fileToDelete4 = string.Format(@"{0}\{1}_{2}.log", LogFilePath, "Log_Exceptions1", dt2.ToString("yyyyMMdd"));
+                    string fileToDelete5 = string.Format(@"{0}\{1}_{2}.log", LogFilePath, "Log_Exceptions1_b", dt2.ToString("yyyyMMdd"));
+                    string fileToDelete6 = string.Format(@"{0}\{1}_{2}.log", LogFilePath, "Log_Exceptions2", dt2.ToString("yyyyMMdd"));
+                    string fileToDelete7 = string.Format(@"{0}\{1}_{2}.log", LogFilePath, "Log_Exceptions2_b", dt2.ToString("yyyyMMdd"));
 
                     try
                     {
                         System.IO.File.Delete(fileToDelete4);
+                        System.IO.File.Delete(fileToDelete6);
 
                         if ((int)(Log.LogLevel) >= 4)
                         {
-                            string mesg = "Cleanup triggered for : " + Log_Name + " | Path: " + fileToDelete4.ToString() + " Date: " + dt2.ToString("yyyyMMdd") + " Days." + System.Environment.NewLine;
+                            string mesg = "Cleanup triggered for : " + Log_Name + " | Path: " + fileToDelete4.ToString() + ", " + fileToDelete6 + " Date: " + dt2.ToString("yyyyMMdd") + " Days." + System.Environment.NewLine;
                             writelogmessages(false, mesg);
                         }
                     }
@@ -393,10 +397,11 @@ namespace SolvaVex.Core.Logger
                     try
                     {
                         System.IO.File.Delete(fileToDelete5);
+                        System.IO.File.Delete(fileToDelete7);
 
                         if ((int)(Log.LogLevel) >= 4)
                         {
-                            string mesg = "Cleanup triggered for : " + Log_Name + " | Path: " + fileToDelete5.ToString() + " Date: " + dt2.ToString("yyyyMMdd") + " Days." + System.Environment.NewLine;
+                            string mesg = "Cleanup triggered for : " + Log_Name + " | Path: " + fileToDelete5.ToString() + ", " + fileToDelete7 + " Date: " + dt2.ToString("yyyyMMdd") + " Days." + System.Environment.NewLine;
                             writelogmessages(false, mesg);
                         }
                     }

@@ -380,8 +380,8 @@ namespace SolvaVex.Core.Logger
 
 
         /// <summary>
-        /// The flag is never cleared, so only the first call in the process shows a dialog and
-        /// later ones show nothing. MessageBox.Show blocks the calling thread.
+        /// The flag is set while a dialog is open, so errors logged meanwhile show no second
+        /// dialog. MessageBox.Show blocks the calling thread.
         /// </summary>
         private static void ShowExceptionDialog(string ErrorMessage)
         {
@@ -391,7 +391,7 @@ namespace SolvaVex.Core.Logger
                 {
                     ShowingDialog = true;
                     System.Windows.Forms.MessageBox.Show(ErrorMessage, "An Error has Occurred", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
-                    ShowingDialog = true;
+                    ShowingDialog = false;
                 }
             }
             catch (Exception) { }
@@ -465,19 +465,19 @@ namespace SolvaVex.Core.Logger
         {
             // Log names are unique keys: an existing log with the same name is returned and its
             // days and path arguments are ignored.
-            if (LogsToWrite.Exists(L => L.Log_Name == LogName) == false)
+            lock (LogLock)
             {
-                lock (LogLock)
+                if (LogsToWrite.Exists(L => L.Log_Name == LogName) == false)
                 {
                     //create a new log, add it, set ref attached to the new item
                     Individual_Log_Item NewLog = new Individual_Log_Item(LogDays, LogName, LogFilePath, false);
                     LogsToWrite.Add(NewLog);
                     return NewLog;
                 }
-            }
-            else
-            {
-                return LogsToWrite.Find(L => L.Log_Name == LogName);
+                else
+                {
+                    return LogsToWrite.Find(L => L.Log_Name == LogName);
+                }
             }
         }
 
@@ -486,9 +486,9 @@ namespace SolvaVex.Core.Logger
         /// </summary>
         public static void Remove_Log_Instance(string LogName)
         {
-            if (LogsToWrite.Exists(L => L.Log_Name == LogName) == true)
+            lock (LogLock)
             {
-                lock (LogLock)
+                if (LogsToWrite.Exists(L => L.Log_Name == LogName) == true)
                 {
                     LogsToWrite.RemoveAll(L => L.Log_Name == LogName);
                 }
@@ -501,7 +501,10 @@ namespace SolvaVex.Core.Logger
 
             // Uses whatever LogName is current, so changing LogName redirects later entries to a
             // different log item.
-            ThisLog = LogsToWrite.Find(L => L.Log_Name == Log.LogName);
+            lock (LogLock)
+            {
+                ThisLog = LogsToWrite.Find(L => L.Log_Name == Log.LogName);
+            }
             if (ThisLog == null)
             {
                 ThisLog = Create_New_Log_Instance(Log.Log_Cleanup_Days, LogName, LogFilePath);

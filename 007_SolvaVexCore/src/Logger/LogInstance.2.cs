@@ -144,8 +144,8 @@ namespace SolvaVex.Core.Logger
 
 
         /// <summary>
-        /// Per instance, the first dialog sets the flag for good, so each instance shows at most
-        /// one dialog.
+        /// Per instance, the flag is set while a dialog is open, so errors logged meanwhile show no
+        /// second dialog.
         /// </summary>
         private void ShowExceptionDialog(string ErrorMessage)
         {
@@ -155,7 +155,7 @@ namespace SolvaVex.Core.Logger
                 {
                     ShowingDialog = true;
                     System.Windows.Forms.MessageBox.Show(ErrorMessage, "An Error has Occurred", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
-                    ShowingDialog = true;
+                    ShowingDialog = false;
                 }
             }
             catch (Exception) { }

@@ -426,8 +426,7 @@ namespace SolvaVex.Core.Logger
             try
             {
                 string TextToLog = LogLevel <= LogPriority.Core ? ex.Message : ex.ToString();
-                // Unlike the string overload, ErrorObject is not appended here.
-                _Log(ClassName, true, MethodName, TextToLog);
+                _Log(ClassName, true, MethodName, TextToLog + ": " + GetPropertyinformation(ErrorObject));
                 if (DisplayUI)
                 {
                     ShowExceptionDialog(TextToLog);

@@ -158,6 +158,13 @@ namespace SolvaVex.Core.Logger
         {
             try
             {
+                // Before any Log_1 was constructed the path is still empty; Instance constructs
+                // one, which sets the path and creates its folder.
+                if (string.IsNullOrEmpty(LogFilePath))
+                {
+                    _ = Instance;
+                }
+
                 // Opens, appends and closes the file on every call, with one newline added per
                 // entry.
                 File.AppendAllText(LogFilePath, logLine + Environment.NewLine);

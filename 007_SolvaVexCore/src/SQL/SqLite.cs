@@ -305,35 +305,36 @@ namespace SolvaVex.Core.SQL
                     com.Parameters.AddWithValue("@SettingId", SettingId);
                 }
 
-                SQLiteDataReader reader = com.ExecuteReader();
-
-                while (reader.Read())
+                using (SQLiteDataReader reader = com.ExecuteReader())
                 {
-                    var sObj = new SettingsDbObject();
-                    object o = reader["SettingId"];
-
-                    // A database NULL arrives as DBNull rather than null, so its ToString gives an
-                    // empty string. A stored NULL SettingValue therefore reads back as "".
-                    if (o != null)
+                    while (reader.Read())
                     {
-                        sObj.SettingId = o.ToString();
+                        var sObj = new SettingsDbObject();
+                        object o = reader["SettingId"];
+
+                        // A database NULL arrives as DBNull rather than null, so its ToString gives an
+                        // empty string. A stored NULL SettingValue therefore reads back as "".
+                        if (o != null)
+                        {
+                            sObj.SettingId = o.ToString();
+                        }
+
+                        o = reader["SettingName"];
+
+                        if (o != null)
+                        {
+                            sObj.SettingName = o.ToString();
+                        }
+
+                        o = reader["SettingValue"];
+
+                        if (o != null)
+                        {
+                            sObj.SettingValue = o.ToString();
+                        }
+
+                        lstSettings.Add(sObj);
                     }
-
-                    o = reader["SettingName"];
-
-                    if (o != null)
-                    {
-                        sObj.SettingName = o.ToString();
-                    }
-
-                    o = reader["SettingValue"];
-
-                    if (o != null)
-                    {
-                        sObj.SettingValue = o.ToString();
-                    }
-
-                    lstSettings.Add(sObj);
                 }
             }
             catch (Exception e)

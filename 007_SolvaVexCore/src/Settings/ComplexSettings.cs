@@ -392,8 +392,9 @@ namespace SolvaVex.Core.Settings
         {
             try
             {
-                // Replaces the whole list, so pairs added in memory but not saved are lost.
-                ListOfSettings = DBSettingsInstance.GetSettingsContruct<Constructs.SPLocalSettings2>(SettingsDBConString, SettingsTableName, SettingsColumnName, WhereClause, EncryptionPassword);
+                // Replaces the whole list, so pairs added in memory but not saved are lost. A read
+                // that fails or finds no value keeps the current list.
+                ListOfSettings = DBSettingsInstance.GetSettingsContruct<Constructs.SPLocalSettings2>(SettingsDBConString, SettingsTableName, SettingsColumnName, WhereClause, EncryptionPassword) ?? ListOfSettings;
                 if (ListOfSettings == null)
                 {
                     ListOfSettings = new Constructs.SPLocalSettings2

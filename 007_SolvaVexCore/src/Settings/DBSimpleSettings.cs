@@ -83,9 +83,10 @@ namespace SolvaVex.Core.Settings
             try
             {
                 // This replaces MySettings wholesale, so in-memory changes that were not saved are
-                // dropped.
+                // dropped. A read that fails or finds no value keeps the current settings, so the
+                // next save does not overwrite the stored ones with an empty list.
                 MySettings = SettingsInstance.GetSettingsContruct<SolvaVex.Core.Constructs.SPLocalSettings2>(SettingsDBConString
-                    , SettingsTableName, SettingsColumnName, WhereClause, EncryptionPassword);
+                    , SettingsTableName, SettingsColumnName, WhereClause, EncryptionPassword) ?? MySettings;
                 if (MySettings == null)
                 {
                     MySettings = new SolvaVex.Core.Constructs.SPLocalSettings2() { SettingsList = new List<InternalNameValuePair>() };

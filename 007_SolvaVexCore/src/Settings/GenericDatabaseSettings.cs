@@ -93,7 +93,8 @@ namespace SolvaVex.Core.Settings
                 {
                     object returnValue;
                     // The current value decides between insert and update. A null result means no
-                    // stored value.
+                    // stored value; an insert cannot take the where clause, so with one the row it
+                    // names is updated, and the save fails when no row matches.
                     if (dbi.Query_Returning_Single_Value(out returnValue, "Select top 1 " + SettingsColumnName +
                         " FROM " + SettingsTableName + (string.IsNullOrEmpty(WhereClause) ? "" : " WHERE " + WhereClause)
                         , CommandType.Text, true)) //Get existing Setting Column if exists
@@ -101,20 +102,21 @@ namespace SolvaVex.Core.Settings
                         // The value goes in as a parameter, so no escaping is needed. Table,
                         // column and where clause are concatenated as given.
                         dbi.ADD_New_Parameter("@ValueToSave", SqlDbType.NVarChar, SavedString, ParameterDirection.Input, true);
-                        if (returnValue == null)  //Null Setting.
+                        if (returnValue == null && string.IsNullOrEmpty(WhereClause))  //Null Setting.
                         {
                             object rowId;
                             if (dbi.Insert("Insert Into " + SettingsTableName + " ( " + SettingsColumnName + " ) " +
-                                   "VALUES (@ValueToSave) " + (string.IsNullOrEmpty(WhereClause) ? "" : " WHERE " + WhereClause)
+                                   "VALUES (@ValueToSave) "
                                 , out rowId))
                             {
                                 return true;
                             }
                         }
-                        else //Returned a current setting, so update it.
+                        else //Returned a current setting, or the where clause names the row, so update it.
                         {
                             if (dbi.Non_Query("Update " + SettingsTableName + " " +
-                                 "SET " + SettingsColumnName + " = @ValueToSave " + (string.IsNullOrEmpty(WhereClause) ? "" : " WHERE " + WhereClause)))
+                                 "SET " + SettingsColumnName + " = @ValueToSave " + (string.IsNullOrEmpty(WhereClause) ? "" : " WHERE " + WhereClause +
+                                 "; IF @@ROWCOUNT = 0 RAISERROR('No settings row matches the where clause', 16, 1)")))
                             {
                                 return true;
                             }

@@ -111,8 +111,10 @@ namespace SolvaVex.Core.Settings
                 if (dbi.TestConnection(true)) //Test the connection, will automatically re open connection if connection is closed.
                 {
                     object returnValue;
-                    // The current value decides the statement. A null result leads to an insert;
-                    // any other result, including an empty string, leads to an update.
+                    // The current value decides the statement. A null result leads to an insert
+                    // when there is no where clause; any other result, including an empty string,
+                    // leads to an update, and so does a where clause, which an insert cannot take.
+                    // The update fails when no row matches the where clause.
                     if (dbi.Query_Returning_Single_Value(out returnValue, "Select top 1 " + SettingsColumnName +
                             " FROM " + SettingsTableName + (string.IsNullOrEmpty(WhereClause) ? "" : " WHERE " + WhereClause)
                             , System.Data.CommandType.Text, true)) //Get existing Setting Column if exists
@@ -120,20 +122,21 @@ namespace SolvaVex.Core.Settings
                         // The value goes in as a parameter, so the JSON text needs no escaping.
                         // Table, column and where clause are concatenated exactly as given.
                         dbi.ADD_New_Parameter("@ValueToSave", System.Data.SqlDbType.NVarChar, SavedString, System.Data.ParameterDirection.Input, true);
-                        if (returnValue == null)  //Null Setting.
+                        if (returnValue == null && string.IsNullOrEmpty(WhereClause))  //Null Setting.
                         {
                             object rowId;
                             if (dbi.Insert("Insert Into " + SettingsTableName + " ( " + SettingsColumnName + " ) " +
-                                           "VALUES (@ValueToSave) " + (string.IsNullOrEmpty(WhereClause) ? "" : " WHERE " + WhereClause)
+                                           "VALUES (@ValueToSave) "
                                     , out rowId))
                             {
                                 return true;
                             }
                         }
-                        else //Returned a current setting, so update it.
+                        else //Returned a current setting, or the where clause names the row, so update it.
                         {
                             if (dbi.Non_Query("Update " + SettingsTableName + " " +
-                                             "SET " + SettingsColumnName + " = @ValueToSave " + (string.IsNullOrEmpty(WhereClause) ? "" : " WHERE " + WhereClause)))
+                                             "SET " + SettingsColumnName + " = @ValueToSave " + (string.IsNullOrEmpty(WhereClause) ? "" : " WHERE " + WhereClause +
+                                             "; IF @@ROWCOUNT = 0 RAISERROR('No settings row matches the where clause', 16, 1)")))
                             {
                                 return true;
                             }
@@ -175,6 +178,9 @@ namespace SolvaVex.Core.Settings
                                 SettingsObject = DefaultSettings;
                                 return true;
                             }
+                            // The defaults could not be saved: hand them back and report the failure.
+                            SettingsObject = DefaultSettings;
+                            return false;
                         }
                         // Decryption comes before JSON parsing, mirroring SerializeSettings, which
                         // encrypts after serializing.
