@@ -145,7 +145,7 @@ namespace SolvaVex.Core.Utilities
             // true at once.
             for (var currentsec = 0; currentsec < TotalSecondsWait; currentsec++)
             {
-                new ManualResetEvent(false).WaitOne(1000);
+                using (var wait = new ManualResetEvent(false)) wait.WaitOne(1000);
                 if (TotalSecondsWait == 3600)
                 {
                     Quit = true;
@@ -167,7 +167,7 @@ namespace SolvaVex.Core.Utilities
             // s, and any positive span under a second still waits 1 s.
             for (var currentsec = 0; currentsec < TimeToWait_Min_1Sec.TotalSeconds; currentsec++)
             {
-                new ManualResetEvent(false).WaitOne(1000);
+                using (var wait = new ManualResetEvent(false)) wait.WaitOne(1000);
                 if (Quit)
                 {
                     return false;
@@ -187,7 +187,7 @@ namespace SolvaVex.Core.Utilities
             // second.
             for (var currentsec = 0; currentsec < TotalSecondsWait; currentsec++)
             {
-                new ManualResetEvent(false).WaitOne(1000);
+                using (var wait = new ManualResetEvent(false)) wait.WaitOne(1000);
                 if (!Run)
                 {
                     return false;
@@ -264,7 +264,7 @@ namespace SolvaVex.Core.Utilities
             }
 
             //do the Delay
-            new ManualResetEvent(false).WaitOne(PrevDelayMs);
+            using (var wait = new ManualResetEvent(false)) wait.WaitOne(PrevDelayMs);
         }
 
 
@@ -435,6 +435,8 @@ namespace SolvaVex.Core.Utilities
                     }
 
                     data = newData;
+                    // The expanded rows are three bytes per pixel.
+                    stride = width * 3;
                     PF =
                         PixelFormat
                             .Format24bppRgb; //some cameras that do not straightly support monochrome, can be configured to operate in monochrome through RGB mode.
@@ -508,7 +510,8 @@ namespace SolvaVex.Core.Utilities
                 if (height * width == pixeldata.Count())
                 {
                     var oldData = pixeldata;
-                    var newData = new byte[height * width * 3];
+                    // Each expanded row is padded to a multiple of 4 bytes, as the bitmap's rows are.
+                    var newData = new byte[height * ((width * 3 + 3) / 4 * 4)];
                     var index = 0;
                     //Change Numerical width & height as needed
                     for (var x = 0; x < height * width; x++)
@@ -519,6 +522,7 @@ namespace SolvaVex.Core.Utilities
                         index++;
                         newData[index] = oldData[x];
                         index++;
+                        if ((x + 1) % width == 0) index = (index + 3) / 4 * 4;
                     }
 
                     data = newData;
@@ -541,8 +545,7 @@ namespace SolvaVex.Core.Utilities
                         new Rectangle(0, 0, img.Width, img.Height),
                         ImageLockMode.WriteOnly, img.PixelFormat);
                     // The whole buffer is copied as one block, so its rows must already carry the
-                    // bitmap's padding. An expanded gray frame only lines up when the width is a
-                    // multiple of 4, e.g. 640 but not 638.
+                    // bitmap's padding, as an expanded gray frame's rows do.
                     Marshal.Copy(input, 0, bitmapData.Scan0, data.Length);
                 }
                 catch (AccessViolationException ex)
@@ -734,9 +737,11 @@ namespace SolvaVex.Core.Utilities
         {
             // Copying into a new Bitmap leaves SourceImage untouched and still owned by the
             // caller. Clone throws OutOfMemoryException when the rectangle lies outside the image.
-            var b = new Bitmap(SourceImage);
-            var cropped = b.Clone(CroppedImageRectangle, b.PixelFormat);
-            return (cropped);
+            using (var b = new Bitmap(SourceImage))
+            {
+                var cropped = b.Clone(CroppedImageRectangle, b.PixelFormat);
+                return (cropped);
+            }
         }
 
         //crop function that draws the requested region of the source image onto a new bitmap

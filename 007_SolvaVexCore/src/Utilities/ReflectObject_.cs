@@ -21,15 +21,20 @@ namespace SolvaVex.Core.Utilities
         /// <summary>
         /// Unlike ReflectionHelper, leaf values are kept even when null. A null nested object adds
         /// nothing because the recursive call returns an empty list. A null collection throws
-        /// inside the try and is skipped.
+        /// inside the try and is skipped. Parents holds the objects above obj in this walk, so an
+        /// object met again below itself (a cycle) is not walked again; callers leave it null. A
+        /// Type, member, assembly or module is not walked either.
         /// </summary>
-        public List<PropertyInformation> GetObjectProperties(object obj)
+        public List<PropertyInformation> GetObjectProperties(object obj, List<object> Parents = null)
         {
             List<PropertyInformation> list = new List<PropertyInformation>();
             try
             {
-                if (obj != null)
+                Parents = new List<object>(Parents ?? new List<object>());
+                if (obj != null && !Parents.Exists(p => ReferenceEquals(p, obj))
+                    && !(obj is MemberInfo || obj is Assembly || obj is Module))
                 {
+                    Parents.Add(obj);
                     foreach (PropertyInfo property in obj.GetType().GetProperties())
                     {
                         //Informaiton with only primitives Types should be retrieved
@@ -44,11 +49,11 @@ namespace SolvaVex.Core.Utilities
                             //If property is a class, call GetObjectProperties
                             if (property.PropertyType.IsClass && !typeof(IEnumerable).IsAssignableFrom(property.PropertyType))
                             {
-                                try { list.AddRange(GetObjectProperties(property.GetValue(obj))); continue; } catch { continue; }
+                                try { list.AddRange(GetObjectProperties(property.GetValue(obj), Parents)); continue; } catch { continue; }
                             }
                             else
                                 //If property is IEnumerable, call GetObjectProperties on each object in the enumeration
-                                try { foreach (object enumItem in property.GetValue(obj) as IEnumerable) { list.AddRange(GetObjectProperties(enumItem)); } } catch { }
+                                try { foreach (object enumItem in property.GetValue(obj) as IEnumerable) { list.AddRange(GetObjectProperties(enumItem, Parents)); } } catch { }
                         }
                     } // End of the foreach loop
                 }

@@ -17,18 +17,23 @@ namespace SolvaVex.Core.Utilities
         /// </summary>
         /// <param name="obj">The object.</param>
         /// <param name="IncludeOnlyWriteableProperties">if set to <c>true</c> [include only writeable properties].</param>
+        /// <param name="Parents">The objects above obj in this walk; callers leave it null.</param>
         /// <returns>List&lt;PropertyInfo&gt;.</returns>
-        public static List<PropertyInfo> GetObjectProperties(object obj, bool IncludeOnlyWriteableProperties = false)
+        public static List<PropertyInfo> GetObjectProperties(object obj, bool IncludeOnlyWriteableProperties = false, List<object> Parents = null)
         {
             // Never throws and never returns null: any failure yields the properties collected up
             // to that point.
             List<PropertyInfo> _properties = new List<PropertyInfo>();
             try
             {
-                if (obj != null)
+                // An object met again below itself (a cycle, such as a child's parent) is not
+                // walked again, nor is a Type, member, assembly or module, whose properties lead
+                // on through the whole reflection graph.
+                Parents = new List<object>(Parents ?? new List<object>());
+                if (obj != null && !Parents.Exists(p => ReferenceEquals(p, obj))
+                    && !(obj is MemberInfo || obj is Assembly || obj is Module))
                 {
-                    // Nested objects are followed with no record of what was already visited, so
-                    // the object graph is expected to be acyclic.
+                    Parents.Add(obj);
                     foreach (PropertyInfo item in obj.GetType().GetProperties())
                     {
                         #region Retrieve properties
@@ -63,7 +68,7 @@ namespace SolvaVex.Core.Utilities
                                 {
                                     // A null nested value or a getter that throws adds nothing,
                                     // and the walk continues with the next property.
-                                    try { object ___tempobj = item.GetValue(obj); if (___tempobj != null) { _properties.AddRange(GetObjectProperties(___tempobj, IncludeOnlyWriteableProperties)); } continue; } catch { continue; }
+                                    try { object ___tempobj = item.GetValue(obj); if (___tempobj != null) { _properties.AddRange(GetObjectProperties(___tempobj, IncludeOnlyWriteableProperties, Parents)); } continue; } catch { continue; }
                                 }
                                 else
                                 {
@@ -80,7 +85,7 @@ namespace SolvaVex.Core.Utilities
                                             foreach (object enumItem in ___tempobj as IEnumerable)
                                             {
                                                 if (enumItem != null)
-                                                    _properties.AddRange(GetObjectProperties(enumItem, IncludeOnlyWriteableProperties));
+                                                    _properties.AddRange(GetObjectProperties(enumItem, IncludeOnlyWriteableProperties, Parents));
                                             }
                                         }
                                     }
@@ -144,16 +149,24 @@ namespace SolvaVex.Core.Utilities
         /// Gets the object property name values.
         /// </summary>
         /// <param name="obj">The object.</param>
+        /// <param name="Parents">The objects above obj in this walk; callers leave it null.</param>
         /// <returns>List&lt;NameValuePair&gt;.</returns>
-        public static List<NameValuePair> GetObjectPropertyNameValues(object obj)
+        public static List<NameValuePair> GetObjectPropertyNameValues(object obj, List<object> Parents = null)
         {
             List<NameValuePair> _namevalues = new List<NameValuePair>();
             try
             {
                 // Image, byte[] and Thread instances are not walked. The comparison is on the
-                // exact runtime type, so a subclass such as Bitmap still is walked.
-                if(obj != null && obj.GetType() != typeof(System.Drawing.Image) && obj.GetType() != typeof(byte[]) && obj.GetType() != typeof(System.Threading.Thread))
+                // exact runtime type, so a subclass such as Bitmap still is walked. An object met
+                // again below itself (a cycle, such as a child's parent) is not walked again, nor
+                // is a Type, member, assembly or module, whose properties lead on through the
+                // whole reflection graph.
+                Parents = new List<object>(Parents ?? new List<object>());
+                if(obj != null && obj.GetType() != typeof(System.Drawing.Image) && obj.GetType() != typeof(byte[]) && obj.GetType() != typeof(System.Threading.Thread)
+                    && !Parents.Exists(p => ReferenceEquals(p, obj))
+                    && !(obj is MemberInfo || obj is Assembly || obj is Module))
                 {
+                    Parents.Add(obj);
                     foreach (PropertyInfo item in obj.GetType().GetProperties())
                     {
                         #region Retrieve properties
@@ -187,7 +200,7 @@ namespace SolvaVex.Core.Utilities
                                 {
                                     // Nested results are appended without the duplicate check, so
                                     // the same name can appear several times.
-                                    try { object ___tempobj = item.GetValue(obj); if (___tempobj != null) { _namevalues.AddRange(GetObjectPropertyNameValues(___tempobj)); } continue; }
+                                    try { object ___tempobj = item.GetValue(obj); if (___tempobj != null) { _namevalues.AddRange(GetObjectPropertyNameValues(___tempobj, Parents)); } continue; }
                                     catch { continue; }
                                 }
                                 else
@@ -200,7 +213,7 @@ namespace SolvaVex.Core.Utilities
                                             foreach (object enumItem in ___tempobj as IEnumerable)
                                             {
                                                 if (enumItem != null)
-                                                    _namevalues.AddRange(GetObjectPropertyNameValues(enumItem));
+                                                    _namevalues.AddRange(GetObjectPropertyNameValues(enumItem, Parents));
                                             }
                                         }
                                     }

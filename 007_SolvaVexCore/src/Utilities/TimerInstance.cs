@@ -73,7 +73,7 @@ namespace SolvaVex.Core.Utilities
                         //relevant for running many successive ManualResetEvent  trough different sub-Class Threads due to thread safe limitations
                         if (IntervalMS <= 1000)//dont interupt delay from stopping timerinstance
                         {
-                            new ManualResetEvent(false).WaitOne(IntervalMS);
+                            using (var wait = new ManualResetEvent(false)) wait.WaitOne(IntervalMS);
                             // This runs even if CloseTimer was set during the wait, so one more
                             // tick can follow a close request while enabled.
                             ExecuteTimer();
@@ -116,6 +116,13 @@ namespace SolvaVex.Core.Utilities
         // argument is seconds-delay before the timer activates
         public void Start_TimerInstance(int Delay_Seconds = 0)
         {
+            if (!TimerThread.IsAlive) //ended by Stop_TimerInstance: start it again
+            {
+                CloseTimer = false;
+                TimerThread = new Thread(RunTimer) {IsBackground = true};
+                TimerThread.Start();
+            }
+
             if (Delay_Seconds < 0)
             {
                 if (!Enabled) Enabled = true;
@@ -153,11 +160,13 @@ namespace SolvaVex.Core.Utilities
         public void Stop_TimerInstance()
         {
             AllowDelay = false; //close any breakable delays
+            CloseTimer = true; //end the timer thread, so a stopped timer that is dropped can be collected
             // One second matches the step of Breakable_Delay_Inverse, which reads AllowDelay only
             // after each one-second wait. Resetting the flag sooner could let a pending delayed
             // start through.
             new ManualResetEvent(false).WaitOne(1000); //wait for delay callbacks to process.
             Enabled = false; //turn off session
+            TimerThread.Join();
             AllowDelay = true; //reset it for Use
         }
 

@@ -58,7 +58,7 @@ namespace SolvaVex.Core.Utilities
         }
 
         /// <summary>
-        /// One background thread loops for the object's lifetime. It waits IntervalSec in
+        /// One background thread loops until Stop_TimerInstance. It waits IntervalSec in
         /// one-second steps and then hands the tick to another thread, so handler run time does not
         /// delay the next tick and slow handlers can overlap. While disabled, the loop keeps
         /// waiting but fires nothing.
@@ -98,6 +98,13 @@ namespace SolvaVex.Core.Utilities
         // argument is seconds-delay before the timer activates
         public void Start_TimerInstance(int Delay_Seconds = 0)
         {
+            if (!TimerThread.IsAlive) //ended by Stop_TimerInstance: start it again
+            {
+                CloseTimer = false;
+                TimerThread = new Thread(RunTimer) {IsBackground = true};
+                TimerThread.Start();
+            }
+
             // A negative delay enables at once, 0 waits one interval first, and a call while
             // already enabled does nothing. Enabling after a delay happens on another thread, so
             // Is_Enabled stays false until then.
@@ -134,11 +141,13 @@ namespace SolvaVex.Core.Utilities
         public void Stop_TimerInstance()
         {
             AllowDelay = false; //close any breakable delays
+            CloseTimer = true; //end the timer thread, so a stopped timer that is dropped can be collected
             // One second matches the step of Breakable_Delay_Inverse, which reads AllowDelay only
             // after each one-second wait. Resetting the flag sooner could let a pending delayed
             // start through.
             new ManualResetEvent(false).WaitOne(1000); //wait for delay callbacks to process.
             Enabled = false; //turn off session
+            TimerThread.Join();
             AllowDelay = true; //reset it for Use
         }
 

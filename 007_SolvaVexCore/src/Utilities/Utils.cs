@@ -81,7 +81,7 @@ namespace SolvaVex.Core.Utilities
 
             if (mode == ScalingMode.Overflow)
             {
-                var a = angle % 180;
+                var a = (angle % 180 + 180) % 180;
                 double r = System.Math.Sqrt(System.Math.Pow(image.Width, 2) + System.Math.Pow(image.Height, 2));
                 height = (int)(System.Math.Sin((System.Math.Atan(image.Height / (double)image.Width) * 180 / System.Math.PI + (a > 90 ? 180 - a : a)) * System.Math.PI / 180) * r);
                 width = (int)(System.Math.Cos((System.Math.Atan(-(double)image.Height / (double)image.Width) * 180 / System.Math.PI + (a > 90 ? 180 - a : a)) * System.Math.PI / 180) * r);
@@ -131,6 +131,8 @@ namespace SolvaVex.Core.Utilities
 
                     if (Cv < Nv)
                         return true;
+                    if (Cv > Nv)
+                        return false;
                 }
             }
             catch (Exception) { }
@@ -313,9 +315,9 @@ namespace SolvaVex.Core.Utilities
         {
 
             int _min = 0, _max = 0;
-            string stringmin = "0";
-            string stringmax = "9";
-            for (int x = 0; x < (RandomNumberLength - 2); x++)
+            string stringmin = "";
+            string stringmax = "";
+            for (int x = 0; x < (RandomNumberLength - 1); x++)
             {
                 stringmin += "0";
                 stringmax += "9";
@@ -324,10 +326,10 @@ namespace SolvaVex.Core.Utilities
             _min = Convert.ToInt32("1" + stringmin);
             _max = Convert.ToInt32("9" + stringmax);
 
-            var rangeR = Enumerable.Range(_min, _max).Where(i => !ExcludeList.Contains(i));
+            var rangeR = Enumerable.Range(_min, _max - _min + 1).Where(i => !ExcludeList.Contains(i));
 
             var rand = new Random();
-            int index = rand.Next(_min, _max - ExcludeList.Count);
+            int index = rand.Next(0, rangeR.Count());
 
             return rangeR.ElementAt(index);
         }
@@ -401,7 +403,7 @@ namespace SolvaVex.Core.Utilities
                     {
                         Serializer.Serialize(sw, toSerialize);
                         _ms.Position = 0;
-                        result = (new StreamReader(_ms).ReadToEnd());
+                        result = (new StreamReader(_ms, encoding).ReadToEnd());
                         return result;
                     }
                 }
@@ -543,7 +545,7 @@ namespace SolvaVex.Core.Utilities
                     Y = New_height;
                 };
 
-                if (New_width == OrigImg.Width || New_height == OrigImg.Height)
+                if (X == OrigImg.Width && Y == OrigImg.Height)
                 {
                     return OrigImg;
                 }
