@@ -1,5 +1,6 @@
 using welnoTia.Milestone.Federated.Service.Managers;
 using welnoTia.Milestone.Federated.Shared.Models;
+using SolvaVex.Core.Logger;
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceProcess;
@@ -58,8 +59,8 @@ namespace welnoTia.Milestone.Federated.Service
         MasterManager_Service master = null;
         /// <summary>
         /// async void returns to the caller at the first await, so OnStart reports SERVICE_RUNNING
-        /// before InitAsync has finished, and an exception rethrown here goes to the
-        /// synchronization context, not to OnStart.
+        /// before InitAsync has finished. Nothing awaits this method, so an exception is logged
+        /// here rather than rethrown, where it would end the service process.
         /// </summary>
         private async void StartMaster()
         {
@@ -72,9 +73,9 @@ namespace welnoTia.Milestone.Federated.Service
                 master = new MasterManager_Service();
                 await master.InitAsync();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                throw;
+                Log.LogError(ex, "welnoTiaMilestoneFederationService", "StartMaster");
             }
         }
 

@@ -129,6 +129,7 @@ namespace welnoTia.Milestone.Federated.App.Managers
         DataManager?.Close();
         ServiceManager?.Close();
         MilestoneManager?.Close();
+        HubClientManager?.Close();
       }
       catch (Exception ex)
       {
@@ -138,6 +139,7 @@ namespace welnoTia.Milestone.Federated.App.Managers
       DataManager = null;
       ServiceManager = null;
       MilestoneManager = null;
+      HubClientManager = null;
     }
 
     private void ServiceManager_StatusChanged(object sender, System.ServiceProcess.ServiceControllerStatus e)

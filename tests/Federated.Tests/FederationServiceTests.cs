@@ -42,7 +42,7 @@ namespace Federated.Tests
             Defaults.SettingsFolder = Path.Combine(dir, "Settings");
             Defaults.SettingsDbPath = Path.Combine(dir, "Settings\\SpSettingsDb.db");
             File.WriteAllText(Path.Combine(dir, "site.txt"), "server=http://localhost/\nname=Test Site\nuser=admin\npassword=Secret1\n"
-                + "group=Entrance\ncamera=" + FrontDoor + ";Front Door\nevent=Intrusion\n");
+                + "group=Entrance\ncamera=" + FrontDoor + ";Front Door\ncamera=8d2f4a6e-3b5c-4e7a-9c9d-4f0a3b2c5d63;Gate;11111111-2222-3333-4444-555555555555\nevent=Intrusion\n");
             System.Environment.SetEnvironmentVariable("VIDEOHOST_SITE_FILE", Path.Combine(dir, "site.txt"));
             receiver = EnvironmentManager.Instance.RegisterReceiver((m, d, s) => { received.Enqueue((AnalyticsEvent)m.Data); return null; },
                 new MessageIdFilter(MessageId.Server.NewEventCommand));
@@ -95,6 +95,9 @@ namespace Federated.Tests
             Assert.Single(Directory.GetFiles(dir, "*CameraList_*", SearchOption.AllDirectories));
             Assert.Equal(Defaults.ServerHubAddress, master.DataManager.GetHubUrl(out SqliteMessage msg).ServerAddress);
             Assert.Equal("admin", master.DataManager.GetMilestoneLoginObject(out msg).UserName);
+            // The interconnect camera scan writes the cameras' properties and reports success.
+            Assert.True(await ((welnoTia.Milestone.Federated.Shared.Managers.MilestoneManager)master.MilestoneManager).GetInterConnectedCamerasAsync());
+            Assert.Single(Directory.GetFiles(dir, "*Properties_*", SearchOption.AllDirectories));
             // The settings database is encrypted: SQLite's header is not in clear.
             Assert.NotEqual("SQLite format 3", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(Directory.GetFiles(dir, "*SpSettingsDb.db", SearchOption.AllDirectories).Single()).Take(15).ToArray()));
         }
@@ -103,6 +106,7 @@ namespace Federated.Tests
         public async Task WrongCredentials_LoginFailsAndServiceKeepsRunning()
         {
             Assert.False(await StartWithLogin("admin", "wrong"));
+            Assert.False(master.SystemIsRunning);
             Assert.NotNull(master.DataManager);
             Assert.Null(EnvironmentManager.Instance.MasterSite);
         }
@@ -137,7 +141,9 @@ namespace Federated.Tests
                 try
                 {
                     Assert.True(await StartWithLogin("admin", "Secret1"));
-                    var url = new ServiceEndpointObject();
+                    // The service reaches the hub through a relay, so that the test can cut the connection as a network drop would.
+                    var relay = new Relay();
+                    var url = new ServiceEndpointObject { ServerAddress = "http://localhost:" + relay.Port + "/alerthub" };
                     bool connected = false;
                     for (int i = 0; i < 60 && !connected; i++)
                     {
@@ -145,11 +151,20 @@ namespace Federated.Tests
                         if (!connected) await Task.Delay(500);
                     }
                     Assert.True(connected);
-                    var ps = new HubConnectionBuilder().WithUrl(url.ServerAddress).Build();
+                    var ps = new HubConnectionBuilder().WithUrl(new ServiceEndpointObject().ServerAddress).Build();
                     await ps.StartAsync();
                     await ps.InvokeAsync("PublishNewAlertMessage", "NewAlertMessage", Guid.NewGuid(), Alert(FrontDoor, "Intrusion"));
                     AnalyticsEvent ae = await NextEvent();
                     Assert.Equal("Front Door", ae.EventHeader.Source.Name);
+                    // After the drop the client reconnects by itself; alerts reach it again well before its next ping.
+                    relay.Drop();
+                    ae = null;
+                    for (int i = 0; i < 20 && ae == null; i++)
+                    {
+                        await ps.InvokeAsync("PublishNewAlertMessage", "NewAlertMessage", Guid.NewGuid(), Alert(FrontDoor, "Intrusion"));
+                        ae = await NextEvent(1);
+                    }
+                    Assert.NotNull(ae);
                     await ps.StopAsync();
                 }
                 finally
@@ -178,6 +193,30 @@ namespace Federated.Tests
             }
             service.StopService();
             Assert.True(again);
+        }
+
+        /// <summary>Forwards a local port to the hub's; Drop closes every forwarded connection.</summary>
+        class Relay
+        {
+            readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            readonly ConcurrentBag<TcpClient> open = new ConcurrentBag<TcpClient>();
+            public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+            public Relay() { listener.Start(); Accept(); }
+            async void Accept()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        TcpClient a = await listener.AcceptTcpClientAsync(), b = new TcpClient();
+                        try { await b.ConnectAsync("localhost", 8083); } catch (SocketException) { a.Close(); continue; }
+                        open.Add(a); open.Add(b);
+                        _ = a.GetStream().CopyToAsync(b.GetStream()); _ = b.GetStream().CopyToAsync(a.GetStream());
+                    }
+                }
+                catch (Exception) { }
+            }
+            public void Drop() { while (open.TryTake(out TcpClient c)) c.Close(); }
         }
 
         class CommandableService : welnoTiaMilestoneFederationService

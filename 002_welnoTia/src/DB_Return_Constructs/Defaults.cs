@@ -11,9 +11,10 @@ namespace DB_Return_Constructs
     {
         public static string AlertApiSystemVersion = "1.1.4";
         /// <summary>
-        /// Fixed well-known key; keep it in step with whatever store issues manager keys.
+        /// Starts as Guid.Empty, meaning no manager key is set; the store that issues manager keys
+        /// sets it.
         /// </summary>
-        public static Guid ManagerApiKey = new Guid("11111111-1111-1111-1111-111111111111");
+        public static Guid ManagerApiKey = new Guid("00000000-0000-0000-0000-000000000000");
         public static string AlertApiAppPoolName = "welnoTiaApi_AppPool";
         public static string AlertApiWebsiteName = "welnoTiaApi";
         public static string AlertApiVirtualDirPath = @"C:\Program Files\Solvavex\welnoTia\ApplicationFiles\AlertApi\Service";

@@ -40,8 +40,9 @@ namespace welnoTia.Milestone.Federated.Service.Managers
             catch (Exception ex)
             {
                 SystemIsRunning = false;
-                // If the LogManager constructor itself threw, Logger is still null here and this
-                // line throws a NullReferenceException out of the constructor.
+                // If the LogManager constructor itself threw, there is no log to write to: the
+                // original error goes to the caller.
+                if (Logger == null) throw;
                 Logger.LogError(ex, ClassName, MethodBase.GetCurrentMethod().Name);
             }
         }
@@ -64,10 +65,11 @@ namespace welnoTia.Milestone.Federated.Service.Managers
                 ServiceManager = new ServiceManager(this);
                 MilestoneManager = new MilestoneManager(this);
 
-                // Each stage runs only when the previous ones succeeded; CanContinue is never
-                // reset to false, so after the database succeeds a hub failure still lets the
-                // Milestone stage run.
+                // The later stages run only when the database succeeded; a hub failure still lets
+                // the Milestone stage run (the hub client's timer keeps trying to connect), but any
+                // failure is kept in HasErrors, so the system is not reported as running.
                 bool CanContinue = false;
+                bool HasErrors = false;
 
                 //2: Init each manager, Start with messages, hub, etc...
 
@@ -95,6 +97,7 @@ namespace welnoTia.Milestone.Federated.Service.Managers
                         }
                         else
                         {
+                            HasErrors = true;
                             // notifyHub is used only for failures after the database stage, so
                             // these errors are also reported over the hub.
                             Logger.LogError("Could not initialize Hub client", "", ClassName, MethodName, notifyHub: true);
@@ -102,6 +105,7 @@ namespace welnoTia.Milestone.Federated.Service.Managers
                     }
                     else
                     {
+                        HasErrors = true;
                         Logger.LogError("Could not initialize HubManager", "", ClassName, MethodName, notifyHub: true);
                     }
                 }
@@ -116,6 +120,7 @@ namespace welnoTia.Milestone.Federated.Service.Managers
                     }
                     else
                     {
+                        HasErrors = true;
                         Logger.LogError("Could not initialize MilestoneManager", "", ClassName, MethodName, notifyHub: true);
                     }
                 }
@@ -123,7 +128,7 @@ namespace welnoTia.Milestone.Federated.Service.Managers
 
                 // Returns true only when every stage succeeded; otherwise the method falls through
                 // and returns false.
-                if (CanContinue)
+                if (CanContinue && !HasErrors)
                 {
                     //We are running
                     SystemIsRunning = true;

@@ -445,7 +445,7 @@ namespace welnoTia.Milestone.Federated.Shared.Helpers
                     trv.FQID = cam.FQID;
                 }
                 #endregion
-                eventSource.FQID = trv.FQID;
+                eventSource.FQID = trv.MilestoneItemType == MilestoneItemType.InterConnectCamera ? trv.InterConnectFQID : trv.FQID;
                 eventSource.Name = trv.Name;
                 eventSource.Description = trv.MilestoneItemType.ToString();
 

@@ -45,8 +45,8 @@ namespace welnoTia.Milestone.Federated.Shared.Helpers
             { 
                 var dInfo = new DirectoryInfo(fullPath);
                 var dSecurity = dInfo.GetAccessControl();
-                var sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-                dSecurity.AddAccessRule(new FileSystemAccessRule(sid, FileSystemRights.FullControl, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+                var sid = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
+                dSecurity.AddAccessRule(new FileSystemAccessRule(sid, FileSystemRights.Modify, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
                 dInfo.SetAccessControl(dSecurity);
             }
             catch

@@ -90,12 +90,18 @@ namespace welnoTia.Milestone.Federated.Shared.Managers {
 					return NewAlertMessage(NewAlert_Compressed);
 				});
 
+				// An automatic reconnect gets a new connection id, which the hub knows only once
+				// it has logged in again.
+				connection.Reconnected += (connectionId) => {
+					return connection.SendAsync("Login", GetLoginObject());
+				};
+
 
 				await connection.StartAsync();
 				master.Logger.LogEvent(LogPriority.LOW_LEVEL, "hub connected to " + HubUrl.ServerAddress, "", ClassName, MethodName);
 				
 				// Login is sent right after every successful start. A reconnect made by the timer
-				// therefore logs in again.
+				// therefore logs in again, as does an automatic reconnect (Reconnected above).
 				if(connection.State == HubConnectionState.Connected){
 					HubLoginObject obj = this.GetLoginObject();
 					await connection.SendAsync("Login", obj);
@@ -277,13 +283,13 @@ namespace welnoTia.Milestone.Federated.Shared.Managers {
 				if(ConnectionTimerIsBusy) {  return; }
 				ConnectionTimerIsBusy = true;
 				
-				// When IsTest is set this passes null and reloads the URL from settings. Otherwise
-				// it passes the stored HubUrl, which sets IsTest on that call.
+				// When IsTest is set this passes the test URL it was given again. Otherwise it
+				// passes null and reloads the URL from settings.
 				if(connection == null || connection.State != HubConnectionState.Connected){
 					if(IsTest){
-						await InitHubClientAsync();
-					} else {						
 						await this.InitHubClientAsync(HubUrl);
+					} else {						
+						await InitHubClientAsync();
 					}
 				}
 			} catch ( Exception ex ) {

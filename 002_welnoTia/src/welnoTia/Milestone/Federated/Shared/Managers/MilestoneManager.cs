@@ -803,6 +803,7 @@ namespace welnoTia.Milestone.Federated.Shared.Managers
                 string fileName = "Properties_" + DateTime.Now.Year.ToString() + "." + DateTime.Now.Month.ToString() +
                         "." + DateTime.Now.Day.ToString() + "." + DateTime.Now.Hour.ToString() + DateTime.Now.Minute.ToString() + ".txt";
                 this.WriteListToFile(fileName, itms);
+                return true;
             }
             catch (Exception ex)
             {

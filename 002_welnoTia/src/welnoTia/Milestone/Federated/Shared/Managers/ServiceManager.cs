@@ -52,7 +52,7 @@ namespace welnoTia.Milestone.Federated.Shared.Managers
                 // The tick handler is attached before starting, so the first tick is not missed.
                 StatusTimer_Instance.Start_TimerInstance(0);
 
-
+                ManagerIsInit = true;
                 return true;
             }
             catch (Exception ex)
@@ -295,6 +295,8 @@ namespace welnoTia.Milestone.Federated.Shared.Managers
             }
             // Cleared even if stopping threw, so the timer instance is not reused after close.
             StatusTimer_Instance = null;
+            sc?.Dispose();
+            sc = null;
         }
     }
 }
