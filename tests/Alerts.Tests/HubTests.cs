@@ -1,10 +1,16 @@
 using System.Net;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using SolvaVex.Core.Constructs;
 using welnoTia.Alerts.ServerHub;
+using welnoTia.Alerts.ServerHub.Components;
 using welnoTia.Milestone.Federated.Shared.Helpers;
 using welnoTia.Alerts.Shared.Managers;
 using welnoTia.Milestone.Federated.Shared.Models;
@@ -85,6 +91,10 @@ namespace Alerts.Tests
             var fed = await ConnectAsync(new HubLoginObject { HubClientGroup = HubClientGroup.WindowsService });
             var clients = hub.Master.ConfigManager;
             await Until(() => clients.GetLoggedInClients().Any(x => x.PSServerName == "PS-Servers"));
+            // A second video-management server gets a row of its own.
+            var second = new HubLoginObject { HubClientGroup = HubClientGroup.WindowsService, MSServerId = Guid.NewGuid() };
+            var fed2 = await ConnectAsync(second);
+            await Until(() => clients.GetLoggedInClients().Any(x => x.MSServerId == second.MSServerId));
             var html = await http.GetStringAsync("Servers");
             Assert.Contains("PS-Servers", html);
             Assert.Contains("WindowsService", html);
@@ -99,7 +109,27 @@ namespace Alerts.Tests
 
             await ps.DisposeAsync();
             await Until(() => clients.GetLoggedInClients().Single(x => x.PSServerName == "PS-Servers").ClientStatus == ClientStatus.Disconnected);
-            await fed.DisposeAsync();
+            await fed.DisposeAsync(); await fed2.DisposeAsync();
+        }
+
+        private int Handlers(string name) => (typeof(ConfigManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hub.Master.ConfigManager) as Delegate)?.GetInvocationList().Length ?? 0;
+
+        [Fact]
+        public async Task ClosedPages_StopFollowingTheManager()
+        {
+            int status = Handlers("OnStatusReceived"), added = Handlers("OnNewAlertReceived"), removed = Handlers("OnAlertsRemoved");
+            for (int i = 0; i < 3; i++) { await http.GetStringAsync("Servers"); await http.GetStringAsync("Alerts"); }
+            await Until(() => Handlers("OnStatusReceived") == status && Handlers("OnNewAlertReceived") == added && Handlers("OnAlertsRemoved") == removed);
+        }
+
+        [Fact]
+        public async Task ImageViewer_ControlsTargetItsCarousel()
+        {
+            using var scope = hub.App.Services.CreateScope();
+            await using var renderer = new HtmlRenderer(scope.ServiceProvider, NullLoggerFactory.Instance);
+            var html = await renderer.Dispatcher.InvokeAsync(async () => (await renderer.RenderComponentAsync<ImageViewer>(ParameterView.FromDictionary(new Dictionary<string, object> { ["imguris"] = new List<string> { "a.png", "b.png" } }))).ToHtmlString());
+            var id = Regex.Match(html, "id=\"([^\"]+)\"").Groups[1].Value;
+            Assert.Equal(4, Regex.Matches(html, "data-bs-target=\"#" + id + "\"").Count);
         }
 
         [Fact]

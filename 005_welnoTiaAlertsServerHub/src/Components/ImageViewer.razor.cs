@@ -12,7 +12,7 @@ namespace welnoTia.Alerts.ServerHub.Components
     /// Bootstrap carousel of the given image URIs that starts cycling through a JS module after
     /// each render.
     /// </summary>
-    public class ImageViewer : ComponentBase
+    public class ImageViewer : ComponentBase, IAsyncDisposable
     {
         [Inject]
         private IJSRuntime JS { get; set; }
@@ -56,10 +56,11 @@ namespace welnoTia.Alerts.ServerHub.Components
                 activeuri = imguris[index];
                 builder.OpenElement(9, "button");
                 builder.AddAttribute(10, "type", "button");
-                builder.AddAttribute(11, "data-bs-target", "#UUID");
+                builder.AddAttribute(11, "data-bs-target", "#" + UUID);
                 builder.AddAttribute(12, "data-bs-slide-to", index);
-                builder.AddAttribute(13, "class", "active");
-                builder.AddAttribute(14, "aria-current", "true");
+                // Only the first indicator starts active, with the first slide.
+                builder.AddAttribute(13, "class", index == 0 ? "active" : null);
+                builder.AddAttribute(14, "aria-current", index == 0 ? "true" : null);
                 builder.AddAttribute(15, "aria-label", "Image " + index.ToString());
                 builder.CloseElement();
             }
@@ -83,13 +84,13 @@ namespace welnoTia.Alerts.ServerHub.Components
             builder.CloseElement();
             builder.AddMarkupContent(24, "\r\n\t");
 
-            builder.AddMarkupContent(25, "<button class=\"carousel-control-prev\" type=\"button\" data-bs-target=\"#UUID\" data-bs-slide=\"prev\"><span class=\"carousel-control-prev-icon\" aria-hidden=\"true\"></span>\r\n\t\t<span class=\"visually-hidden\">Previous</span></button>\r\n\t");
-            builder.AddMarkupContent(26, "<button class=\"carousel-control-next\" type=\"button\" data-bs-target=\"#UUID\" data-bs-slide=\"next\"><span class=\"carousel-control-next-icon\" aria-hidden=\"true\"></span>\r\n\t\t<span class=\"visually-hidden\">Next</span></button>");
+            builder.AddMarkupContent(25, "<button class=\"carousel-control-prev\" type=\"button\" data-bs-target=\"#" + UUID + "\" data-bs-slide=\"prev\"><span class=\"carousel-control-prev-icon\" aria-hidden=\"true\"></span>\r\n\t\t<span class=\"visually-hidden\">Previous</span></button>\r\n\t");
+            builder.AddMarkupContent(26, "<button class=\"carousel-control-next\" type=\"button\" data-bs-target=\"#" + UUID + "\" data-bs-slide=\"next\"><span class=\"carousel-control-next-icon\" aria-hidden=\"true\"></span>\r\n\t\t<span class=\"visually-hidden\">Next</span></button>");
             builder.CloseElement();
         }
 
         /// <summary>
-        /// Runs on every render, not only the first, so the module is imported and startCarousel is
+        /// Runs on every render, not only the first: the module is imported once and startCarousel is
         /// called again each time.
         /// </summary>
         protected override async Task OnAfterRenderAsync(bool firstRender)
@@ -97,7 +98,7 @@ namespace welnoTia.Alerts.ServerHub.Components
             string MethodName = "OnAfterRenderAsync";
             try
             {
-                JsRef = await JS.InvokeAsync<IJSObjectReference>("import", "./Components/ImageViewer.razor.js");
+                JsRef ??= await JS.InvokeAsync<IJSObjectReference>("import", "./Components/ImageViewer.razor.js");
                 await JsRef.InvokeVoidAsync("startCarousel", UUID);
             }
             catch (Exception ex)
@@ -110,6 +111,18 @@ namespace welnoTia.Alerts.ServerHub.Components
                     return;
                 }
                 Console.WriteLine(ex.Message);
+            }
+        }
+
+        public async ValueTask DisposeAsync()
+        {
+            try
+            {
+                if (JsRef != null) await JsRef.DisposeAsync();
+            }
+            catch (JSDisconnectedException)
+            {
+                // The browser has gone, and the module's reference with it.
             }
         }
 

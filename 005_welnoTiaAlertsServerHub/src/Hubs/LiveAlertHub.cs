@@ -242,7 +242,7 @@ namespace welnoTia.Alerts.ServerHub.Hubs
         private async Task<HubLoginObject> GetClientObjectAsync()
         {
             string MethodName = "GetClientObjectAsync";
-            HubLoginObject hlo = new HubLoginObject();
+            HubLoginObject hlo = null;
             try
             {
                 string id = Context.ConnectionId;

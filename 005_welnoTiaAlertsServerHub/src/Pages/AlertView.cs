@@ -23,7 +23,7 @@ namespace welnoTia.Alerts.ServerHub.Pages
     /// renders. Keep each one unique and stable when adding or moving elements.
     /// </summary>
     [Route("/AlertView")]
-    public class AlertView : ComponentBase, IDisposable
+    public class AlertView : ComponentBase, IDisposable, IAsyncDisposable
     {
 
 

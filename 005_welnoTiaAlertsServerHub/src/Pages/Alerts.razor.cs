@@ -19,7 +19,7 @@ namespace welnoTia.Alerts.ServerHub.Pages
     using welnoTia.Alerts.ServerHub.Helpers;
 
     [Route("/Alerts")]
-    public class Alerts : ComponentBase
+    public class Alerts : ComponentBase, IDisposable
     {
         #region Injections
 
@@ -88,8 +88,8 @@ namespace welnoTia.Alerts.ServerHub.Pages
                 // that arrives between the two steps is covered by neither.
                 GetWelnotiaAlerts();
 
-                // These subscriptions tie this page instance to the ConfigManager events for as
-                // long as master keeps the handlers.
+                // These subscriptions tie this page instance to the ConfigManager events until
+                // Dispose removes them.
                 master.ConfigManager.OnNewAlertReceived += OnNewAlertReceived;
                 master.ConfigManager.OnAlertsRemoved += OnAlertsRemoved;
             }
@@ -336,9 +336,9 @@ namespace welnoTia.Alerts.ServerHub.Pages
             string MethodName = "OnAfterRenderAsync";
             try
             {
-                // The page script module is imported after rendering, because JS interop is not
-                // available before the first render completes.
-                JsRef =  await JS.InvokeAsync<IJSObjectReference>("import", "./Pages/Alerts.razor.js");
+                // The page script module is imported once, after rendering, because JS interop is
+                // not available before the first render completes.
+                JsRef ??= await JS.InvokeAsync<IJSObjectReference>("import", "./Pages/Alerts.razor.js");
                 firstRender = false;
             }
             catch (Exception ex)
@@ -348,6 +348,15 @@ namespace welnoTia.Alerts.ServerHub.Pages
                 else
                     Console.WriteLine(ex.Message);
             }
+        }
+
+        /// <summary>
+        /// The manager outlives the page: its handlers are removed when the page closes.
+        /// </summary>
+        public void Dispose()
+        {
+            master.ConfigManager.OnNewAlertReceived -= OnNewAlertReceived;
+            master.ConfigManager.OnAlertsRemoved -= OnAlertsRemoved;
         }
 
         bool PopupVisible;

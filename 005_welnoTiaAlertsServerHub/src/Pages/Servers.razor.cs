@@ -22,11 +22,12 @@ namespace welnoTia.Alerts.ServerHub.Pages
     /// second, and keeps them current from status events.
     /// </summary>
     [Route("/Servers")]
-    public class Servers : ComponentBase
+    public class Servers : ComponentBase, IDisposable
     {
         private IGrid? alertGrid { get; set; }
         private IGrid? winserverGrid { get; set; }
         private welnoTia.Alerts.ServerHub.Components.GridContextMenuContainer ContextMenuContainer { get; set; }
+        private welnoTia.Alerts.ServerHub.Components.GridContextMenuContainer MsContextMenuContainer { get; set; }
         [Inject] private IJSRuntime JS { get; set; } = null!;
         [Inject] private IWebHostEnvironment Environment { get; set; } = null!;
         [Inject]
@@ -78,8 +79,8 @@ namespace welnoTia.Alerts.ServerHub.Pages
                     }
                 }
 
-                // From this point status events update the grids. The handler is not removed
-                // anywhere in the shown code, so the manager keeps a reference to this page.
+                // From this point status events update the grids, until Dispose removes the
+                // handler.
                 master.ConfigManager.OnStatusReceived += OnStatusReceived;
             }
             catch (Exception ex)
@@ -126,13 +127,12 @@ namespace welnoTia.Alerts.ServerHub.Pages
         {
             if (GridContextMenuHelper.IsContextMenuElement(e.ElementType))
             {
-                // Both grids share one ContextMenuContainer field, and the second grid's reference
-                // capture overwrites the first, so a right-click on either grid goes to the
-                // processing server container.
+                // Each grid has its own container: a right-click on the milestone grid goes to
+                // MsContextMenuContainer, one on the processing grid to ContextMenuContainer.
                 e.Attributes["oncontextmenu"] = EventCallback.Factory.Create<MouseEventArgs>(this, async (MouseEventArgs mArgs) =>
                 {
 
-                    await ContextMenuContainer.Grid_ContextMenu(e, mArgs);
+                    await (e.Grid == winserverGrid ? MsContextMenuContainer : ContextMenuContainer).Grid_ContextMenu(e, mArgs);
 
                 });
             }
@@ -157,10 +157,9 @@ namespace welnoTia.Alerts.ServerHub.Pages
                     {
                         if (itm.HubClientGroup == HubClientGroup.WindowsService)
                         {
-                            // Matches on group only, so every milestone event updates the first
-                            // milestone row; a second milestone server never gets a row of its own
-                            // while one is already listed.
-                            var msClientOnList = MsObjects.Where(x => x.HubClientGroup == HubClientGroup.WindowsService).FirstOrDefault();
+                            // Milestone servers match on MSServerId, so each server keeps one
+                            // row; an unseen id is appended as a new row.
+                            var msClientOnList = MsObjects.Where(x => x.HubClientGroup == HubClientGroup.WindowsService && x.MSServerId == itm.MSServerId).FirstOrDefault();
                             if (msClientOnList != null)
                             {
                                 // Any other status leaves the stored status unchanged, but the
@@ -220,6 +219,14 @@ namespace welnoTia.Alerts.ServerHub.Pages
             }
         }
 
+
+        /// <summary>
+        /// The manager outlives the page: its handler is removed when the page closes.
+        /// </summary>
+        public void Dispose()
+        {
+            master.ConfigManager.OnStatusReceived -= OnStatusReceived;
+        }
 
         /// <summary>
         /// Bound to both grids; clicking a row currently does nothing.
@@ -314,7 +321,7 @@ namespace welnoTia.Alerts.ServerHub.Pages
                     // still null.
                     __builder3.AddAttribute(55, "Grid", winserverGrid);
                     __builder3.AddComponentReferenceCapture(56, (__value) => {
-                        ContextMenuContainer = (welnoTia.Alerts.ServerHub.Components.GridContextMenuContainer)__value;
+                        MsContextMenuContainer = (welnoTia.Alerts.ServerHub.Components.GridContextMenuContainer)__value;
                     }
                     );
                     __builder3.CloseComponent();

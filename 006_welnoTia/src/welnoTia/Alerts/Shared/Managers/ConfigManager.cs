@@ -85,7 +85,7 @@ namespace welnoTia.Alerts.Shared.Managers
                 {
                     if (itm.HubClientGroup == HubClientGroup.WindowsService)
                     {
-                        var itmX = LoggedInclientList.Find(x => x.HubClientGroup == HubClientGroup.WindowsService);
+                        var itmX = LoggedInclientList.Find(x => x.HubClientGroup == HubClientGroup.WindowsService && x.MSServerId == itm.MSServerId);
                         if (itmX != null)
                         {
                             if (itm.ClientStatus == ClientStatus.NoConnection || itm.ClientStatus == ClientStatus.Disconnected)
@@ -116,7 +116,7 @@ namespace welnoTia.Alerts.Shared.Managers
                             if (itm.ClientStatus == ClientStatus.Activity && itmX.ClientStatus == ClientStatus.Disconnected)
                                 itmX.ClientStatus = ClientStatus.Connected;
 
-                            itmX.LastMilestoneSentTime = itm.LastAlertReceived;
+                            itmX.LastMilestoneSentTime = itm.LastMilestoneSentTime;
 
                             itmX.LastAlertReceived = itm.LastAlertReceived;
                             itmX.LastPingReceived = itm.LastPingReceived;
@@ -154,30 +154,23 @@ namespace welnoTia.Alerts.Shared.Managers
             string MethodName = "AddWelnotiaAlert";
             try
             {
-
-                var alert = welnoTiaAlerts.Find(x => x.FinalEventID == itm.FinalEventID && x.ExternalSystemDeviceId == itm.ExternalSystemDeviceId);
-                if (alert == null)
+                lock (welnoTiaAlertsLock)
                 {
-                    lock (welnoTiaAlertsLock)
+                    var alert = welnoTiaAlerts.Find(x => x.FinalEventID == itm.FinalEventID && x.ExternalSystemDeviceId == itm.ExternalSystemDeviceId);
+                    if (alert == null)
                     {
                         welnoTiaAlerts.Add(itm);
+
+                        OnNewAlertReceived?.Invoke(this, itm);
                     }
 
-                    OnNewAlertReceived?.Invoke(this, itm);
-                }
-
-                if (welnoTiaAlerts.Count > 100)
-                {
-                    var remList = welnoTiaAlerts.OrderBy(x => x.AlertTimeUTC).Take(5).ToList();
-                    lock (welnoTiaAlertsLock)
+                    if (welnoTiaAlerts.Count > 100)
                     {
+                        var remList = welnoTiaAlerts.OrderBy(x => x.AlertTimeUTC).Take(5).ToList();
                         foreach (var t in remList) welnoTiaAlerts.Remove(t);
 
                         OnAlertsRemoved?.Invoke(this, remList.ToList());
-
                     }
-
-
                 }
 
             }
