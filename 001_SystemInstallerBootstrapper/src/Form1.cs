@@ -301,6 +301,7 @@ namespace System_Installer_Bootstrapper
                     if(obj.InstallerType == InstallerType.PreRequisites)
                     {
                         bool iisfailed = false;
+                        bool runtimefailed = false;
 
                         await Obj_StatusUpdated(obj, "Checking IIS");
                         bool iisinstalled = await CheckIIS();
@@ -326,23 +327,27 @@ namespace System_Installer_Bootstrapper
                             }
                         }
                         await Obj_StatusUpdated(obj, "Installing .net core 3 hosting bundle");
-                        await InstallNetCoreHosting3();
-                        await Obj_StatusUpdated(obj, ".net core 3 hosting bundle installed");
+                        bool installed = await InstallNetCoreHosting3();
+                        await Obj_StatusUpdated(obj, installed ? ".net core 3 hosting bundle installed" : ".net core 3 hosting bundle failed to install");
+                        runtimefailed |= !installed;
                         await Obj_ProgressUpdated(obj, 100);
 
                         await Obj_StatusUpdated(obj, "Installing .net core 6 hosting bundle");
-                        await InstallNetCoreHosting6();
-                        await Obj_StatusUpdated(obj, ".net core 6 hosting bundle installed");
+                        installed = await InstallNetCoreHosting6();
+                        await Obj_StatusUpdated(obj, installed ? ".net core 6 hosting bundle installed" : ".net core 6 hosting bundle failed to install");
+                        runtimefailed |= !installed;
                         await Obj_ProgressUpdated(obj, 100);
 
                         await Obj_StatusUpdated(obj, "Installing .net core 6 runtime");
-                        await InstallNetCoreRuntime6();
-                        await Obj_StatusUpdated(obj, ".net core 6 runtime bundle installed");
+                        installed = await InstallNetCoreRuntime6();
+                        await Obj_StatusUpdated(obj, installed ? ".net core 6 runtime bundle installed" : ".net core 6 runtime failed to install");
+                        runtimefailed |= !installed;
                         await Obj_ProgressUpdated(obj, 100);
 
                         await Obj_StatusUpdated(obj, "Installing .net 6 runtime");
-                        await InstallNetRuntime6();
-                        await Obj_StatusUpdated(obj, ".net 6 runtime bundle installed");
+                        installed = await InstallNetRuntime6();
+                        await Obj_StatusUpdated(obj, installed ? ".net 6 runtime bundle installed" : ".net 6 runtime failed to install");
+                        runtimefailed |= !installed;
                         await Obj_ProgressUpdated(obj, 100);
 
 
@@ -350,6 +355,11 @@ namespace System_Installer_Bootstrapper
                         {
                             await Obj_StatusUpdated(obj, "IIS failed to install. Please install IIS manually then restart, and run the installer again.");
                             await Obj_ProgressUpdated(obj, 100);
+                            obj.Result= ImageResourceCache.Default.GetImage("images/actions/cancel_16x16.png");
+                        }
+                        else if (runtimefailed)
+                        {
+                            await Obj_StatusUpdated(obj, "A .net runtime failed to install. Please install it manually, and run the installer again.");
                             obj.Result= ImageResourceCache.Default.GetImage("images/actions/cancel_16x16.png");
                         }
                         else
@@ -379,9 +389,11 @@ namespace System_Installer_Bootstrapper
 
                     obj.Installing = false;
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    obj.Installing = false;
+                    await Obj_StatusUpdated(obj, "Install failed: " + ex.Message);
+                    obj.Result = ImageResourceCache.Default.GetImage("images/actions/cancel_16x16.png");
                 }
 
                 obj.StatusUpdated -= Obj_StatusUpdated;
@@ -511,11 +523,11 @@ namespace System_Installer_Bootstrapper
             {
                 DirectoryInfo dInfo = new DirectoryInfo(fullPath);
                 DirectorySecurity dSecurity = dInfo.GetAccessControl();
-                var sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+                var sid = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
 
                 dSecurity.AddAccessRule(new FileSystemAccessRule(
                     sid,
-                    FileSystemRights.FullControl,
+                    FileSystemRights.Modify,
                     InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit,
                     PropagationFlags.NoPropagateInherit,
                     AccessControlType.Allow));
@@ -531,6 +543,7 @@ namespace System_Installer_Bootstrapper
 
         async Task<bool> InstallNetCoreHosting3()
         {
+            bool installed = false;
             await Task.Run(() =>
             {
                 try
@@ -550,16 +563,18 @@ namespace System_Installer_Bootstrapper
                     proc.StartInfo = psi;
                     proc.Start();
                     proc.WaitForExit();
+                    installed = proc.ExitCode == 0 || proc.ExitCode == 3010;
                 }
                 catch
                 {
 
                 }
             });
-            return true;
+            return installed;
         }
         async Task<bool> InstallNetCoreHosting6()
         {
+            bool installed = false;
             await Task.Run(() =>
             {
                 try
@@ -579,18 +594,20 @@ namespace System_Installer_Bootstrapper
                     proc.StartInfo = psi;
                     proc.Start();
                     proc.WaitForExit();
+                    installed = proc.ExitCode == 0 || proc.ExitCode == 3010;
                 }
                 catch
                 {
 
                 }
             });
-            return true;
+            return installed;
         }
 
 
         async Task<bool> InstallNetRuntime6()
         {
+            bool installed = false;
             await Task.Run(() =>
             {
                 try
@@ -610,17 +627,19 @@ namespace System_Installer_Bootstrapper
                     proc.StartInfo = psi;
                     proc.Start();
                     proc.WaitForExit();
+                    installed = proc.ExitCode == 0 || proc.ExitCode == 3010;
                 }
                 catch
                 {
 
                 }
             });
-            return true;
+            return installed;
         }
 
         async Task<bool> InstallNetCoreRuntime6()
         {
+            bool installed = false;
             await Task.Run(() =>
             {
                 try
@@ -640,13 +659,14 @@ namespace System_Installer_Bootstrapper
                     proc.StartInfo = psi;
                     proc.Start();
                     proc.WaitForExit();
+                    installed = proc.ExitCode == 0 || proc.ExitCode == 3010;
                 }
                 catch
                 {
 
                 }
             });
-            return true;
+            return installed;
         }
 
 

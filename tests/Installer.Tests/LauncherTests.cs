@@ -169,15 +169,20 @@ namespace Installer.Tests
                 ClickItem(chk, 0);
                 ClickItem(chk, 1);
                 Next(form);
+                var rows = Field<System.ComponentModel.BindingList<InstallerObject>>(form, "SelectedInstallerObjects");
+                var statuses = new List<string>();
+                rows[0].PropertyChanged += (s, e) => statuses.Add(rows[0].Status);
                 Next(form);
                 var installPage = Field<DevExpress.XtraWizard.WizardPage>(form, "wizPageInstall");
                 var deadline = DateTime.Now.AddSeconds(60);
                 while (!installPage.AllowNext && DateTime.Now < deadline)
                     Application.DoEvents();
 
-                var rows = Field<System.ComponentModel.BindingList<InstallerObject>>(form, "SelectedInstallerObjects");
                 Assert.Equal(new[] { InstallerType.PreRequisites, InstallerType.MilestoneHubServer, InstallerType.MilestoneHubService }, rows.Select(r => r.InstallerType).ToArray());
                 Assert.StartsWith("IIS failed to install", rows[0].Status);
+                // The bundled runtime installers are placeholders that cannot run here: none is reported installed.
+                Assert.Contains(".net 6 runtime failed to install", statuses);
+                Assert.DoesNotContain(statuses, s => s.EndsWith("installed"));
                 Assert.Same(ImageResourceCache.Default.GetImage("images/actions/cancel_16x16.png"), rows[0].Result);
                 foreach (var row in rows.Skip(1))
                 {
