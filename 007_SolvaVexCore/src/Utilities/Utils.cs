@@ -248,9 +248,9 @@ namespace SolvaVex.Core.Utilities
         {
             DirectoryInfo dInfo = new DirectoryInfo(fullPath);
             System.Security.AccessControl.DirectorySecurity dSecurity = dInfo.GetAccessControl();
-            SecurityIdentifier Everyone = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-            dSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(Everyone,
-                                                                              System.Security.AccessControl.FileSystemRights.FullControl,
+            SecurityIdentifier Users = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
+            dSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(Users,
+                                                                              System.Security.AccessControl.FileSystemRights.Modify,
                                                                               System.Security.AccessControl.InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit,
                                                                         System.Security.AccessControl.PropagationFlags.NoPropagateInherit,
                                                                               System.Security.AccessControl.AccessControlType.Allow));

@@ -33,8 +33,8 @@ namespace welnoTia.Milestone.Federated.Shared.Helpers
             {
                 DirectoryInfo dInfo = new DirectoryInfo(fullPath);
                 DirectorySecurity dSecurity = dInfo.GetAccessControl();
-                var SI = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-                dSecurity.AddAccessRule(new FileSystemAccessRule(SI, FileSystemRights.FullControl, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+                var SI = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
+                dSecurity.AddAccessRule(new FileSystemAccessRule(SI, FileSystemRights.Modify, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
                 dInfo.SetAccessControl(dSecurity);
             }
             catch
