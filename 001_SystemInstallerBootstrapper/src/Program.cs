@@ -33,7 +33,7 @@ namespace System_Installer_Bootstrapper
         private static void RunSetup(List<InstallerObject> InstallerObjects)
         {
 
-            Form1 frm = new Form1(InstallerObjects);
+            InstallerWizard frm = new InstallerWizard(InstallerObjects);
             frm.ShowDialog();
 
         }

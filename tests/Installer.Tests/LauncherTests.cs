@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Installer.Tests
 {
-    /// <summary>Drives the launcher as a user does: the real packages, the msiexec stand-in and Form1 under X.</summary>
+    /// <summary>Drives the launcher as a user does: the real packages, the msiexec stand-in and InstallerWizard under X.</summary>
     public class LauncherTests
     {
         const string UninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
@@ -46,7 +46,7 @@ namespace Installer.Tests
 
         static List<InstallerObject> SetupDependencies()
         {
-            var program = typeof(System_Installer_Bootstrapper.Form1).Assembly.GetType("System_Installer_Bootstrapper.Program");
+            var program = typeof(System_Installer_Bootstrapper.InstallerWizard).Assembly.GetType("System_Installer_Bootstrapper.Program");
             return (List<InstallerObject>)program.GetMethod("SetupDependencies", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         }
 
@@ -55,9 +55,9 @@ namespace Installer.Tests
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
-        static System_Installer_Bootstrapper.Form1 ShowForm()
+        static System_Installer_Bootstrapper.InstallerWizard ShowForm()
         {
-            var form = new System_Installer_Bootstrapper.Form1(SetupDependencies());
+            var form = new System_Installer_Bootstrapper.InstallerWizard(SetupDependencies());
             form.Show();
             Application.DoEvents();
             return form;

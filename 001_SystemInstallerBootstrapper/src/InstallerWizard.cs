@@ -21,7 +21,7 @@ using DevExpress.Images;
 
 namespace System_Installer_Bootstrapper
 {
-    public partial class Form1 : Form
+    public partial class InstallerWizard : Form
     {
         JoinableTaskFactory joinableTaskFactory = null;
         BindingList<InstallerObject> InstallerObjects = new BindingList<InstallerObject>();
@@ -34,7 +34,7 @@ namespace System_Installer_Bootstrapper
 
         System.Threading.CancellationTokenSource ctx = new System.Threading.CancellationTokenSource();
 
-        public Form1(List<InstallerObject> _InstallerObjects)
+        public InstallerWizard(List<InstallerObject> _InstallerObjects)
         {
             InitializeComponent();
 

@@ -1,6 +1,6 @@
 namespace System_Installer_Bootstrapper
 {
-    partial class Form1
+    partial class InstallerWizard
     {
         /// <summary>
         /// Required designer variable.
@@ -54,7 +54,7 @@ namespace System_Installer_Bootstrapper
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Form1));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(InstallerWizard));
             this.wizardControl1 = new DevExpress.XtraWizard.WizardControl();
             this.welcomeWizardPage1 = new DevExpress.XtraWizard.WelcomeWizardPage();
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
@@ -360,14 +360,14 @@ namespace System_Installer_Bootstrapper
             this.imageCollection1.InsertGalleryImage("refresh2_16x16.png", "images/actions/refresh2_16x16.png", DevExpress.Images.ImageResourceCache.Default.GetImage("images/actions/refresh2_16x16.png"), 2);
             this.imageCollection1.Images.SetKeyName(2, "refresh2_16x16.png");
             // 
-            // Form1
+            // InstallerWizard
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(869, 579);
             this.Controls.Add(this.wizardControl1);
             this.Icon = (System.Drawing.Icon)resources.GetObject("$this.Icon");
-            this.Name = "Form1";
+            this.Name = "InstallerWizard";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "ObviRio";
             ((System.ComponentModel.ISupportInitialize)(this.wizardControl1)).EndInit();
