@@ -463,7 +463,6 @@ namespace System_Installer_Bootstrapper
                 {
                     var hit = grd.CalcHitInfo(new Point(e.X, e.Y));
                     int rhnd = hit.RowHandle;
-                    var rowinfo = hit.RowInfo;
                     if (hit.InRow && rhnd >= 0)
                     {
                         int indx = grd.GetDataSourceRowIndex(rhnd);
@@ -499,7 +498,7 @@ namespace System_Installer_Bootstrapper
             {
                 if (!Directory.Exists(path))
                 {
-                    var dinfo = Directory.CreateDirectory(path);
+                    Directory.CreateDirectory(path);
                     if (Directory.Exists(path))
                     {
                         var res = GrantAccess(path);

@@ -56,7 +56,6 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
     public class GridHitInfo
     {
         public int RowHandle { get; internal set; } = GridControl.InvalidRowHandle;
-        public object RowInfo { get; internal set; }
         public GridColumn Column { get; internal set; }
         public bool InRow => RowHandle != GridControl.InvalidRowHandle;
     }
@@ -131,7 +130,6 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (pt.Y >= GridControl.HeaderHeight && row < RowCount)
             {
                 hit.RowHandle = row;
-                hit.RowInfo = GetRow(row);
             }
             int x = 0;
             foreach (var col in VisibleColumns)
