@@ -301,7 +301,7 @@ namespace welnoTia.Alerts.ServerHub.Pages
             builder.AddAttribute(123, "VisibleChanged", EventCallback.Factory.Create<bool>(this, new Action<bool>(value => PopupVisible = value)));
             builder.AddAttribute(124, "BodyContentTemplate", (RenderFragment<IPopupElementInfo>)(context => popupBuilder =>
             {
-                popupBuilder.OpenComponent<ImageViewer2>(125);
+                popupBuilder.OpenComponent<SingleImageViewer>(125);
                 // The viewer receives the URI chosen in OnRowClick when the popup body renders.
                 popupBuilder.AddAttribute(126, "imguri", selectedImageUri);
                 popupBuilder.CloseComponent();

@@ -6,7 +6,7 @@ namespace welnoTia.Alerts.ServerHub.Components
     /// <summary>
     /// Shows a single image that fills its container.
     /// </summary>
-    public class ImageViewer2 : ComponentBase
+    public class SingleImageViewer : ComponentBase
     {
         [Parameter]
         public String imguri { get; set; }
