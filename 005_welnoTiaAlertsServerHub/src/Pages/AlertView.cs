@@ -222,8 +222,8 @@ namespace welnoTia.Alerts.ServerHub.Pages
                 // this order stays the primary sort.
                 columns.AddAttribute(113, "SortOrder", GridColumnSortOrder.Descending);
                 columns.AddAttribute(114, "SortIndex", 0);
-                columns.AddAttribute(115, "AllowSort", (bool?)false);
-                columns.AddAttribute(116, "AllowGroup", (bool?)false);
+                columns.AddAttribute(115, "AllowSort", false);
+                columns.AddAttribute(116, "AllowGroup", false);
                 columns.CloseComponent();
                 columns.OpenComponent<DxGridDataColumn>(118);
                 columns.AddAttribute(119, "FieldName", "EventTypeName");

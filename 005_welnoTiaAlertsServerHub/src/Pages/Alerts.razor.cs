@@ -132,13 +132,13 @@ namespace welnoTia.Alerts.ServerHub.Pages
                 cardBuilder.AddAttribute(9, "ChildContent", (RenderFragment)(bodyBuilder =>
                 {
                     bodyBuilder.OpenComponent<DxGrid>(10);
-                    bodyBuilder.AddAttribute(11, "Data", (object)alertViewModels);
+                    bodyBuilder.AddAttribute(11, "Data", alertViewModels);
                     bodyBuilder.AddAttribute(12, "RowClick", EventCallback.Factory.Create<GridRowClickEventArgs>(this, new Action<GridRowClickEventArgs>(OnRowClick)));
-                    bodyBuilder.AddAttribute(13, "SizeMode", (SizeMode?)SizeMode.Small);
+                    bodyBuilder.AddAttribute(13, "SizeMode", SizeMode.Small);
                     bodyBuilder.AddAttribute(14, "PageSize", 10);
                     bodyBuilder.AddAttribute(15, "PageSizeSelectorVisible", true);
                     // Page sizes offered to the user. The default of 10 matches PageSize.
-                    bodyBuilder.AddAttribute(16, "PageSizeSelectorItems", (IReadOnlyList<int>)new int[] { 10, 20, 50, 75, 100 });
+                    bodyBuilder.AddAttribute(16, "PageSizeSelectorItems", new int[] { 10, 20, 50, 75, 100 });
                     bodyBuilder.AddAttribute(17, "PagerPosition", GridPagerPosition.TopAndBottom);
                     bodyBuilder.AddAttribute(18, "CustomizeElement", new Action<GridCustomizeElementEventArgs>(Grid_CustomizeElement));
                     // The browser's own right-click menu is suppressed on the grid so that only
@@ -293,7 +293,7 @@ namespace welnoTia.Alerts.ServerHub.Pages
             builder.AddAttribute(118, "ShowFooter", true);
             builder.AddAttribute(119, "Width", "40vw");
             builder.AddAttribute(120, "Height", "40vw");
-            builder.AddAttribute(121, "SizeMode", (SizeMode?)SizeMode.Small);
+            builder.AddAttribute(121, "SizeMode", SizeMode.Small);
             // PopupVisible drives the popup's visibility. VisibleChanged writes it back when the
             // user closes the popup with Escape, the close button or OK, which keeps the next
             // toggle in OnRowClick consistent.

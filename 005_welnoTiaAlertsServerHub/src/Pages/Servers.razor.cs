@@ -253,7 +253,7 @@ namespace welnoTia.Alerts.ServerHub.Pages
                     // appear on the next render.
                     __builder3.AddAttribute(9, "Data", MsObjects);
                     __builder3.AddAttribute(10, "RowClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<DevExpress.Blazor.GridRowClickEventArgs>(this, OnRowClick));
-                    __builder3.AddAttribute(11, "SizeMode", (DevExpress.Blazor.SizeMode?)DevExpress.Blazor.SizeMode.Small);
+                    __builder3.AddAttribute(11, "SizeMode", DevExpress.Blazor.SizeMode.Small);
                     __builder3.AddAttribute(12, "PageSize", 50);
                     __builder3.AddAttribute(13, "PageSizeSelectorVisible", false);
                     __builder3.AddAttribute(14, "PageSizeSelectorItems", new[] { 10, 20, 50, 75, 100, 150 });
@@ -345,7 +345,7 @@ namespace welnoTia.Alerts.ServerHub.Pages
                     __builder3.OpenComponent<DevExpress.Blazor.DxGrid>(66);
                     __builder3.AddAttribute(67, "Data", PsObjects);
                     __builder3.AddAttribute(68, "RowClick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<DevExpress.Blazor.GridRowClickEventArgs>(this, OnRowClick));
-                    __builder3.AddAttribute(69, "SizeMode", (DevExpress.Blazor.SizeMode?)DevExpress.Blazor.SizeMode.Small);
+                    __builder3.AddAttribute(69, "SizeMode", DevExpress.Blazor.SizeMode.Small);
                     __builder3.AddAttribute(70, "PageSize", 50);
                     __builder3.AddAttribute(71, "PageSizeSelectorVisible", false);
                     __builder3.AddAttribute(72, "PageSizeSelectorItems", new[] { 10, 20, 50, 75, 100, 150 });
