@@ -48,7 +48,6 @@ namespace welnoTia.Alerts.ServerHub.Hubs
             };
             try
             {
-                string id = Context.ConnectionId;
                 await WriteToLog("New AlertMessage Received. Deserializing.... Length = " + _alertMessage.Length);
                 await UpdateLastAlertTime();
                 await Clients.Groups(HubClientGroup.AIClient.ToString(), HubClientGroup.WindowsService.ToString(), HubClientGroup.Web.ToString()).SendAsync(_invokeMethodNameOnClient, _alertMessage);
@@ -85,7 +84,6 @@ namespace welnoTia.Alerts.ServerHub.Hubs
             string MethodName = "GetConnectedClientsAsync";
             try
             {
-                string id = Context.ConnectionId;
                 await WriteToLog("GetConnectedClientsAsync Received");
                 await Clients.Caller.SendAsync("LoggedInclientsReceiverAsync", LoggedInClients.ToList());
 

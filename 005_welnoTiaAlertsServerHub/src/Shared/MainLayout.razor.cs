@@ -103,8 +103,7 @@ namespace welnoTia.Alerts.ServerHub.Shared
             {
                 navItems = GetNavItems();
             }
-            var SidebarData = await Task.FromResult(request.ApplyTo(navItems));
-            return SidebarData;
+            return await Task.FromResult(request.ApplyTo(navItems));
         }
 
         /// <summary>
