@@ -24,7 +24,7 @@ namespace welnoTia.Alerts.ServerHub.Pages
     [Route("/Servers")]
     public class Servers : ComponentBase, IDisposable
     {
-        private IGrid? alertGrid { get; set; }
+        private IGrid? psServerGrid { get; set; }
         private IGrid? winserverGrid { get; set; }
         private welnoTia.Alerts.ServerHub.Components.GridContextMenuContainer ContextMenuContainer { get; set; }
         private welnoTia.Alerts.ServerHub.Components.GridContextMenuContainer MsContextMenuContainer { get; set; }
@@ -67,15 +67,15 @@ namespace welnoTia.Alerts.ServerHub.Pages
                 // other than the two shown is left out of both grids.
                 var RequestedObjects = master.ConfigManager.GetLoggedInClients();
 
-                foreach (var obj in RequestedObjects)
+                foreach (var client in RequestedObjects)
                 {
-                    if (obj.HubClientGroup == HubClientGroup.ProcessingServer)
+                    if (client.HubClientGroup == HubClientGroup.ProcessingServer)
                     {
-                        PsObjects.Add(obj);
+                        PsObjects.Add(client);
                     }
-                    else if (obj.HubClientGroup == HubClientGroup.WindowsService)
+                    else if (client.HubClientGroup == HubClientGroup.WindowsService)
                     {
-                        MsObjects.Add(obj);
+                        MsObjects.Add(client);
                     }
                 }
 
@@ -422,13 +422,13 @@ namespace welnoTia.Alerts.ServerHub.Pages
                     }
                     ));
                     __builder3.AddComponentReferenceCapture(126, (__value) => {
-                        alertGrid = (DevExpress.Blazor.DxGrid)__value;
+                        psServerGrid = (DevExpress.Blazor.DxGrid)__value;
                     }
                     );
                     __builder3.CloseComponent();
                     __builder3.AddMarkupContent(127, "\r\n\r\n        ");
                     __builder3.OpenComponent<welnoTia.Alerts.ServerHub.Components.GridContextMenuContainer>(128);
-                    __builder3.AddAttribute(129, "Grid", alertGrid);
+                    __builder3.AddAttribute(129, "Grid", psServerGrid);
                     __builder3.AddComponentReferenceCapture(130, (__value) => {
                         ContextMenuContainer = (welnoTia.Alerts.ServerHub.Components.GridContextMenuContainer)__value;
                     }
