@@ -85,18 +85,18 @@ namespace welnoTia.Alerts.Shared.Managers
                 {
                     if (itm.HubClientGroup == HubClientGroup.WindowsService)
                     {
-                        var itmX = LoggedInclientList.Find(x => x.HubClientGroup == HubClientGroup.WindowsService && x.MSServerId == itm.MSServerId);
-                        if (itmX != null)
+                        var clientOnList = LoggedInclientList.Find(x => x.HubClientGroup == HubClientGroup.WindowsService && x.MSServerId == itm.MSServerId);
+                        if (clientOnList != null)
                         {
                             if (itm.ClientStatus == ClientStatus.NoConnection || itm.ClientStatus == ClientStatus.Disconnected)
-                                itmX.ClientStatus = itm.ClientStatus;
+                                clientOnList.ClientStatus = itm.ClientStatus;
 
-                            if (itm.ClientStatus == ClientStatus.Activity && itmX.ClientStatus == ClientStatus.Disconnected)
-                                itmX.ClientStatus = ClientStatus.Connected;
+                            if (itm.ClientStatus == ClientStatus.Activity && clientOnList.ClientStatus == ClientStatus.Disconnected)
+                                clientOnList.ClientStatus = ClientStatus.Connected;
 
-                            itmX.LastMilestoneSentTime = itm.LastMilestoneSentTime;
-                            itmX.LastPingReceived = itm.LastPingReceived;
-                            itmX.LastAlertReceived = itm.LastAlertReceived;
+                            clientOnList.LastMilestoneSentTime = itm.LastMilestoneSentTime;
+                            clientOnList.LastPingReceived = itm.LastPingReceived;
+                            clientOnList.LastAlertReceived = itm.LastAlertReceived;
                         }
                         else LoggedInclientList.Add(itm);
 
@@ -105,21 +105,21 @@ namespace welnoTia.Alerts.Shared.Managers
                     }
                     else if (itm.HubClientGroup == HubClientGroup.ProcessingServer)
                     {
-                        var itmX = LoggedInclientList.Find(x => x.HubClientGroup == HubClientGroup.ProcessingServer && x.PSServerId == itm.PSServerId);
+                        var clientOnList = LoggedInclientList.Find(x => x.HubClientGroup == HubClientGroup.ProcessingServer && x.PSServerId == itm.PSServerId);
 
 
-                        if (itmX != null)
+                        if (clientOnList != null)
                         {
                             if (itm.ClientStatus == ClientStatus.NoConnection || itm.ClientStatus == ClientStatus.Disconnected)
-                                itmX.ClientStatus = itm.ClientStatus;
+                                clientOnList.ClientStatus = itm.ClientStatus;
 
-                            if (itm.ClientStatus == ClientStatus.Activity && itmX.ClientStatus == ClientStatus.Disconnected)
-                                itmX.ClientStatus = ClientStatus.Connected;
+                            if (itm.ClientStatus == ClientStatus.Activity && clientOnList.ClientStatus == ClientStatus.Disconnected)
+                                clientOnList.ClientStatus = ClientStatus.Connected;
 
-                            itmX.LastMilestoneSentTime = itm.LastMilestoneSentTime;
+                            clientOnList.LastMilestoneSentTime = itm.LastMilestoneSentTime;
 
-                            itmX.LastAlertReceived = itm.LastAlertReceived;
-                            itmX.LastPingReceived = itm.LastPingReceived;
+                            clientOnList.LastAlertReceived = itm.LastAlertReceived;
+                            clientOnList.LastPingReceived = itm.LastPingReceived;
                         }
                         else
                             LoggedInclientList.Add(itm);
@@ -183,17 +183,17 @@ namespace welnoTia.Alerts.Shared.Managers
         public List<welnoTiaAlert_Lite> GetWelnotiaAlerts()
         {
             string MethodName = "GetWelnotiaAlerts";
-            var clients = new List<welnoTiaAlert_Lite>();
+            var alerts = new List<welnoTiaAlert_Lite>();
             try
             {
-                if (welnoTiaAlerts.Count > 0) clients.AddRange(welnoTiaAlerts);
+                if (welnoTiaAlerts.Count > 0) alerts.AddRange(welnoTiaAlerts);
 
             }
             catch (Exception ex)
             {
                 master.ClientLogger.LogError(ex, ClassName, MethodName, false);
             }
-            return clients;
+            return alerts;
         }
         public bool DecompressAndDeserializeAlert(byte[] _NewAlert_Compressed, out welnoTiaAlert_Lite IA)
         {
