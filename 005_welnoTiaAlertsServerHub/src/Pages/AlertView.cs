@@ -476,8 +476,8 @@ namespace welnoTia.Alerts.ServerHub.Pages
             {
                 // Convert.ToInt32 rounds the double screen coordinates to the nearest even integer
                 // on ties, so 10.5 becomes 10 and 11.5 becomes 12.
-                var DialogDisplayOptions = new DevExpress.Blazor.DialogDisplayOptions(new System.Drawing.Point(Convert.ToInt32(args.MouseEventArgs.ScreenX), Convert.ToInt32(args.MouseEventArgs.ScreenY)));
-                HistoryGrid.ShowColumnChooser(DialogDisplayOptions);
+                var displayOptions = new DevExpress.Blazor.DialogDisplayOptions(new System.Drawing.Point(Convert.ToInt32(args.MouseEventArgs.ScreenX), Convert.ToInt32(args.MouseEventArgs.ScreenY)));
+                HistoryGrid.ShowColumnChooser(displayOptions);
             }
             catch (Exception ex)
             {
