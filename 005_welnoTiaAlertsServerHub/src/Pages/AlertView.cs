@@ -222,8 +222,8 @@ namespace welnoTia.Alerts.ServerHub.Pages
                 // this order stays the primary sort.
                 columns.AddAttribute(113, "SortOrder", GridColumnSortOrder.Descending);
                 columns.AddAttribute(114, "SortIndex", 0);
-                columns.AddAttribute(115, "AllowSort", (bool?)false);
-                columns.AddAttribute(116, "AllowGroup", (bool?)false);
+                columns.AddAttribute(115, "AllowSort", false);
+                columns.AddAttribute(116, "AllowGroup", false);
                 columns.CloseComponent();
                 columns.OpenComponent<DxGridDataColumn>(118);
                 columns.AddAttribute(119, "FieldName", "EventTypeName");
@@ -476,8 +476,8 @@ namespace welnoTia.Alerts.ServerHub.Pages
             {
                 // Convert.ToInt32 rounds the double screen coordinates to the nearest even integer
                 // on ties, so 10.5 becomes 10 and 11.5 becomes 12.
-                var DialogDisplayOptions = new DevExpress.Blazor.DialogDisplayOptions(new System.Drawing.Point(Convert.ToInt32(args.MouseEventArgs.ScreenX), Convert.ToInt32(args.MouseEventArgs.ScreenY)));
-                HistoryGrid.ShowColumnChooser(DialogDisplayOptions);
+                var displayOptions = new DevExpress.Blazor.DialogDisplayOptions(new System.Drawing.Point(Convert.ToInt32(args.MouseEventArgs.ScreenX), Convert.ToInt32(args.MouseEventArgs.ScreenY)));
+                HistoryGrid.ShowColumnChooser(displayOptions);
             }
             catch (Exception ex)
             {
