@@ -425,7 +425,7 @@ namespace SolvaVex.Core.Milestone.PluginComponents
                 // Start is taken only when the log level is above 3. The same condition guards the
                 // duration below, so the two checks must stay in step or the time is measured from
                 // zero.
-                if ((int)Log.LogLevel > 3)
+                if (Log.LogLevel > LogPriority.Full)
                 {
                     Start = DateTime.Now.Ticks;
                 }
@@ -458,7 +458,7 @@ namespace SolvaVex.Core.Milestone.PluginComponents
                 {
                     MessageReceived(this, new MIPMessageEventArgs<T>(m, Source_FQID));
                 }
-                if ((int)Log.LogLevel > 3)
+                if (Log.LogLevel > LogPriority.Full)
                 {
                     var Dur = DateTime.Now.Ticks - Start;
                     Log.LogEvent(LogPriority.Full, "MIP Message Deserialisation:", "Processing Took " + new TimeSpan(Dur).TotalMilliseconds.ToString(), MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
@@ -492,7 +492,7 @@ namespace SolvaVex.Core.Milestone.PluginComponents
             try
             {
                 long Start = 0;
-                if ((int)Log.LogLevel > 3)
+                if (Log.LogLevel > LogPriority.Full)
                 {
                     Start = DateTime.Now.Ticks;
                 }
@@ -519,7 +519,7 @@ namespace SolvaVex.Core.Milestone.PluginComponents
 
                 // The time measured here covers serialisation and queuing only, not the actual
                 // transmission.
-                if ((int)Log.LogLevel > 3)
+                if (Log.LogLevel > LogPriority.Full)
                 {
                     var Dur = DateTime.Now.Ticks - Start;
                     Log.LogEvent(LogPriority.Full, "MIP Message Serialisation:", "Processing Took " + new TimeSpan(Dur).TotalMilliseconds.ToString(), MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
