@@ -119,7 +119,7 @@ namespace SolvaVex.Core.Milestone
                 Logger.Log.LogError(exp, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, false);
             }
         }
-        private object MIP_MessageReceived(Message message, FQID f1, FQID f2)
+        private object MIP_MessageReceived(Message message, FQID Destination_FQID, FQID Source_FQID)
         {
             try
             {

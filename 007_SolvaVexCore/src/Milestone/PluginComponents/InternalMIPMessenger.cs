@@ -384,11 +384,11 @@ namespace SolvaVex.Core.Milestone.PluginComponents
                 if (message != null && (Source_FQID.ObjectId != SourceID.ObjectId || Destination_FQID.ObjectId == SourceID.ObjectId)) 
                 {
                     // Look for Messages to this Messenger Only  or to all
-                    object[] O = { message, Source_FQID };
+                    object[] Parameters = { message, Source_FQID };
                     // The message and its source go in one object array because the thread pool
                     // passes only a single state object. MIP_MessageReceived_Thread unpacks them
                     // by position, so the order here must match.
-                    ThreadPool.QueueUserWorkItem(MIP_MessageReceived_Thread, O); 
+                    ThreadPool.QueueUserWorkItem(MIP_MessageReceived_Thread, Parameters); 
                 }
                 // This check keeps the string building below from running unless trace logging is
                 // on.
@@ -414,11 +414,11 @@ namespace SolvaVex.Core.Milestone.PluginComponents
         /// </summary>
         private void MIP_MessageReceived_Thread(Object Msg)
         {
-            object[] Message = Msg as object[]; 
+            object[] Parameters = Msg as object[]; 
             // Index 0 is the message and index 1 is the source FQID, matching the array built in
             // MIP_MessageReceived.
-            VideoOS.Platform.Messaging.Message message = Message[0] as VideoOS.Platform.Messaging.Message;
-            VideoOS.Platform.FQID Source_FQID = Message[1] as VideoOS.Platform.FQID;
+            VideoOS.Platform.Messaging.Message message = Parameters[0] as VideoOS.Platform.Messaging.Message;
+            VideoOS.Platform.FQID Source_FQID = Parameters[1] as VideoOS.Platform.FQID;
             try
             {
                 long Start = 0;
@@ -514,8 +514,8 @@ namespace SolvaVex.Core.Milestone.PluginComponents
                 }
                 // The message and destination are packed into one object array for the thread-pool
                 // state. SendMIPMessage reads them back by index, so the order must match.
-                object[] M = { msg, Destination_Endpoint };
-                ThreadPool.QueueUserWorkItem(SendMIPMessage, M);
+                object[] Parameters = { msg, Destination_Endpoint };
+                ThreadPool.QueueUserWorkItem(SendMIPMessage, Parameters);
 
                 // The time measured here covers serialisation and queuing only, not the actual
                 // transmission.
