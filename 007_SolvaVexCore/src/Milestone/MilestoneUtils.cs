@@ -545,14 +545,12 @@ namespace SolvaVex.Core.Milestone
 
         public static VideoOS.Platform.Item Plugin_Get_MSItem_By_Guid(Guid ObjectId, Guid ItemKind)
         {
-            Item receivedItem = VideoOS.Platform.Configuration.Instance.GetItem(ObjectId, ItemKind);
-            return receivedItem;
+            return VideoOS.Platform.Configuration.Instance.GetItem(ObjectId, ItemKind);
         }
 
         public static VideoOS.Platform.Item Plugin_Get_MSItem_By_FQID(FQID ItemFQID)
         {
-            Item receivedItem = VideoOS.Platform.Configuration.Instance.GetItem(ItemFQID);
-            return receivedItem;
+            return VideoOS.Platform.Configuration.Instance.GetItem(ItemFQID);
         }
 
         /// <summary>

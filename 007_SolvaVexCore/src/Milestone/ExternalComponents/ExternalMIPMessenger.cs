@@ -255,8 +255,7 @@ namespace SolvaVex.Core.Milestone.ExternalComponents
                     // Rewind because the sender's stream position is left at the end after
                     // serializing.
                     stream.Position = 0;
-                    T o = (T)NTSerializer.Deserialize(stream);
-                    _message = o;
+                    _message = (T)NTSerializer.Deserialize(stream);
                     
                 }
                 else

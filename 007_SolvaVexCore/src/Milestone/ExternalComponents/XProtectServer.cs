@@ -87,9 +87,7 @@ namespace SolvaVex.Core.Milestone.ExternalComponents
             {
                 // Returns the stored reference as is, with no lookup, so it can still be null
                 // before the first login.
-                Item itemResult = _ServerItem;
-
-                return itemResult;
+                return _ServerItem;
             }
             set
             {
@@ -214,9 +212,7 @@ namespace SolvaVex.Core.Milestone.ExternalComponents
             {
                 // Returns the live list rather than a copy. RefreshListOfCameraItems swaps in a
                 // new list instead of changing this one.
-                List<Item> itemResult = _CamerasForThisServer;
-
-                return itemResult;
+                return _CamerasForThisServer;
             }
         }
 

@@ -237,9 +237,7 @@ namespace SolvaVex.Core.Milestone.PluginComponents
                     }
 
                     // The analytics object list is attached as given. A null list is not replaced.
-                    var ET = new AnalyticsEvent() { EventHeader = HeaderToSend, ObjectList = AnalyticsItems };
-
-                    return ET;
+                    return new AnalyticsEvent() { EventHeader = HeaderToSend, ObjectList = AnalyticsItems };
 
                 }
 
@@ -340,9 +338,7 @@ namespace SolvaVex.Core.Milestone.PluginComponents
                         };
                     }
 
-                    var ET = new EventData() { EventHeader = HeaderToSend };
-
-                    return ET;
+                    return new EventData() { EventHeader = HeaderToSend };
 
                 }
             }
@@ -443,9 +439,7 @@ namespace SolvaVex.Core.Milestone.PluginComponents
 
                     // Description takes the custom tag after the fallback, so it equals the event
                     // name when no tag was given. StartTime is the event time.
-                    var ET = new VideoOS.Platform.Data.Alarm() { EventHeader = HeaderToSend, Description = _EventCustomTag, StartTime = _EventTime };
-
-                    return ET;
+                    return new VideoOS.Platform.Data.Alarm() { EventHeader = HeaderToSend, Description = _EventCustomTag, StartTime = _EventTime };
 
                 }
             }
