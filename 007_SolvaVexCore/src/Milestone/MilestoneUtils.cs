@@ -302,17 +302,17 @@ namespace SolvaVex.Core.Milestone
         /// </summary>
         public static List<ConfigurationItem> Get_Cams(String camFolderPath)
         {
-            List<ConfigurationItem> dict = new List<ConfigurationItem>();
+            List<ConfigurationItem> cams = new List<ConfigurationItem>();
             try
             {
                 IConfigurationService CAPICLient = ConfigurationApiClient.CreateClient();
-                Get_Cams_Children(ref dict, camFolderPath, CAPICLient);
+                Get_Cams_Children(ref cams, camFolderPath, CAPICLient);
             }
             catch (Exception ex)
             {
                 SolvaVex.Core.Logger.Log.LogError(ex, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name, System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
-            return dict;
+            return cams;
         }
 
         /// <summary>
@@ -320,7 +320,7 @@ namespace SolvaVex.Core.Milestone
         /// An item reached through two paths is added twice, because a List does not check for
         /// duplicates.
         /// </summary>
-        private static void Get_Cams_Children(ref List<ConfigurationItem> dict, String camFolderPath, IConfigurationService CAPICLient)
+        private static void Get_Cams_Children(ref List<ConfigurationItem> cams, String camFolderPath, IConfigurationService CAPICLient)
         {
             ConfigurationItem[] childItems = CAPICLient.GetChildItems(camFolderPath);
             if (childItems != null)
@@ -331,7 +331,7 @@ namespace SolvaVex.Core.Milestone
                     {
                         if (childItem.ItemType.EndsWith("Folder") || childItem.ItemType == "CameraGroup")
                         {
-                            Get_Cams_Children(ref dict, childItem.Path, CAPICLient);
+                            Get_Cams_Children(ref cams, childItem.Path, CAPICLient);
                         }
                         else
                         {
@@ -346,7 +346,7 @@ namespace SolvaVex.Core.Milestone
                                 {
                                     if (childItem != null)
                                     {
-                                        dict.Add(childItem);
+                                        cams.Add(childItem);
                                     }
                                     else
                                     {
@@ -376,8 +376,8 @@ namespace SolvaVex.Core.Milestone
         public static Dictionary<string, String> GetMilestoneRoles()
         {
             IConfigurationService CAPICLient = ConfigurationApiClient.CreateClient();
-            string camFolderPath = string.Format("/{0}", "RoleFolder");
-            ConfigurationItem[] childItems = CAPICLient.GetChildItems(camFolderPath);
+            string roleFolderPath = string.Format("/{0}", "RoleFolder");
+            ConfigurationItem[] childItems = CAPICLient.GetChildItems(roleFolderPath);
 
             Dictionary<string, String> dict = new Dictionary<string, String>();
 
@@ -391,10 +391,10 @@ namespace SolvaVex.Core.Milestone
 
         public static List<Constructs.MilestoneRoleObject> GetMilestoneRoleList()
         {
-            List<Constructs.MilestoneRoleObject> UserObjects = new List<Constructs.MilestoneRoleObject>();
+            List<Constructs.MilestoneRoleObject> roles = new List<Constructs.MilestoneRoleObject>();
             IConfigurationService CAPICLient = ConfigurationApiClient.CreateClient();
-            string camFolderPath = string.Format("/{0}", "RoleFolder");
-            ConfigurationItem[] childItems = CAPICLient.GetChildItems(camFolderPath);
+            string roleFolderPath = string.Format("/{0}", "RoleFolder");
+            ConfigurationItem[] childItems = CAPICLient.GetChildItems(roleFolderPath);
 
             foreach (var childItem in childItems)
             {
@@ -466,14 +466,14 @@ namespace SolvaVex.Core.Milestone
                     }
                     catch
                     { };
-                    UserObjects.Add(newRole);
+                    roles.Add(newRole);
                 }
                 catch (Exception)
                 {
                 }
             }
 
-            return UserObjects;
+            return roles;
         }
 
         /// <summary>
@@ -493,9 +493,8 @@ namespace SolvaVex.Core.Milestone
                     var roleGroupName = role.Key.ToString();
                     var roleGroupPath = role.Value.ToString();
 
-                    var camFolderPath = roleGroupPath;
-                    ConfigurationItem gotTheRoleItem = CAPICLient.GetItem(camFolderPath);
-                    ConfigurationItem[] childItems = CAPICLient.GetChildItems(camFolderPath);
+                    ConfigurationItem gotTheRoleItem = CAPICLient.GetItem(roleGroupPath);
+                    ConfigurationItem[] childItems = CAPICLient.GetChildItems(roleGroupPath);
                     Property roleGroupSid = gotTheRoleItem.Properties.Where(property => property.Key == "Sid").FirstOrDefault();
                 }
             }
