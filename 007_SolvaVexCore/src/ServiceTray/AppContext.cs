@@ -293,12 +293,11 @@ namespace SolvaVex.Core.ServiceTray
         /// UseShellExecute true, and blocks until it exits. Exit code 1 means success, 0 failure, 2
         /// timeout; any other code returns false with no tooltip message.
         /// </summary>
-        private bool Control_Service(object _StartService)
+        private bool Control_Service(bool StartService)
         {
             
             try
             {                
-                bool StartService = (bool)_StartService;
                 string act = "";
                 if (StartService)
                 {
