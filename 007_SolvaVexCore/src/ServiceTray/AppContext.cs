@@ -159,7 +159,7 @@ namespace SolvaVex.Core.ServiceTray
 
                 // Created after Tray is visible because the first poll immediately writes the tray
                 // icon and text.
-                StatusThread = new Thread(new ParameterizedThreadStart(iconTimer_Elapsed));
+                StatusThread = new Thread(new ParameterizedThreadStart(StatusPollingLoop));
                 StatusThread.IsBackground = true;
                 StatusThread.Start();
 
@@ -532,7 +532,7 @@ namespace SolvaVex.Core.ServiceTray
         {
             try
             {
-                exitap();
+                ExitApplication();
             }
             catch (Exception ex)
             {
@@ -549,7 +549,7 @@ namespace SolvaVex.Core.ServiceTray
         /// Waits up to 10 seconds for every other process with this process name to exit, then
         /// kills it, before exiting this application.
         /// </summary>
-        private void exitap()
+        private void ExitApplication()
         {
             try
             {
@@ -586,7 +586,7 @@ namespace SolvaVex.Core.ServiceTray
         /// Polling loop: one status check, then up to six 1-second waits that end early once
         /// Stopping is set, so shutdown is noticed within about a second.
         /// </summary>
-        private void iconTimer_Elapsed(object state)
+        private void StatusPollingLoop(object state)
         {
             while (Stopping == false)
             {
