@@ -190,13 +190,13 @@ namespace SolvaVex.Core.Milestone
                         }
                         else
                         {
-                            string stringValue = childItem.Properties.Where(x => x.Key == "Id").FirstOrDefault()?.Value?.ToString();
-                            if (!string.IsNullOrEmpty(stringValue))
+                            string camIdString = childItem.Properties.Where(x => x.Key == "Id").FirstOrDefault()?.Value?.ToString();
+                            if (!string.IsNullOrEmpty(camIdString))
                             {
                                 // new Guid throws FormatException on an Id that is not a Guid.
                                 // This line sits outside the try below, so the exception leaves
                                 // this method and also Get_CamGps, which has no catch of its own.
-                                Guid camGuid = new Guid(stringValue);
+                                Guid camGuid = new Guid(camIdString);
                                 try
                                 {
                                     if (childItem != null)
@@ -335,13 +335,13 @@ namespace SolvaVex.Core.Milestone
                         }
                         else
                         {
-                            string stringValue = childItem.Properties.Where(x => x.Key == "Id").FirstOrDefault()?.Value?.ToString();
-                            if (!string.IsNullOrEmpty(stringValue))
+                            string camIdString = childItem.Properties.Where(x => x.Key == "Id").FirstOrDefault()?.Value?.ToString();
+                            if (!string.IsNullOrEmpty(camIdString))
                             {
                                 // The parse is only a check: an Id that is not a Guid throws here,
                                 // the item is left out, and the error reaches the catch in
                                 // Get_Cams, which stops the rest of the walk.
-                                Guid camGuid = new Guid(stringValue);
+                                Guid camGuid = new Guid(camIdString);
                                 try
                                 {
                                     if (childItem != null)

@@ -136,11 +136,11 @@ namespace SolvaVex.Core.Milestone.ExternalComponents
                 {
                     // Checks the SDK's own login state first. If that says logged out, the method
                     // falls through to the end and clears IsLoggedIn.
-                    bool loggedInLoopback = VideoOS.Platform.SDK.Environment.IsLoggedIn(ServerURI);
+                    bool sdkLoggedIn = VideoOS.Platform.SDK.Environment.IsLoggedIn(ServerURI);
 
                     // Milestone is stupid sometimes, it says they are logged in but there are no message communication objects.
 
-                    if (loggedInLoopback)
+                    if (sdkLoggedIn)
                     {
                         // Needs ServerItem to be set. If it is null, the dereference throws, the
                         // catch swallows it, and the result is "not logged in".
