@@ -66,9 +66,9 @@ namespace SolvaVex.Core.ServiceTray.WCF
                 // or the channel cannot be opened.
                 BEs.Security.Mode = SecurityMode.Transport;
                 BEs.Security.Transport.ClientCredentialType = TcpClientCredentialType.Windows;
-                // 2147483647 equals int.MaxValue, so message size and reader quotas are all at
-                // their maximum and large icon byte arrays are not rejected.
-                BEs.MaxReceivedMessageSize = 2147483647;
+                // Message size and reader quotas are all at int.MaxValue, their maximum, so large
+                // icon byte arrays are not rejected.
+                BEs.MaxReceivedMessageSize = int.MaxValue;
                 BEs.ReaderQuotas.MaxArrayLength = int.MaxValue;
                 BEs.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
                 BEs.ReaderQuotas.MaxStringContentLength = int.MaxValue;

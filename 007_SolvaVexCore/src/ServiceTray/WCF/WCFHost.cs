@@ -89,7 +89,7 @@ namespace SolvaVex.Core.ServiceTray.WCF
                 // cannot connect.
                 BEs.Security.Mode = SecurityMode.Transport;
                 BEs.Security.Transport.ClientCredentialType = TcpClientCredentialType.Windows;
-                BEs.MaxReceivedMessageSize = 2147483647;
+                BEs.MaxReceivedMessageSize = int.MaxValue;
                 BEs.ReaderQuotas.MaxArrayLength = int.MaxValue;
                 BEs.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
                 BEs.ReaderQuotas.MaxStringContentLength = int.MaxValue;
