@@ -190,13 +190,13 @@ namespace SolvaVex.Core.Milestone
                         }
                         else
                         {
-                            string stringValue = childItem.Properties.Where(x => x.Key == "Id").FirstOrDefault()?.Value?.ToString();
-                            if (!string.IsNullOrEmpty(stringValue))
+                            string camIdString = childItem.Properties.Where(x => x.Key == "Id").FirstOrDefault()?.Value?.ToString();
+                            if (!string.IsNullOrEmpty(camIdString))
                             {
                                 // new Guid throws FormatException on an Id that is not a Guid.
                                 // This line sits outside the try below, so the exception leaves
                                 // this method and also Get_CamGps, which has no catch of its own.
-                                Guid camGuid = new Guid(stringValue);
+                                Guid camGuid = new Guid(camIdString);
                                 try
                                 {
                                     if (childItem != null)
@@ -302,17 +302,17 @@ namespace SolvaVex.Core.Milestone
         /// </summary>
         public static List<ConfigurationItem> Get_Cams(String camFolderPath)
         {
-            List<ConfigurationItem> dict = new List<ConfigurationItem>();
+            List<ConfigurationItem> cams = new List<ConfigurationItem>();
             try
             {
                 IConfigurationService CAPICLient = ConfigurationApiClient.CreateClient();
-                Get_Cams_Children(ref dict, camFolderPath, CAPICLient);
+                Get_Cams_Children(ref cams, camFolderPath, CAPICLient);
             }
             catch (Exception ex)
             {
                 SolvaVex.Core.Logger.Log.LogError(ex, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name, System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
-            return dict;
+            return cams;
         }
 
         /// <summary>
@@ -320,7 +320,7 @@ namespace SolvaVex.Core.Milestone
         /// An item reached through two paths is added twice, because a List does not check for
         /// duplicates.
         /// </summary>
-        private static void Get_Cams_Children(ref List<ConfigurationItem> dict, String camFolderPath, IConfigurationService CAPICLient)
+        private static void Get_Cams_Children(ref List<ConfigurationItem> cams, String camFolderPath, IConfigurationService CAPICLient)
         {
             ConfigurationItem[] childItems = CAPICLient.GetChildItems(camFolderPath);
             if (childItems != null)
@@ -331,22 +331,22 @@ namespace SolvaVex.Core.Milestone
                     {
                         if (childItem.ItemType.EndsWith("Folder") || childItem.ItemType == "CameraGroup")
                         {
-                            Get_Cams_Children(ref dict, childItem.Path, CAPICLient);
+                            Get_Cams_Children(ref cams, childItem.Path, CAPICLient);
                         }
                         else
                         {
-                            string stringValue = childItem.Properties.Where(x => x.Key == "Id").FirstOrDefault()?.Value?.ToString();
-                            if (!string.IsNullOrEmpty(stringValue))
+                            string camIdString = childItem.Properties.Where(x => x.Key == "Id").FirstOrDefault()?.Value?.ToString();
+                            if (!string.IsNullOrEmpty(camIdString))
                             {
                                 // The parse is only a check: an Id that is not a Guid throws here,
                                 // the item is left out, and the error reaches the catch in
                                 // Get_Cams, which stops the rest of the walk.
-                                Guid camGuid = new Guid(stringValue);
+                                Guid camGuid = new Guid(camIdString);
                                 try
                                 {
                                     if (childItem != null)
                                     {
-                                        dict.Add(childItem);
+                                        cams.Add(childItem);
                                     }
                                     else
                                     {
@@ -376,8 +376,8 @@ namespace SolvaVex.Core.Milestone
         public static Dictionary<string, String> GetMilestoneRoles()
         {
             IConfigurationService CAPICLient = ConfigurationApiClient.CreateClient();
-            string camFolderPath = string.Format("/{0}", "RoleFolder");
-            ConfigurationItem[] childItems = CAPICLient.GetChildItems(camFolderPath);
+            string roleFolderPath = string.Format("/{0}", "RoleFolder");
+            ConfigurationItem[] childItems = CAPICLient.GetChildItems(roleFolderPath);
 
             Dictionary<string, String> dict = new Dictionary<string, String>();
 
@@ -391,10 +391,10 @@ namespace SolvaVex.Core.Milestone
 
         public static List<Constructs.MilestoneRoleObject> GetMilestoneRoleList()
         {
-            List<Constructs.MilestoneRoleObject> UserObjects = new List<Constructs.MilestoneRoleObject>();
+            List<Constructs.MilestoneRoleObject> roles = new List<Constructs.MilestoneRoleObject>();
             IConfigurationService CAPICLient = ConfigurationApiClient.CreateClient();
-            string camFolderPath = string.Format("/{0}", "RoleFolder");
-            ConfigurationItem[] childItems = CAPICLient.GetChildItems(camFolderPath);
+            string roleFolderPath = string.Format("/{0}", "RoleFolder");
+            ConfigurationItem[] childItems = CAPICLient.GetChildItems(roleFolderPath);
 
             foreach (var childItem in childItems)
             {
@@ -466,14 +466,14 @@ namespace SolvaVex.Core.Milestone
                     }
                     catch
                     { };
-                    UserObjects.Add(newRole);
+                    roles.Add(newRole);
                 }
                 catch (Exception)
                 {
                 }
             }
 
-            return UserObjects;
+            return roles;
         }
 
         /// <summary>
@@ -493,9 +493,8 @@ namespace SolvaVex.Core.Milestone
                     var roleGroupName = role.Key.ToString();
                     var roleGroupPath = role.Value.ToString();
 
-                    var camFolderPath = roleGroupPath;
-                    ConfigurationItem gotTheRoleItem = CAPICLient.GetItem(camFolderPath);
-                    ConfigurationItem[] childItems = CAPICLient.GetChildItems(camFolderPath);
+                    ConfigurationItem gotTheRoleItem = CAPICLient.GetItem(roleGroupPath);
+                    ConfigurationItem[] childItems = CAPICLient.GetChildItems(roleGroupPath);
                     Property roleGroupSid = gotTheRoleItem.Properties.Where(property => property.Key == "Sid").FirstOrDefault();
                 }
             }
@@ -545,14 +544,12 @@ namespace SolvaVex.Core.Milestone
 
         public static VideoOS.Platform.Item Plugin_Get_MSItem_By_Guid(Guid ObjectId, Guid ItemKind)
         {
-            Item receivedItem = VideoOS.Platform.Configuration.Instance.GetItem(ObjectId, ItemKind);
-            return receivedItem;
+            return VideoOS.Platform.Configuration.Instance.GetItem(ObjectId, ItemKind);
         }
 
         public static VideoOS.Platform.Item Plugin_Get_MSItem_By_FQID(FQID ItemFQID)
         {
-            Item receivedItem = VideoOS.Platform.Configuration.Instance.GetItem(ItemFQID);
-            return receivedItem;
+            return VideoOS.Platform.Configuration.Instance.GetItem(ItemFQID);
         }
 
         /// <summary>

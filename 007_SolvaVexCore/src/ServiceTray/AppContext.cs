@@ -159,7 +159,7 @@ namespace SolvaVex.Core.ServiceTray
 
                 // Created after Tray is visible because the first poll immediately writes the tray
                 // icon and text.
-                StatusThread = new Thread(new ParameterizedThreadStart(iconTimer_Elapsed));
+                StatusThread = new Thread(new ParameterizedThreadStart(StatusPollingLoop));
                 StatusThread.IsBackground = true;
                 StatusThread.Start();
 
@@ -293,12 +293,11 @@ namespace SolvaVex.Core.ServiceTray
         /// UseShellExecute true, and blocks until it exits. Exit code 1 means success, 0 failure, 2
         /// timeout; any other code returns false with no tooltip message.
         /// </summary>
-        private bool Control_Service(object _StartService)
+        private bool Control_Service(bool StartService)
         {
             
             try
             {                
-                bool StartService = (bool)_StartService;
                 string act = "";
                 if (StartService)
                 {
@@ -533,7 +532,7 @@ namespace SolvaVex.Core.ServiceTray
         {
             try
             {
-                exitap();
+                ExitApplication();
             }
             catch (Exception ex)
             {
@@ -550,7 +549,7 @@ namespace SolvaVex.Core.ServiceTray
         /// Waits up to 10 seconds for every other process with this process name to exit, then
         /// kills it, before exiting this application.
         /// </summary>
-        private void exitap()
+        private void ExitApplication()
         {
             try
             {
@@ -587,7 +586,7 @@ namespace SolvaVex.Core.ServiceTray
         /// Polling loop: one status check, then up to six 1-second waits that end early once
         /// Stopping is set, so shutdown is noticed within about a second.
         /// </summary>
-        private void iconTimer_Elapsed(object state)
+        private void StatusPollingLoop(object state)
         {
             while (Stopping == false)
             {

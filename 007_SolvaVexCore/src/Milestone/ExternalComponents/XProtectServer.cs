@@ -87,9 +87,7 @@ namespace SolvaVex.Core.Milestone.ExternalComponents
             {
                 // Returns the stored reference as is, with no lookup, so it can still be null
                 // before the first login.
-                Item itemResult = _ServerItem;
-
-                return itemResult;
+                return _ServerItem;
             }
             set
             {
@@ -138,11 +136,11 @@ namespace SolvaVex.Core.Milestone.ExternalComponents
                 {
                     // Checks the SDK's own login state first. If that says logged out, the method
                     // falls through to the end and clears IsLoggedIn.
-                    bool loggedInLoopback = VideoOS.Platform.SDK.Environment.IsLoggedIn(ServerURI);
+                    bool sdkLoggedIn = VideoOS.Platform.SDK.Environment.IsLoggedIn(ServerURI);
 
                     // Milestone is stupid sometimes, it says they are logged in but there are no message communication objects.
 
-                    if (loggedInLoopback)
+                    if (sdkLoggedIn)
                     {
                         // Needs ServerItem to be set. If it is null, the dereference throws, the
                         // catch swallows it, and the result is "not logged in".
@@ -214,9 +212,7 @@ namespace SolvaVex.Core.Milestone.ExternalComponents
             {
                 // Returns the live list rather than a copy. RefreshListOfCameraItems swaps in a
                 // new list instead of changing this one.
-                List<Item> itemResult = _CamerasForThisServer;
-
-                return itemResult;
+                return _CamerasForThisServer;
             }
         }
 
