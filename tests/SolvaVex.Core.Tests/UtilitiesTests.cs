@@ -91,7 +91,7 @@ namespace SolvaVex.Core.Tests
 
             Assert.Equal("Name = child ; Name = root", ReflectionHelper.GetPropertiesString(child));
             Assert.Equal(new[] { "Name", "Name" }, ReflectionHelper.GetObjectProperties(child).Select(p => p.Name));
-            Assert.Equal(new object[] { "child", "root" }, new ReflectObject_().GetObjectProperties(child).Select(p => p.Value));
+            Assert.Equal(new object[] { "child", "root" }, new ReflectObject().GetObjectProperties(child).Select(p => p.Value));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -187,9 +187,9 @@ namespace SolvaVex.Core.Logger
                 {
                     logData = logData + "Properties : " + Environment.NewLine;
 
-                    ReflectObject_ r = new ReflectObject_();
+                    ReflectObject r = new ReflectObject();
 
-                    foreach (ReflectObject_.PropertyInformation p in r.GetObjectProperties(data))
+                    foreach (ReflectObject.PropertyInformation p in r.GetObjectProperties(data))
                     {
                         if (p.Value != null)
                         {

@@ -9,12 +9,12 @@ namespace SolvaVex.Core.Utilities
     /// <summary>
     /// Name and Value are not used by GetObjectProperties.
     /// </summary>
-    public class ReflectObject_
+    public class ReflectObject
     {
         public string Name { get; set; }
         public object Value { get; set; }
 
-        public ReflectObject_()
+        public ReflectObject()
         {
         }
 
