@@ -116,7 +116,7 @@ namespace SolvaVex.Core.Tests
         public void OldStaticLoggerWritesBeforeAnyInstanceIsMade()
         {
             string message = "info-" + Guid.NewGuid().ToString("N");
-            Log_1.LogInfo(LogPriority.Normal, "CoreTests", "Log_1", message);
+            TextFileLog.LogInfo(LogPriority.Normal, "CoreTests", "TextFileLog", message);
             string file = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\SolvaVex.Core\\" + DateTime.Now.ToString("yyyy MM dd") + ".txt";
             Assert.Contains(message, File.ReadAllText(file));
         }

@@ -11,25 +11,25 @@ namespace SolvaVex.Core.Logger
     /// Older standalone logger that appends one line per call straight to a file under the common
     /// application data folder, in a subfolder named after the executing assembly.
     /// </summary>
-    public class Log_1
+    public class TextFileLog
     {
         /// <summary>
-        /// PcName and UserName stay empty until a Log_1 is constructed, so lines written before
+        /// PcName and UserName stay empty until a TextFileLog is constructed, so lines written before
         /// that carry empty fields.
         /// </summary>
         static string PcName = "";
         static string UserName = "";
         static string LogFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
         static string LogFilePath = "";
-        static Log_1 instance;
+        static TextFileLog instance;
 
-        static Log_1 Instance
+        static TextFileLog Instance
         {
             get 
             {
                 if (instance == null)
                 {
-                    instance = new Log_1();
+                    instance = new TextFileLog();
                 }
                 return instance;
             }
@@ -39,7 +39,7 @@ namespace SolvaVex.Core.Logger
         /// Builds the file path from today's date at construction time, so every later line goes to
         /// that one file whatever the date is when it is written.
         /// </summary>
-        public Log_1()
+        public TextFileLog()
         {
             try
             {
@@ -158,7 +158,7 @@ namespace SolvaVex.Core.Logger
         {
             try
             {
-                // Before any Log_1 was constructed the path is still empty; Instance constructs
+                // Before any TextFileLog was constructed the path is still empty; Instance constructs
                 // one, which sets the path and creates its folder.
                 if (string.IsNullOrEmpty(LogFilePath))
                 {
