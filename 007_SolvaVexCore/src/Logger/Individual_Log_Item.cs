@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using SolvaVex.Core.Constructs;
 
 namespace SolvaVex.Core.Logger
 {
@@ -316,7 +317,7 @@ namespace SolvaVex.Core.Logger
                                 // message is written whether or not a file existed.
                                 System.IO.File.Delete(fileToDelete);
 
-                                if ((int)(Log.LogLevel) >= 4)
+                                if (Log.LogLevel >= LogPriority.Trace)
                                 {
                                     string mesg = "Cleanup triggered for : " + Log_Name + " | Path: " + fileToDelete.ToString() + " Date: " + dt2.ToString("yyyyMMdd") + " Days." + System.Environment.NewLine;
                                     writelogmessages(false, mesg);
@@ -334,7 +335,7 @@ namespace SolvaVex.Core.Logger
                                 System.IO.File.Delete(fileToDelete);
                                 System.IO.File.Delete(string.Format(@"{0}\{1}_{2}.log", LogFilePath, LogName, dt2.ToString("yyyyMMdd") + "_c"));
 
-                                if ((int)(Log.LogLevel) >= 4)
+                                if (Log.LogLevel >= LogPriority.Trace)
                                 {
                                     string mesg = "Cleanup triggered for : " + Log_Name + " | Path: " + fileToDelete.ToString() + " Date: " + dt2.ToString("yyyyMMdd") + " Days." + System.Environment.NewLine;
                                     writelogmessages(false, mesg);
@@ -368,7 +369,7 @@ namespace SolvaVex.Core.Logger
                         System.IO.File.Delete(fileToDelete4);
                         System.IO.File.Delete(fileToDelete6);
 
-                        if ((int)(Log.LogLevel) >= 4)
+                        if (Log.LogLevel >= LogPriority.Trace)
                         {
                             string mesg = "Cleanup triggered for : " + Log_Name + " | Path: " + fileToDelete4.ToString() + ", " + fileToDelete6 + " Date: " + dt2.ToString("yyyyMMdd") + " Days." + System.Environment.NewLine;
                             writelogmessages(false, mesg);
@@ -383,7 +384,7 @@ namespace SolvaVex.Core.Logger
                     {
                         System.IO.File.Delete(fileToDelete2);
 
-                        if ((int)(Log.LogLevel) >= 4)
+                        if (Log.LogLevel >= LogPriority.Trace)
                         {
                             string mesg = "Cleanup triggered for : " + Log_Name + " | Path: " + fileToDelete2.ToString() + " Date: " + dt2.ToString("yyyyMMdd") + " Days." + System.Environment.NewLine;
                             writelogmessages(false, mesg);
@@ -399,7 +400,7 @@ namespace SolvaVex.Core.Logger
                         System.IO.File.Delete(fileToDelete5);
                         System.IO.File.Delete(fileToDelete7);
 
-                        if ((int)(Log.LogLevel) >= 4)
+                        if (Log.LogLevel >= LogPriority.Trace)
                         {
                             string mesg = "Cleanup triggered for : " + Log_Name + " | Path: " + fileToDelete5.ToString() + ", " + fileToDelete7 + " Date: " + dt2.ToString("yyyyMMdd") + " Days." + System.Environment.NewLine;
                             writelogmessages(false, mesg);
@@ -414,7 +415,7 @@ namespace SolvaVex.Core.Logger
                     {
                         System.IO.File.Delete(fileToDelete3);
 
-                        if ((int)(Log.LogLevel) >= 4)
+                        if (Log.LogLevel >= LogPriority.Trace)
                         {
                             string mesg = "Cleanup triggered for : " + Log_Name + " | Path: " + fileToDelete3.ToString() + " Date: " + dt2.ToString("yyyyMMdd") + " Days." + System.Environment.NewLine;
                             writelogmessages(false, mesg);
@@ -425,7 +426,7 @@ namespace SolvaVex.Core.Logger
                         writelogexceptions(ex);
                     }
 
-                    if ((int)(Log.LogLevel) >= 3)
+                    if (Log.LogLevel >= LogPriority.Full)
                     {
                         string mesg = "Cleanup triggered for : " + Log_Name + " | Retention: " + Log.Log_Cleanup_Days.ToString() + " Days." + System.Environment.NewLine;
                         writelogmessages(false, mesg);
