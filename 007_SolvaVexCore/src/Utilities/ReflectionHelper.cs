@@ -68,7 +68,7 @@ namespace SolvaVex.Core.Utilities
                                 {
                                     // A null nested value or a getter that throws adds nothing,
                                     // and the walk continues with the next property.
-                                    try { object ___tempobj = item.GetValue(obj); if (___tempobj != null) { _properties.AddRange(GetObjectProperties(___tempobj, IncludeOnlyWriteableProperties, Parents)); } continue; } catch { continue; }
+                                    try { object propertyValue = item.GetValue(obj); if (propertyValue != null) { _properties.AddRange(GetObjectProperties(propertyValue, IncludeOnlyWriteableProperties, Parents)); } continue; } catch { continue; }
                                 }
                                 else
                                 {
@@ -79,10 +79,10 @@ namespace SolvaVex.Core.Utilities
                                         // are not enumerable. For those, "as IEnumerable" gives
                                         // null, the foreach throws, and the catch skips the
                                         // property.
-                                        object ___tempobj =  item.GetValue(obj);
-                                        if (___tempobj != null)
+                                        object propertyValue =  item.GetValue(obj);
+                                        if (propertyValue != null)
                                         {
-                                            foreach (object enumItem in ___tempobj as IEnumerable)
+                                            foreach (object enumItem in propertyValue as IEnumerable)
                                             {
                                                 if (enumItem != null)
                                                     _properties.AddRange(GetObjectProperties(enumItem, IncludeOnlyWriteableProperties, Parents));
@@ -181,8 +181,8 @@ namespace SolvaVex.Core.Utilities
                                     // The getter runs twice, and the stored value comes from the
                                     // second call. A null from either call leaves the property
                                     // out.
-                                    object ___propvalue = item.GetValue(obj);
-                                    if(item.Name != null && ___propvalue != null)
+                                    object propertyValue = item.GetValue(obj);
+                                    if(item.Name != null && propertyValue != null)
                                     {
                                         NameValuePair x = new NameValuePair() { Name = item.Name, Value = item.GetValue(obj) };
                                         if (!_namevalues.Contains(x))
@@ -200,17 +200,17 @@ namespace SolvaVex.Core.Utilities
                                 {
                                     // Nested results are appended without the duplicate check, so
                                     // the same name can appear several times.
-                                    try { object ___tempobj = item.GetValue(obj); if (___tempobj != null) { _namevalues.AddRange(GetObjectPropertyNameValues(___tempobj, Parents)); } continue; }
+                                    try { object propertyValue = item.GetValue(obj); if (propertyValue != null) { _namevalues.AddRange(GetObjectPropertyNameValues(propertyValue, Parents)); } continue; }
                                     catch { continue; }
                                 }
                                 else
                                 {
                                     //If item property is IEnumerable, call GetObjectPropertyNameValues on each object in the enumeration
                                     try {
-                                        object ___tempobj = item.GetValue(obj);
-                                        if (___tempobj != null)
+                                        object propertyValue = item.GetValue(obj);
+                                        if (propertyValue != null)
                                         {
-                                            foreach (object enumItem in ___tempobj as IEnumerable)
+                                            foreach (object enumItem in propertyValue as IEnumerable)
                                             {
                                                 if (enumItem != null)
                                                     _namevalues.AddRange(GetObjectPropertyNameValues(enumItem, Parents));
