@@ -35,13 +35,13 @@ namespace SolvaVex.Core.SQL
                 //Server \ Data Source
                 if (sParts[0].ToLower() == "data source")
                 {
-                    conModel.Server = sParts[1].ToString();
+                    conModel.Server = sParts[1];
                 }
 
                 //Database \ Initial Catalog
                 if (sParts[0].ToLower() == "initial catalog")
                 {
-                    conModel.Database = sParts[1].ToString();
+                    conModel.Database = sParts[1];
                 }
 
                 //Authentication \ Integrated Security
@@ -50,7 +50,7 @@ namespace SolvaVex.Core.SQL
                     hasAuthKey = true;
                     // Any value other than "false", such as "true" or "SSPI", is taken as Windows
                     // authentication.
-                    if (sParts[1].ToLower().ToString() == "false")
+                    if (sParts[1].ToLower() == "false")
                     {
                         conModel.IsWindowsAthentication = false;
                         conModel.Authentication = "SQL Server Authentication";
@@ -65,13 +65,13 @@ namespace SolvaVex.Core.SQL
                 //Username \ User ID
                 if (sParts[0].ToLower() == "user id")
                 {
-                    conModel.UserName = sParts[1].ToString();
+                    conModel.UserName = sParts[1];
                 }
 
                 //Password \ Password
                 if (sParts[0].ToLower() == "password")
                 {
-                    conModel.Password = sParts[1].ToString();
+                    conModel.Password = sParts[1];
                     
                 }
             }

@@ -52,7 +52,7 @@ namespace SolvaVex.Core.Utilities
             if (Timer_Interval_MS < 1) Timer_Interval_MS = 1;
             // A wait already running keeps its old length; the new value applies from the next
             // cycle.
-            IntervalMS = Convert.ToInt32(Timer_Interval_MS);
+            IntervalMS = Timer_Interval_MS;
         }
 
         
@@ -80,7 +80,7 @@ namespace SolvaVex.Core.Utilities
                         }
                         else
                         {
-                            var interval = Convert.ToInt32(IntervalMS/1000);
+                            var interval = IntervalMS/1000;
                             if (interval == 0) interval = 1; //due to conversion, can be 0
                             if (IU.Breakable_Delay(ref CloseTimer, interval))
                                 ExecuteTimer();
@@ -131,7 +131,7 @@ namespace SolvaVex.Core.Utilities
             {
                 // The default start delay is the interval in whole seconds, so intervals under
                 // 1000 ms enable at once and 2500 ms waits 2 s.
-                if (Delay_Seconds == 0) Delay_Seconds = Convert.ToInt32(IntervalMS/1000);
+                if (Delay_Seconds == 0) Delay_Seconds = IntervalMS/1000;
                 if (Delay_Seconds == 0)
                 {
                     Enabled = true;

@@ -782,9 +782,9 @@ namespace SolvaVex.Core.Utilities
 
                 //comparing the two ratios and adjusting w and h
                 if (r1 > r2)
-                    w = h * (double)r2;
+                    w = h * r2;
                 else
-                    h = w / (double)r2;
+                    h = w / r2;
 
                 _PictureBoxToDisplayImage.Invoke(new System.Action(() =>
                 _PictureBoxToDisplayImage.Image = new Bitmap(_ImageToDisplay, new Size(Convert.ToInt32(w), Convert.ToInt32(h)))));
