@@ -739,8 +739,7 @@ namespace SolvaVex.Core.Utilities
             // caller. Clone throws OutOfMemoryException when the rectangle lies outside the image.
             using (var b = new Bitmap(SourceImage))
             {
-                var cropped = b.Clone(CroppedImageRectangle, b.PixelFormat);
-                return (cropped);
+                return b.Clone(CroppedImageRectangle, b.PixelFormat);
             }
         }
 

@@ -372,7 +372,6 @@ namespace SolvaVex.Core.Utilities
                     encoding = System.Text.Encoding.Default;
                 }
                 XmlSerializer Serializer = new XmlSerializer(typeof(T));
-                T result;
                 using (MemoryStream _ms = new MemoryStream())
                 {
                     using (StreamWriter _sw = new StreamWriter(_ms, encoding))
@@ -380,8 +379,7 @@ namespace SolvaVex.Core.Utilities
                         _sw.Write(toDeserialize);
                         _sw.Flush();
                         _ms.Position = 0;
-                        result = (T)Serializer.Deserialize(_ms);
-                        return result;
+                        return (T)Serializer.Deserialize(_ms);
                     }                    
                 }
             }
@@ -396,15 +394,13 @@ namespace SolvaVex.Core.Utilities
                     encoding = System.Text.Encoding.Default;
                 }
                 XmlSerializer Serializer = new XmlSerializer(typeof(T));
-                string result = "";
                 using (MemoryStream _ms = new MemoryStream())
                 {
                     using (StreamWriter sw = new StreamWriter(_ms, encoding))
                     {
                         Serializer.Serialize(sw, toSerialize);
                         _ms.Position = 0;
-                        result = (new StreamReader(_ms, encoding).ReadToEnd());
-                        return result;
+                        return new StreamReader(_ms, encoding).ReadToEnd();
                     }
                 }
             }
