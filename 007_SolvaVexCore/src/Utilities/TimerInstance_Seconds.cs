@@ -128,11 +128,11 @@ namespace SolvaVex.Core.Utilities
         private void DelayedStart(object DelayInt)
 
         {
-            var int_ = Convert.ToInt32(DelayInt);
+            var delaySeconds = Convert.ToInt32(DelayInt);
 
             // Stop_TimerInstance clears AllowDelay during this wait, which makes it return false
             // and leaves the timer disabled.
-            if (new InstanceUtils().Breakable_Delay_Inverse(ref AllowDelay, int_)) //we only delay once
+            if (new InstanceUtils().Breakable_Delay_Inverse(ref AllowDelay, delaySeconds)) //we only delay once
                 Enabled = true;
         }
 
