@@ -37,10 +37,10 @@ namespace SolvaVex.Core.Settings
             try
             {
                 // Returns false both for an unknown name and for a group whose load failed.
-                SettingsObject frnd = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
-                if (frnd != null)
+                SettingsObject found = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
+                if (found != null)
                 {
-                    return frnd.IsInitialised;
+                    return found.IsInitialised;
                 }
 
             }
@@ -59,11 +59,11 @@ namespace SolvaVex.Core.Settings
                 // Group names are unique in the list: an existing group with the same name is
                 // dropped and replaced, and its data is reloaded from the database rather than
                 // kept.
-                SettingsObject frnd = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
-                if (frnd != null)
+                SettingsObject found = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
+                if (found != null)
                 {
-                    SettingsObjectList.Remove(frnd);
-                    frnd = null;
+                    SettingsObjectList.Remove(found);
+                    found = null;
                 }
 
                 SettingsObject so = new SettingsObject(SettingsObjectName, _SettingsDBConString, _SettingsTableName, _SettingsColumnName, _WhereClause, _EncryptionPassword);
@@ -84,11 +84,11 @@ namespace SolvaVex.Core.Settings
         {
             try
             {                
-                SettingsObject frnd = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
-                if (frnd != null)
+                SettingsObject found = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
+                if (found != null)
                 {
                     // Returns false for an unknown group name as well as for a failed reload.
-                    return frnd.ReloadSettingsObjectData();
+                    return found.ReloadSettingsObjectData();
                 }
 
             }
@@ -103,15 +103,15 @@ namespace SolvaVex.Core.Settings
         {
             try
             {
-                SettingsObject frnd = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
-                if (frnd == null)
+                SettingsObject found = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
+                if (found == null)
                 {
                     // An unknown group is logged and the default is returned without creating
                     // anything.
                     Logger.Log.LogError("Settings Object could not be found: " + SettingsObjectName, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, false);
                     return DefaultValue;
                 }
-                Constructs.InternalNameValuePair pair = frnd.ListOfSettings.SettingsList.Find(X => X.Name == Name);
+                Constructs.InternalNameValuePair pair = found.ListOfSettings.SettingsList.Find(X => X.Name == Name);
                 if (pair == null)
                 {
                     // A missing setting is created with the default and saved at once, so the
@@ -143,14 +143,14 @@ namespace SolvaVex.Core.Settings
         {
             try
             {
-                SettingsObject frnd = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
-                if (frnd == null)
+                SettingsObject found = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
+                if (found == null)
                 {
                     Logger.Log.LogError("Settings Object could not be found: " + SettingsObjectName, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, false);
                     return false;
                 }
 
-                return SetSettingValue(frnd, Name, Value, UserEditable);
+                return SetSettingValue(found, Name, Value, UserEditable);
             }
             catch (Exception ex)
             {
@@ -163,8 +163,8 @@ namespace SolvaVex.Core.Settings
         {
             try
             {
-                SettingsObject frnd = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
-                if (frnd == null)
+                SettingsObject found = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
+                if (found == null)
                 {
                     Logger.Log.LogError("Settings Object could not be found: " + SettingsObjectName, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, false);
                     // Returns the boolean false, not null, when the group is unknown, while an
@@ -174,8 +174,8 @@ namespace SolvaVex.Core.Settings
                 }
                 // Reloads from the database first, so any unsaved in-memory changes to this group
                 // are replaced by the stored values before the editable view is built.
-                frnd.ReloadSettingsObjectData();
-                return Utilities.Utils.GetDynamicObject(frnd.ListOfSettings.GetUserEditableList());
+                found.ReloadSettingsObjectData();
+                return Utilities.Utils.GetDynamicObject(found.ListOfSettings.GetUserEditableList());
             }
             catch (Exception ex)
             {
@@ -188,16 +188,16 @@ namespace SolvaVex.Core.Settings
             Utilities.CustomDictionary dynDictionary = new Utilities.CustomDictionary();
             try
             {
-                SettingsObject frnd = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
-                if (frnd == null)
+                SettingsObject found = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
+                if (found == null)
                 {
                     Logger.Log.LogError("Settings Object could not be found: " + SettingsObjectName, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, false);
                     return dynDictionary;
                 }
                 // Reloads from the database first, so the dictionary reflects stored values rather
                 // than in-memory edits.
-                frnd.ReloadSettingsObjectData();
-                return Utilities.Utils.GetDynamicDictionary(frnd.ListOfSettings.GetUserEditableList());
+                found.ReloadSettingsObjectData();
+                return Utilities.Utils.GetDynamicDictionary(found.ListOfSettings.GetUserEditableList());
             }
             catch (Exception ex)
             {
@@ -209,8 +209,8 @@ namespace SolvaVex.Core.Settings
         {
             try
             {
-                SettingsObject frnd = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
-                if (frnd == null)
+                SettingsObject found = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
+                if (found == null)
                 {
                     Logger.Log.LogError("Settings Object could not be found: " + SettingsObjectName, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, false);
                     return false;
@@ -221,7 +221,7 @@ namespace SolvaVex.Core.Settings
                 foreach (dynamic RP in SettingsBindingObject)
                 {
                     // New names arriving here take the default UserEditable of true.
-                    if (!SetSettingValue(frnd, RP.Key, RP.Value))
+                    if (!SetSettingValue(found, RP.Key, RP.Value))
                     {
                         return false;
                     }
@@ -238,8 +238,8 @@ namespace SolvaVex.Core.Settings
         {
             try
             {
-                SettingsObject frnd = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
-                if (frnd == null)
+                SettingsObject found = SettingsObjectList.Find(X => X.SettingsGroupName == SettingsObjectName);
+                if (found == null)
                 {
                     Logger.Log.LogError("Settings Object could not be found: " + SettingsObjectName, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, false);
                     return false;
@@ -249,7 +249,7 @@ namespace SolvaVex.Core.Settings
                 // a failure stops the loop with earlier entries already saved.
                 foreach (KeyValuePair<string, Object> RP in SettingsBindingObject)
                 {
-                    if (!SetSettingValue(frnd, RP.Key, RP.Value))
+                    if (!SetSettingValue(found, RP.Key, RP.Value))
                     {
                         return false;
                     }
