@@ -65,16 +65,16 @@ namespace SolvaVex.Core.Settings
                     string Value = "TestString";
                     // The key is the accessor name with the get_ or set_ prefix stripped, here
                     // "TestStringSetting"; renaming the property orphans the stored value.
-                    object WanValue = FindSettingValue(MethodInfo.GetCurrentMethod().Name.Replace("set_", "").Replace("get_", ""), SettingType.OfString);
+                    object StoredValue = FindSettingValue(MethodInfo.GetCurrentMethod().Name.Replace("set_", "").Replace("get_", ""), SettingType.OfString);
 
                     // A stored empty string counts as unset and yields the default. Throws if
                     // FindSettingValue returned null, which happens on a lookup error; the catch
                     // then returns null.
-                    if (String.IsNullOrEmpty(WanValue.ToString()))
+                    if (String.IsNullOrEmpty(StoredValue.ToString()))
                     {
                         return Value;
                     }
-                    return WanValue.ToString();
+                    return StoredValue.ToString();
                 }
                 catch (Exception e)
                 {
@@ -105,18 +105,18 @@ namespace SolvaVex.Core.Settings
                     // The unboxing cast needs a boxed long; FindSettingValue returns null before
                     // StartSettings succeeds, so the cast throws and the getter returns 0 instead
                     // of 50.
-                    long WanValue = (long)FindSettingValue(MethodInfo.GetCurrentMethod().Name.Replace("set_", "").Replace("get_", ""), SettingType.OfLong);
+                    long StoredValue = (long)FindSettingValue(MethodInfo.GetCurrentMethod().Name.Replace("set_", "").Replace("get_", ""), SettingType.OfLong);
 
                     // Zero means unset, so a stored 0 can never be read back; it gives the default
                     // of 50.
-                    if (WanValue == 0)
+                    if (StoredValue == 0)
                     {
                         return Value;
                     }
                     else
                     {
                         // A stored value above int.MaxValue wraps on this unchecked cast.
-                        return (int)WanValue;
+                        return (int)StoredValue;
                     }
                 }
                 catch (Exception e)
@@ -147,15 +147,15 @@ namespace SolvaVex.Core.Settings
                     DateTime Value = DateTime.Now;
                     // Stored as DateTime ticks. Zero or a missing row gives the current time
                     // instead of a fixed date.
-                    long WanValue = (long)FindSettingValue(MethodInfo.GetCurrentMethod().Name.Replace("set_", "").Replace("get_", ""), SettingType.OfLong);
+                    long StoredValue = (long)FindSettingValue(MethodInfo.GetCurrentMethod().Name.Replace("set_", "").Replace("get_", ""), SettingType.OfLong);
 
-                    if (WanValue == 0)
+                    if (StoredValue == 0)
                     {
                         return Value;
                     }
                     else
                     {
-                        return new DateTime(WanValue);
+                        return new DateTime(StoredValue);
                     }
                 }
                 catch (Exception e)
@@ -186,15 +186,15 @@ namespace SolvaVex.Core.Settings
                     Image Value = Resources.SolvaVex_Dark;
                     // The image returned from the database is a new object on every read; callers
                     // own it.
-                    Image WanValue = (Image)FindSettingValue(MethodInfo.GetCurrentMethod().Name.Replace("set_", "").Replace("get_", ""), SettingType.OfImage);
+                    Image StoredValue = (Image)FindSettingValue(MethodInfo.GetCurrentMethod().Name.Replace("set_", "").Replace("get_", ""), SettingType.OfImage);
 
-                    if (WanValue == null)
+                    if (StoredValue == null)
                     {
                         return Value;
                     }
                     else
                     {
-                        return WanValue;
+                        return StoredValue;
                     }
                 }
                 catch (Exception e)
