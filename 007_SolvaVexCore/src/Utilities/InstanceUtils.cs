@@ -115,13 +115,13 @@ namespace SolvaVex.Core.Utilities
             }
             else if (!string.IsNullOrEmpty(File_Name_And_Extension))
             {
-                var poss_extension = "";
+                var poss_filename = "";
                 if (Path.GetFileName(path) != null)
                 {
-                    poss_extension = Path.GetFileName(path);
+                    poss_filename = Path.GetFileName(path);
                 }
 
-                if (poss_extension == File_Name_And_Extension)
+                if (poss_filename == File_Name_And_Extension)
                 {
                     filesFound.Add(path);
                 }
