@@ -450,14 +450,14 @@ namespace SolvaVex.Core.Logger
                 DateTime TimeStamp = DateTime.Now;
                 string[] parray = MessageData as string[];
 
-                // MessageData must be a string array of at least 4 items: parameter, an error flag
-                // parsed by Convert.ToBoolean ("True"/"False"), file name and message. A null, a
+                // MessageData must be a string array of at least 4 items: class name, an error flag
+                // parsed by Convert.ToBoolean ("True"/"False"), method name and message. A null, a
                 // non-array, a short array or an unparsable flag throws, and the catch records it
                 // while the entry is lost.
-                var parameter = parray[0];
+                var ClassName = parray[0];
                 var IsError = Convert.ToBoolean(parray[1]);
 
-                var FileName = parray[2];
+                var MethodName = parray[2];
                 var message = parray[3];
 
                 bool removed = false;
@@ -490,7 +490,7 @@ namespace SolvaVex.Core.Logger
                     Log.CheckWriter();
                 }
 
-                string L = string.Format("{0} {1}: {2} ({3}): {4}", TimeStamp.ToString("o", CultureInfo.InvariantCulture), (IsError) ? "Error" : "Debug", parameter, FileName, CleanupMessage(message));
+                string L = string.Format("{0} {1}: {2} ({3}): {4}", TimeStamp.ToString("o", CultureInfo.InvariantCulture), (IsError) ? "Error" : "Debug", ClassName, MethodName, CleanupMessage(message));
                 LogMessageQueue.Enqueue(L);
             }
             catch (Exception ex)
