@@ -372,7 +372,6 @@ namespace SolvaVex.Core.Utilities
                     encoding = System.Text.Encoding.Default;
                 }
                 XmlSerializer Serializer = new XmlSerializer(typeof(T));
-                T result;
                 using (MemoryStream _ms = new MemoryStream())
                 {
                     using (StreamWriter _sw = new StreamWriter(_ms, encoding))
@@ -380,8 +379,7 @@ namespace SolvaVex.Core.Utilities
                         _sw.Write(toDeserialize);
                         _sw.Flush();
                         _ms.Position = 0;
-                        result = (T)Serializer.Deserialize(_ms);
-                        return result;
+                        return (T)Serializer.Deserialize(_ms);
                     }                    
                 }
             }
@@ -396,15 +394,13 @@ namespace SolvaVex.Core.Utilities
                     encoding = System.Text.Encoding.Default;
                 }
                 XmlSerializer Serializer = new XmlSerializer(typeof(T));
-                string result = "";
                 using (MemoryStream _ms = new MemoryStream())
                 {
                     using (StreamWriter sw = new StreamWriter(_ms, encoding))
                     {
                         Serializer.Serialize(sw, toSerialize);
                         _ms.Position = 0;
-                        result = (new StreamReader(_ms, encoding).ReadToEnd());
-                        return result;
+                        return new StreamReader(_ms, encoding).ReadToEnd();
                     }
                 }
             }
@@ -782,9 +778,9 @@ namespace SolvaVex.Core.Utilities
 
                 //comparing the two ratios and adjusting w and h
                 if (r1 > r2)
-                    w = h * (double)r2;
+                    w = h * r2;
                 else
-                    h = w / (double)r2;
+                    h = w / r2;
 
                 _PictureBoxToDisplayImage.Invoke(new System.Action(() =>
                 _PictureBoxToDisplayImage.Image = new Bitmap(_ImageToDisplay, new Size(Convert.ToInt32(w), Convert.ToInt32(h)))));
