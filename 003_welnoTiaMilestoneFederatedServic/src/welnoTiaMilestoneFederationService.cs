@@ -120,7 +120,7 @@ namespace welnoTia.Milestone.Federated.Service
         {
             // Custom command 131 restarts the master in place without stopping the service
             // process; other command codes are ignored.
-            if (command == 131)
+            if (command == (int)ServiceCustomCommands.RestartMaster)
             {
                 CloseMaster();
 
