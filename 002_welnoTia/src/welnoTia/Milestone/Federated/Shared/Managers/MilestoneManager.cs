@@ -584,12 +584,12 @@ namespace welnoTia.Milestone.Federated.Shared.Managers
             ae = new AnalyticsEvent();
             try
             {
-                bool isInterConnCam;
-                ae = MilestoneHelper.BuildAnalyticsEvent(IA, trv, out isInterConnCam);
-                // The event is accepted only when the helper flags the camera as interconnected
+                bool built;
+                ae = MilestoneHelper.BuildAnalyticsEvent(IA, trv, out built);
+                // The event is accepted only when the helper reports it built
                 // and the source has an FQID and a non-empty name. SendToMilestone later
                 // dereferences that source name when it logs.
-                if (isInterConnCam && ae != null && ae.EventHeader != null && ae.EventHeader.Source != null
+                if (built && ae != null && ae.EventHeader != null && ae.EventHeader.Source != null
                     && ae.EventHeader.Source.FQID != null
                     && !string.IsNullOrEmpty(ae.EventHeader.Source.Name))
                 {
