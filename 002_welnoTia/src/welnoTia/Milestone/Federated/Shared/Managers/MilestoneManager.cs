@@ -763,10 +763,10 @@ namespace welnoTia.Milestone.Federated.Shared.Managers
                     foreach (Camera cam in hdw.CameraFolder.Cameras)
                     {
                         //Get the Device Driver Settings Folder Properties
-                        foreach (string propname in ((VideoOS.Platform.ConfigurationItems.IConfigurationChildItem)cam.DeviceDriverSettingsFolder).GetPropertyKeys())
+                        foreach (string propname in cam.DeviceDriverSettingsFolder.GetPropertyKeys())
                         {
-                            itms.Add("Cam: " + ((VideoOS.Platform.ConfigurationItems.IConfigurationChildItem)cam).Name + ";  DeviceDriverSettingsFolderPropName: " + propname + 
-                                ";  PropVal: " + ((VideoOS.Platform.ConfigurationItems.IConfigurationChildItem)cam.DeviceDriverSettingsFolder).GetProperty(propname));
+                            itms.Add("Cam: " + cam.Name + ";  DeviceDriverSettingsFolderPropName: " + propname + 
+                                ";  PropVal: " + cam.DeviceDriverSettingsFolder.GetProperty(propname));
                         }
 
 
@@ -776,25 +776,25 @@ namespace welnoTia.Milestone.Federated.Shared.Managers
                             DeviceDriverSettingsChildItem ddschild = dds.DeviceDriverSettingsChildItem;
                             if (ddschild != null)
                             {
-                                foreach (string propname in ((VideoOS.Platform.ConfigurationItems.IConfigurationChildItem)ddschild).GetPropertyKeys())
+                                foreach (string propname in ddschild.GetPropertyKeys())
                                 {
-                                    itms.Add("Cam: " + ((VideoOS.Platform.ConfigurationItems.IConfigurationChildItem)cam).Name + ";  DeviceDriverSettings_ChildItem_PropName: " + propname + 
-                                        ";  PropVal: " + ((VideoOS.Platform.ConfigurationItems.IConfigurationChildItem)ddschild).GetProperty(propname));
+                                    itms.Add("Cam: " + cam.Name + ";  DeviceDriverSettings_ChildItem_PropName: " + propname + 
+                                        ";  PropVal: " + ddschild.GetProperty(propname));
                                 }
                             }
 
-                            foreach (string propname in ((VideoOS.Platform.ConfigurationItems.IConfigurationChildItem)dds).GetPropertyKeys().ToList())
+                            foreach (string propname in dds.GetPropertyKeys().ToList())
                             {
-                                itms.Add("Cam: " + ((VideoOS.Platform.ConfigurationItems.IConfigurationChildItem)cam).Name + ";  DeviceDriverSettingsPropName: " + propname +
-                                     ";  PropVal: " + ((VideoOS.Platform.ConfigurationItems.IConfigurationChildItem)dds).GetProperty(propname));
+                                itms.Add("Cam: " + cam.Name + ";  DeviceDriverSettingsPropName: " + propname +
+                                     ";  PropVal: " + dds.GetProperty(propname));
                             }
                         }
 
                         //Get the cams properties
-                        foreach (string propname in ((VideoOS.Platform.ConfigurationItems.IConfigurationChildItem)cam).GetPropertyKeys().ToList())
+                        foreach (string propname in cam.GetPropertyKeys().ToList())
                         {
-                            itms.Add("Cam: " + ((VideoOS.Platform.ConfigurationItems.IConfigurationChildItem)cam).Name + ";  CameraPropName: " + propname +
-                                ";  PropVal: " + ((VideoOS.Platform.ConfigurationItems.IConfigurationChildItem)cam).GetProperty(propname));
+                            itms.Add("Cam: " + cam.Name + ";  CameraPropName: " + propname +
+                                ";  PropVal: " + cam.GetProperty(propname));
                         }
                     }
                 }
