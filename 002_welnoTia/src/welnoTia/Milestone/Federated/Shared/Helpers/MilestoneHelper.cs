@@ -415,7 +415,6 @@ namespace welnoTia.Milestone.Federated.Shared.Helpers
                             Logger.LogError("Interconnect Camera not found in Milestone Configuration for " + trv.Name, trv.ObjectId, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, false);
                             return eventSource;
                         }
-                        FQID fqid = cam.FQID;
                         trv.InterConnectFQID = cam.FQID;
                     }
                 }
@@ -429,7 +428,6 @@ namespace welnoTia.Milestone.Federated.Shared.Helpers
                             Logger.LogError("Federated Camera not found in Milestone Configuration for " + trv.Name, trv.ObjectId, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, false);
                             return eventSource;
                         }
-                        FQID fqid = cam.FQID;
                         trv.FQID = cam.FQID;
                     }
                 }
@@ -441,7 +439,6 @@ namespace welnoTia.Milestone.Federated.Shared.Helpers
                         Logger.LogError("Local Camera not found in Milestone Configuration for " + trv.Name, trv.ObjectId, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, false);
                         return eventSource;
                     }
-                    FQID fqid = cam.FQID;
                     trv.FQID = cam.FQID;
                 }
                 #endregion
