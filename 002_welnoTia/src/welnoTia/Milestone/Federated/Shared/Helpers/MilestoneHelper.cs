@@ -231,19 +231,19 @@ namespace welnoTia.Milestone.Federated.Shared.Helpers
             {
                 foreach (DeviceDriverSettings device in cam.DeviceDriverSettingsFolder.DeviceDriverSettings)
                 {
-                    DeviceDriverSettingsChildItem cdh = device.DeviceDriverSettingsChildItem;
+                    DeviceDriverSettingsChildItem childItem = device.DeviceDriverSettingsChildItem;
 
-                    if (cdh != null)
+                    if (childItem != null)
                     {
-                        foreach (string propertyKey in cdh.GetPropertyKeys())
+                        foreach (string propertyKey in childItem.GetPropertyKeys())
                         {
                             if (propertyKey == "DeviceID")
                             {
-                                string v = cdh.GetProperty(propertyKey);
-                                if (string.IsNullOrEmpty(v))
+                                string deviceId = childItem.GetProperty(propertyKey);
+                                if (string.IsNullOrEmpty(deviceId))
                                     break;
 
-                                InterConnectId = new Guid(v);
+                                InterConnectId = new Guid(deviceId);
                                 break;
 
                             }
