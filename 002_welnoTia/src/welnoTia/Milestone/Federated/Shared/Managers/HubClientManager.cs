@@ -103,9 +103,9 @@ namespace welnoTia.Milestone.Federated.Shared.Managers {
 				// Login is sent right after every successful start. A reconnect made by the timer
 				// therefore logs in again, as does an automatic reconnect (Reconnected above).
 				if(connection.State == HubConnectionState.Connected){
-					HubLoginObject obj = this.GetLoginObject();
-					await connection.SendAsync("Login", obj);
-					master.Logger.LogEvent(LogPriority.LOW_LEVEL, obj.HubClientGroup.ToString()+" Logged in", "", ClassName, MethodName);
+					HubLoginObject login = this.GetLoginObject();
+					await connection.SendAsync("Login", login);
+					master.Logger.LogEvent(LogPriority.LOW_LEVEL, login.HubClientGroup.ToString()+" Logged in", "", ClassName, MethodName);
 					return true;
 				} else {
 					master.Logger.LogError( "Connection State = " + connection.State.ToString() , ClassName, MethodName, false );
@@ -140,8 +140,8 @@ namespace welnoTia.Milestone.Federated.Shared.Managers {
             {
                 master.Logger.LogEvent(LogPriority.HIGH_LEVEL, "Sending Ping to server", "", ClassName, MethodName);
 				if(connection != null && connection.State == HubConnectionState.Connected) {									
-					HubLoginObject obj = GetLoginObject();	
-					await connection.SendAsync("Ping", obj);
+					HubLoginObject login = GetLoginObject();	
+					await connection.SendAsync("Ping", login);
 					return;
 				}
 				master.Logger.LogError("hub is not connected, could not send ping", "", ClassName, MethodName, false);
